@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static partial class Constants
+{
+    // App Store
+    public const AppStore appStore = AppStore.GooglePlay;     // Manually alter by hand
+}
