@@ -232,7 +232,7 @@ public class ChapterGuiScreens
 				if (nextScreen == ScreenId.Chapter)
 					StartChapterFadeIn();
 				else if (nextScreen == ScreenId.Restart)
-					StopGame();
+					RestartGame();
 				else if (nextScreen == ScreenId.Stop)
 					StopGame();
 				else

@@ -135,4 +135,15 @@ namespace Eppy
 			return !(a == b);
 		}
 	}
+
+	/// <summary>
+	/// Creates tuples without naming their types.
+	/// </summary>
+	public static class Tuple
+	{
+		public static Tuple<T1, T2> Create<T1, T2>(T1 item1, T2 item2)
+		{
+			return new Tuple<T1, T2>(item1, item2);
+		}
+	}
 }

@@ -39,6 +39,8 @@ public class AudioManager : MonoBehaviour {
     instance = this;
     soundtrackEnabled = SavedGame.Get("Soundtrack", true);
     soundEffectsEnabled = SavedGame.Get("Sound Effects", true);
+    soundtrackVolume = SavedGame.Get("Soundtrack Volume", soundtrackVolume);
+    soundEffectsVolume = SavedGame.Get("Sound Effects Volume", soundEffectsVolume);
     currentSoundtrack = soundtrackClips.Length - 1;
 
     if (soundtrackClips != null && soundtrackClips.Length > 0) {

@@ -393,3 +393,36 @@ public class InventoryItem {
 		fadeOut.Stop();
 	}
 }
+
+public enum InventoryItemId {
+	None,
+	Journal,
+	Controller,
+	EngineCrank,
+	DroneEye1,
+	BigFan,
+	SmallFan,
+	ObeliskBoxKey,
+	ObeliskEightButtonKey,
+	ObeliskPanel6DoorKey,
+	ObeliskPersonKeyGem,
+	NuclearPersonKey,
+	NuclearRoverKey,
+	PneumaticGem,
+	RightPillarGem,
+	LeftPillarCrankHandle,
+	LevitatingCubesKey,
+	RoverCamButton0,
+	RoverCamButton1,
+	RoverCamButton2,
+	FourKey1,
+	FourKey2,
+	FourKey3,
+	FourKey4,
+	GateMoonKey,
+	GateStarKey,
+	GateSunKey,
+	RuzzleHackKey,
+	TopGyroscopeKey,
+	TopIrisKey
+}

@@ -39,3 +39,12 @@ public class GUIScreen : MonoBehaviour {
 
     }
 }
+
+// Indexes GUIManager's screens
+public enum GUIScreens
+{
+    MainMenu = 0,
+    Credits = 1,
+    Chapters = 2,
+    Settings = 3
+}

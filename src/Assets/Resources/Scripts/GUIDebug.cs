@@ -52,7 +52,7 @@ public class GUIDebug
 		Init ();
 		for (int i = 0; i < lines.Length; i++) {
 			if (!string.IsNullOrEmpty (lines [i])) {
-				DM.DrawText_Outlined (TM.font_DejaVu_Sans, 16, lines [i], 10, 20 + i * 20, DM.FontAlignment.RIGHT_OF_ANCHOR, Color.white);
+				DM.DrawText_Outlined (TM.font_DejaVu_Sans, 16, lines [i], 10, 20 + i * 20, DM.FontAlignment.RIGHT_OF_ANCHOR, Color.white, 0f);
 			}
 		}
 	}

@@ -66,7 +66,7 @@ public class Icon
 	public void OnGUI ()
 	{
 		if (scale * sizeScalar > 0) {
-			DM.DrawQuad (texture, screenRect.x, screenRect.y, 0, 0, scale * sizeScalar, scale * sizeScalar, Color.white);
+			DM.DrawQuad (texture, screenRect.x, screenRect.y, 0, 0, scale * sizeScalar, scale * sizeScalar, Color.white, 0, false, false);
 		}
 	}
 	

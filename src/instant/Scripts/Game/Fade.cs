@@ -135,3 +135,9 @@ public class Fade
         }
     }
 }
+
+public enum FadeType
+{
+    FadeIn,
+    FadeOut
+}

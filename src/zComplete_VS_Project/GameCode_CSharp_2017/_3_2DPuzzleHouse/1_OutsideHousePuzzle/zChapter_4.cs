@@ -28,25 +28,25 @@ public class Chapter_4 : Chapter
         base.Start();
  
         // First room
-        AddPuzzle(GetComponent<LivingRoomPuzzle>());
+        AddPuzzle(livingRoomPuzzle = GetComponent<LivingRoomPuzzle>());
 
         // Second room
-        AddPuzzle(GetComponent<KitchenPuzzle>());
+        AddPuzzle(kitchenPuzzle = GetComponent<KitchenPuzzle>());
 
         // Third room
-        AddPuzzle(GetComponent<LaboratoryPuzzle>());
+        AddPuzzle(laboratoryPuzzle = GetComponent<LaboratoryPuzzle>());
 
         // Fourth room
-        AddPuzzle(GetComponent<LibraryPuzzle>());
+        AddPuzzle(libraryPuzzle = GetComponent<LibraryPuzzle>());
 
         // Ascend stairs
-        AddPuzzle(GetComponent<AscendStairsPuzzle>());
+        AddPuzzle(ascendStairsPuzzle = GetComponent<AscendStairsPuzzle>());
 
         // Look through telescope
-        AddPuzzle(GetComponent<LookThroughTelescopePuzzle>());
+        AddPuzzle(lookThroughTelescopePuzzle = GetComponent<LookThroughTelescopePuzzle>());
 
         // Chapter-end puzzle
-        AddPuzzle(GetComponent<GoToElevatorPuzzle>());
+        AddPuzzle(goToElevatorPuzzle = GetComponent<GoToElevatorPuzzle>());
 
         LoadChapter();
     }
@@ -67,6 +67,12 @@ public class Chapter_4 : Chapter
         Debug.Log("Resetting " + GetType());
 
         base.ResetChapter();
+    }
+
+    public override void Update()
+    {
+        base.Update();
+        base.PostUpdate();
     }
 
     // Save chapter

@@ -233,3 +233,31 @@ public class CameraView : MonoBehaviour {
 		}
 	}
 }
+
+public enum CameraViewId
+{
+	NotApplicable,
+	EightButtonOrbit,
+	FourKeyOrbit,
+	GateMoonOrbit,
+	GateStarKeyOrbit,
+	GateStarKeyholeOrbit,
+	GateSunOrbit,
+	LeftPillarOrbit,
+	LevCubesKeyholeOrbit,
+	ObeliskBoxOrbit,
+	ObeliskDistantOrbit,
+	ObeliskSlatsSliderOrbit,
+	PersonKeyOrbit,
+	RightPillarOrbit,
+	RoverCamOrbit,
+	RoverKeyOrbit,
+	RoverKeyPuzzleDoorsOrbit,
+	RoverKeyPuzzleScrewOrbit,
+	Ruzzle2BoardOrbit,
+	Ruzzle2KeyOrbit,
+	Ruzzle2Orbit,
+	TopGyroscopeOrbit,
+	TopIrisOrbit,
+	TopSlatsOrbit
+}

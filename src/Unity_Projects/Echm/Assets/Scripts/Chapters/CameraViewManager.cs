@@ -425,3 +425,23 @@ public class CameraViewManager : MonoBehaviour {
 		return false;
 	}
 }
+
+public enum ZoomType
+{
+	None,
+	ZoomIn,
+	ZoomOut
+}
+
+public enum ZoomPhase
+{
+	Start,
+	End
+}
+
+public enum CameraMovementTypes
+{
+	TransitionToClosestPoint,
+	TransitionToDefault,
+	TransitionToExplicit
+}

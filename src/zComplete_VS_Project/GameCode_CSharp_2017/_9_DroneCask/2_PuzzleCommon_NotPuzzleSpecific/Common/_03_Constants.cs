@@ -80,3 +80,14 @@ public static partial class Constants
     public static float scaleToCoverAspectRatio = Mathf.Max(Screen.width / AndroidBaselineWidth, Screen.height / AndroidBaselineHeight);
     public static Rect defaultAndroidScreenRect = new Rect(0, 0, AndroidBaselineWidth, AndroidBaselineHeight);
 }
+
+// Indexes Constants.SceneNames
+public enum Scenes
+{
+    None = -1,
+    Chapter1 = 0,
+    Chapter2,
+    Chapter3,
+    Chapter4,
+    Chapter5
+}

@@ -1,0 +1,236 @@
+// Plays a gesture script on the stand-in's touch screen (or mouse, on the desktop), a frame at a time.
+// A target is "x,y" (screen, y down), the text or texture name of something on the screen, or a scene object's name or path.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+public class Player
+{
+	public static Action<string> Print = Console.WriteLine;
+
+	public void Run(string line)
+	{
+		string[] words = Words(line);
+		if (words.Length == 0 || words[0].StartsWith("#"))
+			return;
+		Print("> " + line.Trim());
+		switch (words[0])
+		{
+			case "wait":
+				Wait(words.Length > 1 ? Number(words[1]) : 1f);
+				break;
+			case "tap":
+				Press(Target(Arg(words, 1)));
+				break;
+			case "doubletap":
+				Vector2 point = Target(Arg(words, 1));
+				Press(point);
+				Press(point);
+				break;
+			case "drag":
+				Drag(Target(Arg(words, 1)), Target(Arg(words, 2)), 12);
+				break;
+			case "swipe":
+				Vector2 from = Target(Arg(words, 1));
+				Drag(from, from + Direction(Arg(words, 2)) * 300f, 4);
+				break;
+			case "circle":
+				Circle(Target(Arg(words, 1)), Number(Arg(words, 2)));
+				break;
+			case "pinch":
+				Pinch();
+				break;
+			case "key":
+				Key((KeyCode)Enum.Parse(typeof(KeyCode), Arg(words, 1), true));
+				break;
+			case "show":
+				Show();
+				break;
+			case "quit":
+				StandIn.Quit();
+				break;
+			default:
+				throw new ArgumentException("unknown gesture '" + words[0] + "'");
+		}
+	}
+
+	// Words; a quoted one may hold spaces.
+	static string[] Words(string line)
+	{
+		List<string> words = new List<string>();
+		for (int i = 0; i < line.Length; i++)
+		{
+			if (char.IsWhiteSpace(line[i]))
+				continue;
+			int end;
+			if (line[i] == '"')
+			{
+				end = line.IndexOf('"', i + 1);
+				if (end < 0)
+					end = line.Length;
+				words.Add(line.Substring(i + 1, end - i - 1));
+			}
+			else
+			{
+				end = i;
+				while (end < line.Length && !char.IsWhiteSpace(line[end]))
+					end++;
+				words.Add(line.Substring(i, end - i));
+			}
+			i = end;
+		}
+		return words.ToArray();
+	}
+
+	static string Arg(string[] words, int index)
+	{
+		if (index >= words.Length)
+			throw new ArgumentException(words[0] + " needs " + index + " argument(s)");
+		return words[index];
+	}
+
+	static float Number(string word)
+	{
+		return float.Parse(word, CultureInfo.InvariantCulture);
+	}
+
+	static Vector2 Direction(string word)
+	{
+		switch (word)
+		{
+			case "up": return new Vector2(0, -1);
+			case "down": return new Vector2(0, 1);
+			case "left": return new Vector2(-1, 0);
+			case "right": return new Vector2(1, 0);
+		}
+		throw new ArgumentException("no direction '" + word + "'");
+	}
+
+	// Where a target is on the screen, in GUI coordinates (y down).
+	public static Vector2 Target(string target)
+	{
+		string[] xy = target.Split(',');
+		float x, y;
+		if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+			&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+			return new Vector2(x, y);
+		GUI.Drawn drawn = GUI.Current.LastOrDefault(d => string.Equals(d.text, target, StringComparison.OrdinalIgnoreCase));
+		if (drawn != null)
+			return drawn.rect.center;
+		GameObject go = GameObject.Find(target);
+		if (go != null && Camera.main != null)
+		{
+			Collider collider = go.GetComponent<Collider>();
+			Vector3 screen = Camera.main.WorldToScreenPoint(collider != null && collider.enabled ? collider.bounds.center : go.transform.position);
+			if (screen.z > 0)
+				return new Vector2(screen.x, Screen.height - screen.y);
+		}
+		throw new ArgumentException("nothing on the screen or in the scene is called '" + target + "'");
+	}
+
+	public static void Frame()
+	{
+		if (!StandIn.quitting)
+			StandIn.Frame();
+	}
+
+	public static void Wait(float seconds)
+	{
+		for (int i = 0; i < Mathf.CeilToInt(seconds / Time.step); i++)
+			Frame();
+	}
+
+	static bool Touch
+	{
+		get { return SystemInfo.deviceType == DeviceType.Handheld; }
+	}
+
+	// One finger (or the mouse button) at a point, in this phase, for one frame.
+	static void Finger(Vector2 point, TouchPhase phase)
+	{
+		Vector2 screen = new Vector2(point.x, Screen.height - point.y);
+		if (Touch)
+			Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = screen, phase = phase, tapCount = 1 });
+		else
+			Input.SetMouse(screen, phase != TouchPhase.Ended);
+		Frame();
+		if (phase == TouchPhase.Ended)
+		{
+			Input.SetTouches();
+			Input.SetMouse(screen, false);
+		}
+	}
+
+	public static void Press(Vector2 point)
+	{
+		Finger(point, TouchPhase.Began);
+		Finger(point, TouchPhase.Ended);
+	}
+
+	public static void Drag(Vector2 from, Vector2 to, int steps)
+	{
+		Finger(from, TouchPhase.Began);
+		for (int i = 1; i <= steps; i++)
+			Finger(Vector2.Lerp(from, to, (float)i / steps), TouchPhase.Moved);
+		Finger(to, TouchPhase.Ended);
+	}
+
+	// A finger going round the point, starting to its right; positive degrees turn clockwise on the screen.
+	static void Circle(Vector2 center, float degrees)
+	{
+		const float radius = 200f;
+		int steps = Mathf.Max(2, Mathf.CeilToInt(Mathf.Abs(degrees) / 10f));
+		Finger(center + new Vector2(radius, 0), TouchPhase.Began);
+		for (int i = 1; i <= steps; i++)
+		{
+			float angle = degrees * i / steps * Mathf.Deg2Rad;
+			Finger(center + new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * radius, i == steps ? TouchPhase.Ended : TouchPhase.Moved);
+		}
+	}
+
+	// Two fingers closing in on the middle of the screen.
+	static void Pinch()
+	{
+		Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
+		const int steps = 8;
+		for (int i = 0; i <= steps + 1; i++)
+		{
+			float spread = Mathf.Lerp(400f, 40f, Mathf.Clamp01((float)i / steps));
+			TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+			Vector2 a = center + new Vector2(-spread, 0), b = center + new Vector2(spread, 0);
+			if (Touch)
+				Input.SetTouches(
+					new UnityEngine.Touch { fingerId = 0, position = new Vector2(a.x, Screen.height - a.y), phase = phase },
+					new UnityEngine.Touch { fingerId = 1, position = new Vector2(b.x, Screen.height - b.y), phase = phase });
+			Frame();
+		}
+		Input.SetTouches();
+		Frame();
+	}
+
+	public static void Key(KeyCode key)
+	{
+		Input.SetKeys(key);
+		Frame();
+		Input.SetKeys();
+		Frame();
+	}
+
+	public static void Show()
+	{
+		Print("scene: " + Application.loadedLevelName + "  (t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s)");
+		foreach (GUI.Drawn drawn in GUI.Current)
+			Print("  " + drawn);
+		Chapter chapter = UnityEngine.Object.FindObjectOfType<Chapter>();
+		if (chapter != null && CameraViewManager.instance != null)
+			Print("camera view: " + CameraViewManager.instance.currentCameraView.name + "  theta " + chapter.cameraController.theta.ToString("0.#", CultureInfo.InvariantCulture)
+				+ ", phi " + chapter.cameraController.phi.ToString("0.#", CultureInfo.InvariantCulture) + ", camera at " + Camera.main.transform.position);
+		foreach (AudioSource audio in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+			if (audio.isPlaying)
+				Print("playing " + audio.clip.name + " at volume " + audio.volume.ToString("0.###", CultureInfo.InvariantCulture));
+		foreach (Puzzle puzzle in UnityEngine.Object.FindObjectsOfType<Puzzle>())
+			Print("puzzle " + puzzle.GetType().Name + ": " + (puzzle.Done() ? "solved" : puzzle.Solved() ? "solved, finishing" : "not solved"));
+	}
+}

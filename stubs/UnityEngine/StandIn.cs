@@ -1,0 +1,433 @@
+// Part of the plain stand-in for the Unity engine: what Unity's player does (scene loading, the player loop,
+// coroutines, message calls, the serializer's defaults, Instantiate). Not a Unity API: the host drives it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class StandIn
+	{
+		public static readonly List<GameObject> objects = new List<GameObject>();
+		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		static readonly List<KeyValuePair<Object, float>> destroyLater = new List<KeyValuePair<Object, float>>();
+		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static List<Behaviour> pendingAwake;
+		static string pendingScene;
+		static AsyncOperation pendingOperation;
+
+		// Each Debug.Log line goes here; the host prints it.
+		public static Action<string> Log = Console.WriteLine;
+		public static bool quitting { get; private set; }
+		public static string sceneName = string.Empty;
+
+		public static void RegisterScene(string name, Action build)
+		{
+			scenes[name] = build;
+		}
+
+		public static bool HasScene(string name)
+		{
+			return scenes.ContainsKey(name);
+		}
+
+		// Drops every object and coroutine (between tests).
+		public static void Clear()
+		{
+			foreach (GameObject go in objects.ToArray())
+				go.keepOnLoad = false;
+			DestroyScene();
+			quitting = false;
+			pendingScene = null;
+			sceneName = string.Empty;
+		}
+
+		internal static void RequestLoad(string name, AsyncOperation operation)
+		{
+			if (!scenes.ContainsKey(name))
+			{
+				Debug.Log("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				return;
+			}
+			pendingScene = name;
+			pendingOperation = operation;
+		}
+
+		static void DestroyScene()
+		{
+			foreach (GameObject go in objects.ToArray())
+				if (go.transform.parent == null && !go.keepOnLoad)
+					Object.Destroy(go);
+			coroutines.RemoveAll(c => c.owner == null);
+		}
+
+		// Loads a scene at once: the old scene's objects go, the builder makes the new ones, then their Awakes run.
+		public static void LoadScene(string name)
+		{
+			DestroyScene();
+			sceneName = name;
+			Log("[scene] " + name);
+			pendingAwake = new List<Behaviour>();
+			try
+			{
+				scenes[name]();
+			}
+			finally
+			{
+				List<Behaviour> awake = pendingAwake;
+				pendingAwake = null;
+				foreach (Behaviour behaviour in awake)
+					Awake(behaviour);
+			}
+		}
+
+		internal static void ComponentAdded(Component component)
+		{
+			Behaviour behaviour = component as Behaviour;
+			if (behaviour == null)
+				return;
+			if (pendingAwake != null)
+				pendingAwake.Add(behaviour);
+			else
+				Awake(behaviour);
+		}
+
+		static void Awake(Behaviour behaviour)
+		{
+			if (behaviour.awakened || behaviour.destroyed || !behaviour.gameObject.activeInHierarchy)
+				return;
+			behaviour.awakened = true;
+			Call(behaviour, "Awake");
+			if (behaviour.enabled && !behaviour.destroyed && behaviour.gameObject.activeInHierarchy)
+				Call(behaviour, "OnEnable");
+		}
+
+		internal static void ActivationChanged(GameObject go, bool active)
+		{
+			foreach (Behaviour behaviour in go.GetComponentsInChildren<Behaviour>(true))
+			{
+				if (!behaviour.gameObject.activeInHierarchy && active)
+					continue;
+				if (!behaviour.awakened)
+				{
+					if (active && pendingAwake == null)
+						Awake(behaviour);
+				}
+				else if (behaviour.enabled)
+					Call(behaviour, active ? "OnEnable" : "OnDisable");
+			}
+		}
+
+		internal static void DestroyLater(Object obj, float time)
+		{
+			destroyLater.Add(new KeyValuePair<Object, float>(obj, time));
+		}
+
+		// One frame of Unity's player loop.
+		public static void Frame()
+		{
+			Time.Advance();
+			Input.BeginFrame();
+			foreach (Behaviour behaviour in LiveBehaviours())
+			{
+				if (!behaviour.started && Alive(behaviour))
+				{
+					behaviour.started = true;
+					Call(behaviour, "Start");
+				}
+			}
+			ForEach("FixedUpdate");
+			ForEach("Update");
+			StepCoroutines(false);
+			ForEach("LateUpdate");
+			GUI.BeginFrame();
+			ForEach("OnGUI");
+			StepCoroutines(true);
+			AudioSource.AdvanceAll(Time.deltaTime);
+			foreach (KeyValuePair<Object, float> entry in destroyLater.ToArray())
+			{
+				if (entry.Value <= Time.time)
+				{
+					destroyLater.Remove(entry);
+					Object.Destroy(entry.Key);
+				}
+			}
+			if (pendingScene != null)
+			{
+				string name = pendingScene;
+				AsyncOperation operation = pendingOperation;
+				pendingScene = null;
+				pendingOperation = null;
+				LoadScene(name);
+				if (operation != null)
+					operation.isDone = true;
+			}
+		}
+
+		// Application.Quit, or the player closing the game.
+		public static void Quit()
+		{
+			if (quitting)
+				return;
+			ForEach("OnApplicationQuit");
+			PlayerPrefs.Save();
+			quitting = true;
+			Log("[quit]");
+		}
+
+		static bool Alive(Behaviour behaviour)
+		{
+			return !behaviour.destroyed && behaviour.enabled && behaviour.gameObject.activeInHierarchy;
+		}
+
+		static List<Behaviour> LiveBehaviours()
+		{
+			List<Behaviour> live = new List<Behaviour>();
+			foreach (GameObject go in objects.ToArray())
+				if (go.activeInHierarchy)
+					foreach (Component c in go.components)
+						if (c is MonoBehaviour && ((Behaviour)c).enabled)
+							live.Add((Behaviour)c);
+			return live;
+		}
+
+		static void ForEach(string message)
+		{
+			foreach (Behaviour behaviour in LiveBehaviours())
+			{
+				if (Alive(behaviour) && (behaviour.started || message == "OnApplicationQuit"))
+					Call(behaviour, message);
+				if (quitting)
+					return;
+			}
+		}
+
+		internal static MethodInfo FindMethod(Type type, string name, int parameterCount)
+		{
+			string key = type.FullName + "." + name + "/" + parameterCount;
+			MethodInfo found;
+			if (methods.TryGetValue(key, out found))
+				return found;
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+			{
+				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (method.Name == name && method.GetParameters().Length == parameterCount)
+					{
+						found = method;
+						break;
+					}
+				}
+			}
+			methods[key] = found;
+			return found;
+		}
+
+		// Calls a message method such as Awake or Update if the component has one; an exception is logged, as Unity does.
+		internal static bool Call(Component target, string name, object value = null)
+		{
+			MethodInfo method = FindMethod(target.GetType(), name, 0);
+			object[] arguments = null;
+			if (value != null || method == null)
+			{
+				MethodInfo withValue = FindMethod(target.GetType(), name, 1);
+				if (withValue != null)
+				{
+					method = withValue;
+					arguments = new object[] { value };
+				}
+			}
+			if (method == null)
+				return false;
+			try
+			{
+				object result = method.Invoke(target, arguments);
+				if (result is IEnumerator && target is MonoBehaviour)
+					StartCoroutine((MonoBehaviour)target, (IEnumerator)result, name);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogException(e.InnerException);
+			}
+			return true;
+		}
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			Coroutine coroutine = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			coroutines.Add(coroutine);
+			Step(coroutine);
+			return coroutine;
+		}
+
+		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
+		{
+			foreach (Coroutine coroutine in coroutines.ToArray())
+			{
+				if (coroutine.owner == owner && match(coroutine))
+				{
+					coroutine.done = true;
+					coroutines.Remove(coroutine);
+				}
+			}
+		}
+
+		static void StepCoroutines(bool endOfFrame)
+		{
+			foreach (Coroutine coroutine in coroutines.ToArray())
+			{
+				if (coroutine.done || coroutine.owner == null || !coroutine.owner.gameObject.activeInHierarchy)
+				{
+					coroutines.Remove(coroutine);
+					continue;
+				}
+				if ((coroutine.waitingFor is WaitForEndOfFrame) != endOfFrame)
+					continue;
+				object waiting = coroutine.waitingFor;
+				if (waiting is WaitForSeconds && Time.time < ((WaitForSeconds)waiting).seconds)
+					continue;
+				if (waiting is AsyncOperation && !((AsyncOperation)waiting).isDone)
+					continue;
+				if (waiting is Coroutine && !((Coroutine)waiting).done)
+					continue;
+				Step(coroutine);
+			}
+		}
+
+		static void Step(Coroutine coroutine)
+		{
+			bool more;
+			try
+			{
+				more = coroutine.routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				more = false;
+			}
+			if (!more)
+			{
+				coroutine.done = true;
+				coroutines.Remove(coroutine);
+				return;
+			}
+			object current = coroutine.routine.Current;
+			if (current is WaitForSeconds)
+				current = new WaitForSeconds(Time.time + ((WaitForSeconds)current).seconds);
+			else if (current is IEnumerator)
+				current = StartCoroutine(coroutine.owner, (IEnumerator)current, null);
+			coroutine.waitingFor = current;
+		}
+
+		// What Unity's serializer gives a new component's public and [SerializeField] fields.
+		internal static void SerializationDefaults(object target)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			{
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!Serialized(field) || field.GetValue(target) != null)
+						continue;
+					Type type = field.FieldType;
+					if (type == typeof(string))
+						field.SetValue(target, string.Empty);
+					else if (type.IsArray && type.GetArrayRank() == 1)
+						field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+					else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+						field.SetValue(target, Activator.CreateInstance(type));
+					else if (type.IsClass && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+						&& (type.IsSerializable || type == typeof(GUIStyle) || type == typeof(AnimationCurve)) && type.GetConstructor(Type.EmptyTypes) != null)
+						field.SetValue(target, Activator.CreateInstance(type));
+				}
+			}
+		}
+
+		static bool Serialized(FieldInfo field)
+		{
+			if (field.IsStatic || field.IsInitOnly || field.IsNotSerialized)
+				return false;
+			return field.IsPublic || field.GetCustomAttribute<SerializeField>() != null;
+		}
+
+		// Instantiate: copies the hierarchy and the components' fields; references inside the copy point into the copy.
+		internal static Object Clone(Object original)
+		{
+			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
+			if (source == null)
+			{
+				Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+				CopyFields(original, copy, original.GetType(), new Dictionary<object, object>());
+				copy.name = original.name + "(Clone)";
+				return copy;
+			}
+			Dictionary<object, object> map = new Dictionary<object, object>();
+			List<Behaviour> awake = pendingAwake;
+			pendingAwake = new List<Behaviour>();
+			GameObject result;
+			try
+			{
+				result = CloneObject(source, null, map);
+				result.name = source.name + "(Clone)";
+				foreach (KeyValuePair<object, object> pair in map.ToArray())
+					if (pair.Key is Component && !(pair.Key is Transform))
+						CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map);
+			}
+			finally
+			{
+				List<Behaviour> added = pendingAwake;
+				pendingAwake = awake;
+				foreach (Behaviour behaviour in added)
+					ComponentAdded(behaviour);
+			}
+			return original is GameObject ? result : (Object)map[original];
+		}
+
+		static GameObject CloneObject(GameObject source, Transform parent, Dictionary<object, object> map)
+		{
+			GameObject copy = new GameObject(source.name);
+			map[source] = copy;
+			map[source.transform] = copy.transform;
+			copy.layer = source.layer;
+			copy.tag = source.tag;
+			copy.transform.SetParent(parent, false);
+			copy.transform.localPosition = source.transform.localPosition;
+			copy.transform.localRotation = source.transform.localRotation;
+			copy.transform.localScale = source.transform.localScale;
+			copy.SetActive(source.activeSelf);
+			foreach (Component c in source.components)
+			{
+				if (c is Transform)
+					continue;
+				Component added = copy.AddComponentInternal(c.GetType());
+				map[c] = added;
+				if (c is Behaviour)
+					((Behaviour)added).enabled = ((Behaviour)c).enabled;
+				ComponentAdded(added);
+			}
+			foreach (Transform child in source.transform.children)
+				CloneObject(child.gameObject, copy.transform, map);
+			return copy;
+		}
+
+		static void CopyFields(object from, object to, Type type, Dictionary<object, object> map)
+		{
+			for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
+			{
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (t == typeof(Component) || t == typeof(Behaviour))
+						continue;
+					object value = field.GetValue(from);
+					object mapped;
+					if (value != null && map.TryGetValue(value, out mapped))
+						value = mapped;
+					field.SetValue(to, value);
+				}
+			}
+		}
+	}
+}
