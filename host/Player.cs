@@ -158,8 +158,10 @@ public class Player
 		Frame();
 		if (phase == TouchPhase.Ended)
 		{
+			// the finger is off the screen for a frame
 			Input.SetTouches();
 			Input.SetMouse(screen, false);
+			Frame();
 		}
 	}
 

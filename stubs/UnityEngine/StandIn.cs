@@ -18,6 +18,10 @@ namespace UnityEngine
 		static List<Behaviour> pendingAwake;
 		static string pendingScene;
 		static AsyncOperation pendingOperation;
+		static float pendingTime;
+
+		// How long a scene takes to load in the background (LoadLevelAsync); LoadLevel loads at the end of the frame.
+		public static float asyncLoadSeconds = 3f;
 
 		// Each Debug.Log line goes here; the host prints it.
 		public static Action<string> Log = Console.WriteLine;
@@ -54,6 +58,7 @@ namespace UnityEngine
 			}
 			pendingScene = name;
 			pendingOperation = operation;
+			pendingTime = Time.time + (operation == null ? 0f : asyncLoadSeconds);
 		}
 
 		static void DestroyScene()
@@ -155,7 +160,7 @@ namespace UnityEngine
 					Object.Destroy(entry.Key);
 				}
 			}
-			if (pendingScene != null)
+			if (pendingScene != null && Time.time >= pendingTime)
 			{
 				string name = pendingScene;
 				AsyncOperation operation = pendingOperation;
