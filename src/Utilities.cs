@@ -9,21 +9,6 @@ public static class Utilities
 	public static GameObject LoadGameObject(string path)
 	{
 		GameObject gameObject = GameObject.Find(path);
-
-		// a path need not start at a root object
-		if (gameObject == null && path.Contains("/"))
-		{
-			string pathEnd = "/" + path.TrimStart('/');
-			foreach (Transform transform in UnityEngine.Object.FindObjectsOfType<Transform>())
-			{
-				if (transform.gameObject.activeInHierarchy && GetPath(transform).EndsWith(pathEnd))
-				{
-					gameObject = transform.gameObject;
-					break;
-				}
-			}
-		}
-
 		if (gameObject == null)
 		{
 			Debug.Log("Couldn't find game object " + path);
