@@ -23,6 +23,11 @@ public class Chapter4Tests
 		return Object.FindObjectOfType<Chapter>();
 	}
 
+	static bool SavedSolved(Play play, string key)
+	{
+		return File.ReadAllLines(play.prefs).Contains("i\tChapter_4_" + key + "_solved\t1");
+	}
+
 	// Into the room's view, a double-tap there, and back out.
 	static void SolveRoom(Play play, string room)
 	{
@@ -90,6 +95,19 @@ public class Chapter4Tests
 			play.Do("doubletap 1000,700");
 			Assert.True(Puzzle("LaboratoryPuzzle").Solved());
 			Assert.False(Puzzle("KitchenPuzzle").Solved());
+			Assert.True(SavedSolved(play, "laboratoryPuzzle"));
+		}
+	}
+
+	[Fact]
+	public void TapsTooFarApartAreNoDoubleTap()
+	{
+		using (Play play = new Play("Chapter 4"))
+		{
+			play.Do("wait 1", "tap \"LibraryPuzzle View\"", "wait 0.4", "tap \"LibraryPuzzle View\"", "wait 2");
+			Assert.Equal("Chapter_4 View", View());
+			play.Do("doubletap \"LibraryPuzzle View\"", "wait 2", "tap 1000,700", "wait 0.4", "tap 1000,700");
+			Assert.False(Puzzle("LibraryPuzzle").Solved());
 		}
 	}
 
@@ -149,17 +167,18 @@ public class Chapter4Tests
 	{
 		using (Play play = new Play("Chapter 4"))
 		{
-			play.Do("wait 1", "doubletap \"KitchenPuzzle View\"", "wait 2", "doubletap 1000,700", "tap 1988,60", "wait 1.5");
+			play.Do("wait 1", "drag 1000,700 1200,700", "wait 2", "tap 1988,60", "wait 1.5");
 			Assert.True(play.OnScreen("PauseScreenIndieRes"));
-			Assert.Contains("Chapter_4_kitchenPuzzle_solved", File.ReadAllText(play.prefs).Split('\n').Where(l => l.EndsWith("\t1")).Select(l => l.Split('\t')[1]));
+			string saved = File.ReadAllLines(play.prefs).Single(l => l.StartsWith("f\tCurrentCameraTargetTheta\t")).Split('\t')[2];
+			Assert.Equal(Chapter().cameraController.theta, float.Parse(saved, System.Globalization.CultureInfo.InvariantCulture), 3);
 			play.Do("tap 1023,1142", "wait 1.5");
 			Assert.True(play.OnScreen("Credits"));
 			play.Do("tap 200,127", "wait 1.5");
 			Assert.True(play.OnScreen("PauseScreenIndieRes"));
 			play.Do("tap 1022,668", "wait 1.5");
 			Assert.False(play.OnScreen("PauseScreenIndieRes"));
-			play.Do("doubletap 1000,700", "pinch", "wait 2");
-			Assert.Equal("Chapter_4 View", View());
+			play.Do("doubletap \"KitchenPuzzle View\"", "wait 2");
+			Assert.Equal("KitchenPuzzle View", View());
 		}
 	}
 
