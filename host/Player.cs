@@ -225,6 +225,7 @@ public class Player
 		Print("scene: " + Application.loadedLevelName + "  (t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s)");
 		foreach (GUI.Drawn drawn in GUI.Current)
 			Print("  " + drawn);
+		Print("objects: " + string.Join(", ", StandIn.objects.Where(go => go.transform.parent == null && go.activeInHierarchy).Select(go => go.name)));
 		Chapter chapter = UnityEngine.Object.FindObjectOfType<Chapter>();
 		if (chapter != null && CameraViewManager.instance != null)
 			Print("camera view: " + CameraViewManager.instance.currentCameraView.name + "  theta " + chapter.cameraController.theta.ToString("0.#", CultureInfo.InvariantCulture)
