@@ -561,6 +561,7 @@ namespace UnityEngine
 		internal string methodName;
 		internal object waitingFor;
 		internal bool done;
+		internal int lastStep;
 	}
 
 	public sealed partial class WaitForSeconds : YieldInstruction

@@ -291,6 +291,9 @@ namespace UnityEngine
 				}
 				if ((coroutine.waitingFor is WaitForEndOfFrame) != endOfFrame)
 					continue;
+				// yield return null resumes in the next frame
+				if (!endOfFrame && coroutine.lastStep == Time.frameCount)
+					continue;
 				object waiting = coroutine.waitingFor;
 				if (waiting is WaitForSeconds && Time.time < ((WaitForSeconds)waiting).seconds)
 					continue;
@@ -304,6 +307,7 @@ namespace UnityEngine
 
 		static void Step(Coroutine coroutine)
 		{
+			coroutine.lastStep = Time.frameCount;
 			bool more;
 			try
 			{
