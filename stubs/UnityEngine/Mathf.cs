@@ -23,18 +23,10 @@ namespace UnityEngine
 
 		// Halves round to even, as Unity (System.Math.Round).
 		public static float Round(float f) => (float)Math.Round(f);
-		public static int CeilToInt(float f)
-		{
-			return (int)System.Math.Ceiling(f);
-		}
-
-		public static float Repeat(float t, float length)
-		{
-			return Clamp(t - (float)System.Math.Floor(t / length) * length, 0f, length);
-		}
-
 		public static int RoundToInt(float f) => (int)Math.Round(f);
 		public static int FloorToInt(float f) => (int)Math.Floor(f);
+		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+		public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 
 		// Sign(0) is 1.
 		public static float Sign(float f) => f >= 0f ? 1f : -1f;
