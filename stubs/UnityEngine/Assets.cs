@@ -51,22 +51,14 @@ namespace UnityEngine
 		public static void UnloadAsset(Object asset)
 		{
 		}
-
-		public static void UnloadUnusedAssets()
-		{
-		}
 	}
 
 	public enum TextureFormat { Alpha8, ARGB4444, RGB24, RGBA32, ARGB32 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 
 	public partial class Texture : Object
 	{
 		public int width { get; protected set; }
 		public int height { get; protected set; }
-		public FilterMode filterMode;
-		public TextureWrapMode wrapMode;
 	}
 
 	public partial class Texture2D : Texture
@@ -92,11 +84,6 @@ namespace UnityEngine
 		{
 			if (x >= 0 && y >= 0 && x < width && y < height)
 				Pixels[y * width + x] = color;
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			return pixels == null ? new Color(0, 0, 0, 0) : Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 		}
 
 		public void Apply()
@@ -193,22 +180,11 @@ namespace UnityEngine
 	public partial class Material : Object
 	{
 		public Color color = Color.white;
-		public Texture mainTexture;
 		public Shader shader;
-		public Vector2 mainTextureOffset;
-		public Vector2 mainTextureScale = Vector2.one;
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
 		public Material()
 		{
-		}
-
-		public Material(Material source)
-		{
-			color = source.color;
-			mainTexture = source.mainTexture;
-			shader = source.shader;
-			name = source.name;
 		}
 
 		public Material(Shader shader)
@@ -216,26 +192,47 @@ namespace UnityEngine
 			this.shader = shader;
 		}
 
-		public void SetColor(string property, Color value) { properties[property] = value; if (property == "_Color") color = value; }
-		public Color GetColor(string property) { object v; return properties.TryGetValue(property, out v) ? (Color)v : (property == "_Color" ? color : Color.white); }
-		public void SetFloat(string property, float value) { properties[property] = value; }
-		public float GetFloat(string property) { object v; return properties.TryGetValue(property, out v) ? (float)v : 0f; }
-		public void SetTexture(string property, Texture value) { properties[property] = value; if (property == "_MainTex") mainTexture = value; }
-		public Texture GetTexture(string property) { object v; return properties.TryGetValue(property, out v) ? (Texture)v : null; }
-		public void SetVector(string property, Vector4 value) { properties[property] = value; }
-		public bool HasProperty(string property) { return true; }
+		public Material(Material source)
+		{
+			color = source.color;
+			shader = source.shader;
+			name = source.name;
+			foreach (KeyValuePair<string, object> property in source.properties)
+				properties[property.Key] = property.Value;
+		}
+
+		public void SetColor(string property, Color value)
+		{
+			properties[property] = value;
+			if (property == "_Color")
+				color = value;
+		}
+
+		public void SetFloat(string property, float value)
+		{
+			properties[property] = value;
+		}
+
+		public float GetFloat(string property)
+		{
+			object value;
+			return properties.TryGetValue(property, out value) ? (float)value : 0f;
+		}
+
+		public void SetVector(string property, Vector4 value)
+		{
+			properties[property] = value;
+		}
 	}
 
 	public partial class AudioClip : Object
 	{
 		public float length { get; private set; }
-		public int samples { get; private set; }
 		public int frequency { get; private set; }
-		public int channels { get; private set; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
+			return new AudioClip { name = name, frequency = frequency, length = (float)lengthSamples / frequency };
 		}
 	}
 

@@ -12,12 +12,10 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public int priority = 128;
 		public float time;
 		public bool isPlaying { get; private set; }
-		bool paused;
 
 		public int timeSamples
 		{
@@ -28,7 +26,6 @@ namespace UnityEngine
 		public void Play()
 		{
 			time = 0;
-			paused = false;
 			isPlaying = clip != null;
 			if (isPlaying && !playing.Contains(this))
 				playing.Add(this);
@@ -36,35 +33,13 @@ namespace UnityEngine
 
 		public void Pause()
 		{
-			if (isPlaying)
-				paused = true;
 			isPlaying = false;
-		}
-
-		public void UnPause()
-		{
-			if (paused)
-			{
-				paused = false;
-				isPlaying = true;
-				if (!playing.Contains(this))
-					playing.Add(this);
-			}
 		}
 
 		public void Stop()
 		{
 			isPlaying = false;
-			paused = false;
 			time = 0;
-		}
-
-		public void PlayOneShot(AudioClip oneShot)
-		{
-		}
-
-		public void PlayOneShot(AudioClip oneShot, float volumeScale)
-		{
 		}
 
 		internal static void AdvanceAll(float deltaTime)
@@ -91,33 +66,16 @@ namespace UnityEngine
 		}
 	}
 
-	public partial class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
-	}
-
-	public enum LightType { Spot, Directional, Point, Area }
-	public enum LightShadows { None, Hard, Soft }
-
 	public partial class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
 		public Color color = Color.white;
-		public float intensity = 1f;
-		public float range = 10f;
-		public float spotAngle = 30f;
-		public LightShadows shadows;
-		public float shadowStrength = 1f;
-		public int cullingMask = -1;
 	}
 
 	public partial class LineRenderer : Renderer
 	{
-		public bool useWorldSpace = true;
 		readonly List<Vector3> positions = new List<Vector3>();
-		float startWidth = 1f, endWidth = 1f;
 		Color startColor = Color.white, endColor = Color.white;
+		float startWidth = 1f, endWidth = 1f;
 
 		public void SetVertexCount(int count)
 		{
@@ -147,25 +105,13 @@ namespace UnityEngine
 
 	public partial class ParticleEmitter : Component
 	{
-		public bool emit = true;
 		public bool enabled = true;
-		public float minSize;
-		public float maxSize;
+		public bool emit = true;
 		public float minEnergy;
 		public float maxEnergy;
 		public float minEmission;
 		public float maxEmission;
 		public Vector3 localVelocity;
-		public Vector3 worldVelocity;
-		public Vector3 rndVelocity;
-
-		public void ClearParticles()
-		{
-		}
-
-		public void Emit()
-		{
-		}
 	}
 
 	public partial class Terrain : Behaviour

@@ -13,9 +13,6 @@ namespace UnityEngine
 		public float depth;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = Color.black;
-		public bool orthographic;
-		public float orthographicSize = 5f;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
 		public static Camera main
@@ -47,9 +44,6 @@ namespace UnityEngine
 			set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
 
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
-
 		public float aspect
 		{
 			get { return pixelRect.height > 0 ? pixelRect.width / pixelRect.height : (float)Screen.width / Screen.height; }
@@ -61,8 +55,6 @@ namespace UnityEngine
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
 			float halfHeight = (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			float halfWidth = halfHeight * aspect;
-			if (orthographic)
-				return new Vector3(0.5f + local.x / (2 * orthographicSize * aspect), 0.5f + local.y / (2 * orthographicSize), local.z);
 			return new Vector3(0.5f + local.x / (local.z * halfWidth) * 0.5f, 0.5f + local.y / (local.z * halfHeight) * 0.5f, local.z);
 		}
 
@@ -88,7 +80,7 @@ namespace UnityEngine
 			Ray ray = ViewportPointToRay(position);
 			Vector3 forward = transform.forward;
 			float along = Vector3.Dot(ray.direction, forward);
-			return ray.origin + ray.direction * (orthographic ? position.z : position.z / along);
+			return ray.origin + ray.direction * (position.z / along);
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 position)
@@ -102,11 +94,6 @@ namespace UnityEngine
 			float halfWidth = halfHeight * aspect;
 			float x = (position.x - 0.5f) * 2;
 			float y = (position.y - 0.5f) * 2;
-			if (orthographic)
-			{
-				Vector3 origin = transform.position + transform.rotation * new Vector3(x * orthographicSize * aspect, y * orthographicSize, 0);
-				return new Ray(origin, transform.forward);
-			}
 			Vector3 direction = transform.rotation * new Vector3(x * halfWidth, y * halfHeight, 1f);
 			return new Ray(transform.position + direction * nearClipPlane, direction);
 		}
@@ -115,22 +102,15 @@ namespace UnityEngine
 		{
 			return ViewportPointToRay(ScreenToViewportPoint(position));
 		}
-
-		public void Render()
-		{
-		}
 	}
 
 	public static partial class Gizmos
 	{
 		public static Color color = Color.white;
-		public static Matrix4x4 matrix = Matrix4x4.identity;
 
 		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawRay(Vector3 from, Vector3 direction) { }
 	}
 }

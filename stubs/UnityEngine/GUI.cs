@@ -8,22 +8,17 @@ namespace UnityEngine
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextClipping { Overflow, Clip }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	public partial class GUIContent
 	{
 		public string text;
-		public Texture image;
 
-		public GUIContent() { text = string.Empty; }
 		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; text = string.Empty; }
 	}
 
 	public partial class GUIStyleState
 	{
 		public Color textColor = Color.black;
-		public Texture2D background;
 	}
 
 	public partial class GUIStyle
@@ -35,11 +30,8 @@ namespace UnityEngine
 		public GUIStyleState focused = new GUIStyleState();
 		public Font font;
 		public int fontSize;
-		public FontStyle fontStyle;
 		public bool wordWrap;
-		public bool richText;
 		public TextClipping clipping;
-		public string name = string.Empty;
 
 		public GUIStyle()
 		{
@@ -51,15 +43,8 @@ namespace UnityEngine
 			normal.textColor = other.normal.textColor;
 			font = other.font;
 			fontSize = other.fontSize;
-			fontStyle = other.fontStyle;
 			wordWrap = other.wordWrap;
 			clipping = other.clipping;
-			name = other.name;
-		}
-
-		public static GUIStyle none
-		{
-			get { return new GUIStyle(); }
 		}
 
 		// No font is rasterized: a character is 0.6 of the font size wide, a line 1.2 high.
@@ -68,30 +53,11 @@ namespace UnityEngine
 			float size = fontSize > 0 ? fontSize : 13;
 			return new Vector2((content.text ?? string.Empty).Length * size * 0.6f, size * 1.2f);
 		}
-
-		public float CalcHeight(GUIContent content, float width)
-		{
-			return CalcSize(content).y;
-		}
 	}
 
-	public partial class GUISkin : ScriptableObject
+	public partial class GUISkin : Object
 	{
-		public GUIStyle button = new GUIStyle { name = "button", alignment = TextAnchor.MiddleCenter };
-		public GUIStyle label = new GUIStyle { name = "label" };
-		public GUIStyle box = new GUIStyle { name = "box", alignment = TextAnchor.UpperCenter };
-		public GUIStyle toggle = new GUIStyle { name = "toggle" };
-		public GUIStyle horizontalSlider = new GUIStyle { name = "horizontalslider" };
-		public GUIStyle window = new GUIStyle { name = "window" };
-		public Font font;
-	}
-
-	public partial class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject, new()
-		{
-			return new T();
-		}
+		public GUIStyle button = new GUIStyle { alignment = TextAnchor.MiddleCenter };
 	}
 
 	public static partial class GUI
@@ -126,12 +92,7 @@ namespace UnityEngine
 		static Vector2 groupOffset;
 
 		public static Color color = Color.white;
-		public static Color backgroundColor = Color.white;
-		public static Color contentColor = Color.white;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
-		public static int depth;
-		public static bool enabled = true;
-		public static bool changed;
 		public static GUISkin skin = new GUISkin();
 
 		internal static void BeginFrame()
@@ -179,7 +140,7 @@ namespace UnityEngine
 
 		static bool ReleasedInside(Rect screenRect)
 		{
-			return enabled && Input.GetMouseButtonUp(0) && screenRect.Contains(Pointer);
+			return Input.GetMouseButtonUp(0) && screenRect.Contains(Pointer);
 		}
 
 		public static void DrawTexture(Rect position, Texture image)
@@ -212,17 +173,7 @@ namespace UnityEngine
 			Record("label", text, position);
 		}
 
-		public static void Label(Rect position, Texture image)
-		{
-			Record("texture", image == null ? "(none)" : image.name, position);
-		}
-
 		public static void Box(Rect position, string text)
-		{
-			Record("box", text, position);
-		}
-
-		public static void Box(Rect position, string text, GUIStyle style)
 		{
 			Record("box", text, position);
 		}
@@ -237,49 +188,23 @@ namespace UnityEngine
 			return Button(position, text);
 		}
 
-		public static bool Button(Rect position, Texture image)
-		{
-			return ReleasedInside(Record("button", image == null ? "(none)" : image.name, position).rect);
-		}
-
-		public static bool Button(Rect position, Texture image, GUIStyle style)
-		{
-			return Button(position, image);
-		}
-
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
 		{
 			Drawn drawn = Record("slider", string.Empty, position);
 			Rect area = drawn.rect;
-			if (enabled && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) && area.Contains(Pointer) && area.width > 0)
-			{
+			if ((Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) && area.Contains(Pointer) && area.width > 0)
 				value = Mathf.Lerp(leftValue, rightValue, (Pointer.x - area.x) / area.width);
-				changed = true;
-			}
 			drawn.value = value;
 			return value;
-		}
-
-		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb)
-		{
-			return HorizontalSlider(position, value, leftValue, rightValue);
 		}
 
 		public static bool Toggle(Rect position, bool value, string text)
 		{
 			Drawn drawn = Record("toggle", text, position);
 			if (ReleasedInside(drawn.rect))
-			{
 				value = !value;
-				changed = true;
-			}
 			drawn.value = value ? 1 : 0;
 			return value;
-		}
-
-		public static bool Toggle(Rect position, bool value, string text, GUIStyle style)
-		{
-			return Toggle(position, value, text);
 		}
 
 		public static void BeginGroup(Rect position)

@@ -313,27 +313,13 @@ namespace UnityEngine
 		}
 	}
 
-	// Filled in by the physics; transform and rigidbody follow from the collider.
+	// Filled in by the physics.
 	public partial struct RaycastHit
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-
-		// The rigidbody's transform if there is one, else the collider's.
-		public Transform transform
-		{
-			get
-			{
-				Rigidbody body = rigidbody;
-				if (body != null)
-					return body.transform;
-				return collider != null ? collider.transform : null;
-			}
-		}
 	}
 
 	public partial struct Color

@@ -37,7 +37,6 @@ namespace UnityEngine
 		static Vector3 nextMouse;
 		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
 
 		public static bool multiTouchEnabled = true;
@@ -79,13 +78,9 @@ namespace UnityEngine
 					mouse = currentTouches[0].position;
 			}
 			keysDown.Clear();
-			keysUp.Clear();
 			foreach (KeyCode key in nextKeys)
 				if (!keysHeld.Contains(key))
 					keysDown.Add(key);
-			foreach (KeyCode key in keysHeld)
-				if (!nextKeys.Contains(key))
-					keysUp.Add(key);
 			keysHeld.Clear();
 			keysHeld.UnionWith(nextKeys);
 		}
@@ -98,11 +93,6 @@ namespace UnityEngine
 		public static int touchCount
 		{
 			get { return currentTouches.Length; }
-		}
-
-		public static Touch GetTouch(int index)
-		{
-			return currentTouches[index];
 		}
 
 		public static Vector3 mousePosition
@@ -133,21 +123,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return keysDown.Contains(key);
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return keysUp.Contains(key);
-		}
-
-		public static float GetAxis(string axisName)
-		{
-			return 0f;
-		}
-
-		public static bool anyKeyDown
-		{
-			get { return keysDown.Count > 0 || GetMouseButtonDown(0); }
 		}
 	}
 }

@@ -85,98 +85,12 @@ namespace UnityEngine
 			return m;
 		}
 
-		// OpenGL-style projection as Unity's: view space looks down -z, clip z in [-w, w]; fov is vertical, in degrees.
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-		{
-			float f = 1f / (float)Math.Tan(fov * (Math.PI / 360.0));
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = f / aspect;
-			m.m11 = f;
-			m.m22 = (zFar + zNear) / (zNear - zFar);
-			m.m23 = 2f * zFar * zNear / (zNear - zFar);
-			m.m32 = -1f;
-			return m;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-					for (int c = 0; c < 4; c++)
-						t[r, c] = this[c, r];
-				return t;
-			}
-		}
-
-		// Adjugate divided by the determinant; zero matrix when singular.
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				double s0 = (double)m00 * m11 - (double)m10 * m01;
-				double s1 = (double)m00 * m12 - (double)m10 * m02;
-				double s2 = (double)m00 * m13 - (double)m10 * m03;
-				double s3 = (double)m01 * m12 - (double)m11 * m02;
-				double s4 = (double)m01 * m13 - (double)m11 * m03;
-				double s5 = (double)m02 * m13 - (double)m12 * m03;
-				double c5 = (double)m22 * m33 - (double)m32 * m23;
-				double c4 = (double)m21 * m33 - (double)m31 * m23;
-				double c3 = (double)m21 * m32 - (double)m31 * m22;
-				double c2 = (double)m20 * m33 - (double)m30 * m23;
-				double c1 = (double)m20 * m32 - (double)m30 * m22;
-				double c0 = (double)m20 * m31 - (double)m30 * m21;
-				double det = s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
-				Matrix4x4 r = new Matrix4x4();
-				if (Math.Abs(det) < 1e-30)
-					return r;
-				double k = 1.0 / det;
-				r.m00 = (float)((m11 * c5 - m12 * c4 + m13 * c3) * k);
-				r.m01 = (float)((-m01 * c5 + m02 * c4 - m03 * c3) * k);
-				r.m02 = (float)((m31 * s5 - m32 * s4 + m33 * s3) * k);
-				r.m03 = (float)((-m21 * s5 + m22 * s4 - m23 * s3) * k);
-				r.m10 = (float)((-m10 * c5 + m12 * c2 - m13 * c1) * k);
-				r.m11 = (float)((m00 * c5 - m02 * c2 + m03 * c1) * k);
-				r.m12 = (float)((-m30 * s5 + m32 * s2 - m33 * s1) * k);
-				r.m13 = (float)((m20 * s5 - m22 * s2 + m23 * s1) * k);
-				r.m20 = (float)((m10 * c4 - m11 * c2 + m13 * c0) * k);
-				r.m21 = (float)((-m00 * c4 + m01 * c2 - m03 * c0) * k);
-				r.m22 = (float)((m30 * s4 - m31 * s2 + m33 * s0) * k);
-				r.m23 = (float)((-m20 * s4 + m21 * s2 - m23 * s0) * k);
-				r.m30 = (float)((-m10 * c3 + m11 * c1 - m12 * c0) * k);
-				r.m31 = (float)((m00 * c3 - m01 * c1 + m02 * c0) * k);
-				r.m32 = (float)((-m30 * s3 + m31 * s1 - m32 * s0) * k);
-				r.m33 = (float)((m20 * s3 - m21 * s1 + m22 * s0) * k);
-				return r;
-			}
-		}
-
-		// Full projective transform, divided by w.
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-			float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-			float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			w = 1f / w;
-			return new Vector3(x * w, y * w, z * w);
-		}
-
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{
 			return new Vector3(
 				m00 * p.x + m01 * p.y + m02 * p.z + m03,
 				m10 * p.x + m11 * p.y + m12 * p.z + m13,
 				m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)

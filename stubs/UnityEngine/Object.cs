@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		string objectName = string.Empty;
 		internal bool destroyed;
-		internal bool keepOnLoad;
 
 		public virtual string name
 		{
@@ -106,18 +105,6 @@ namespace UnityEngine
 				StandIn.DestroyLater(obj, Time.time + delay);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			Destroy(obj);
-		}
-
-		public static void DontDestroyOnLoad(Object obj)
-		{
-			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-			if (go != null)
-				go.transform.root.gameObject.keepOnLoad = true;
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			return StandIn.Clone(original);
@@ -166,10 +153,6 @@ namespace UnityEngine
 			return FindObjectsOfType<T>().FirstOrDefault();
 		}
 	}
-
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public partial class GameObject : Object
 	{
@@ -236,18 +219,6 @@ namespace UnityEngine
 			bool isActive = activeInHierarchy;
 			if (wasActive != isActive)
 				StandIn.ActivationChanged(this, isActive);
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-			go.AddComponent<MeshRenderer>();
-			if (type == PrimitiveType.Sphere)
-				go.AddComponent<SphereCollider>();
-			else
-				go.AddComponent<BoxCollider>();
-			return go;
 		}
 
 		internal Component AddComponentInternal(Type type)
@@ -332,36 +303,6 @@ namespace UnityEngine
 				CollectInChildren(child, includeInactive, found);
 		}
 
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour)
-					received |= StandIn.Call(c, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
-
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/"))
@@ -387,26 +328,10 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindGameObjectsWithTag(tag).FirstOrDefault();
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return StandIn.objects.Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
-		}
-
 		// Unity 4 shortcuts
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
@@ -447,16 +372,11 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-		public bool CompareTag(string tag) { return owner.CompareTag(tag); }
 
 		// Unity 4 shortcuts
 		public Collider collider { get { return owner.collider; } }
 		public Renderer renderer { get { return owner.renderer; } }
 		public AudioSource audio { get { return owner.audio; } }
-		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Camera camera { get { return owner.camera; } }
 		public Light light { get { return owner.light; } }
 		public ParticleEmitter particleEmitter { get { return owner.particleEmitter; } }
@@ -480,17 +400,10 @@ namespace UnityEngine
 					StandIn.Call(this, value ? "OnEnable" : "OnDisable");
 			}
 		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return enabledValue && gameObject.activeInHierarchy; }
-		}
 	}
 
 	public partial class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return StandIn.StartCoroutine(this, routine, null);
@@ -527,27 +440,6 @@ namespace UnityEngine
 		{
 			StandIn.StopCoroutines(this, c => c == coroutine);
 		}
-
-		public void StopAllCoroutines()
-		{
-			StandIn.StopCoroutines(this, c => true);
-		}
-
-		public void Invoke(string methodName, float time)
-		{
-			StandIn.StartCoroutine(this, InvokeLater(methodName, time), null);
-		}
-
-		IEnumerator InvokeLater(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			StandIn.Call(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
 	public partial class YieldInstruction
@@ -578,37 +470,8 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed partial class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public partial class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public RequireComponent(Type type)
-		{
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute
-	{
 	}
 }

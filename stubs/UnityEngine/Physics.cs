@@ -1,61 +1,24 @@
 // Part of the plain stand-in for the Unity engine: colliders and ray tests (a real ray test against the enabled
-// colliders of active objects; nearest hit wins), Rigidbody (keeps its values; no simulation), and the
-// rendering-only components, which keep what is set and draw nothing.
+// colliders of active objects; nearest hit wins), Rigidbody (no simulation), and renderers, which keep what is
+// set and draw nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public partial struct LayerMask
-	{
-		public int value;
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
-
-		public static int NameToLayer(string name)
-		{
-			return name == "Default" ? 0 : -1;
-		}
-	}
-
 	public static partial class Physics
 	{
-		public const int DefaultRaycastLayers = ~4;
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		const int DefaultRaycastLayers = ~4;
 
+		// The nearest hit.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
-			return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-		{
-			RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
-			hitInfo = new RaycastHit();
-			if (hits.Length == 0)
-				return false;
-			hitInfo = hits[0];
-			return true;
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance)
-		{
-			RaycastHit hit;
-			return Raycast(ray, out hit, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers);
+			RaycastHit[] hits = RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers);
+			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
 		}
 
 		// Every hit, nearest first.
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+		static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (GameObject go in StandIn.objects.ToArray())
@@ -73,14 +36,16 @@ namespace UnityEngine
 			return hits.ToArray();
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
+		// The world-space box around a local box.
+		internal static Bounds ToWorld(Transform transform, Bounds local)
 		{
-			return RaycastAll(ray, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray)
-		{
-			return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers);
+			Bounds world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+			for (int i = 0; i < 8; i++)
+			{
+				Vector3 corner = new Vector3((i & 1) == 0 ? local.min.x : local.max.x, (i & 2) == 0 ? local.min.y : local.max.y, (i & 4) == 0 ? local.min.z : local.max.z);
+				world.Encapsulate(transform.TransformPoint(corner));
+			}
+			return world;
 		}
 	}
 
@@ -88,12 +53,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger;
-		public PhysicMaterial material;
-
-		public Rigidbody attachedRigidbody
-		{
-			get { return GetComponent<Rigidbody>(); }
-		}
 
 		// The collider's shape in its object's local space.
 		protected virtual Bounds LocalBounds
@@ -106,13 +65,7 @@ namespace UnityEngine
 			get
 			{
 				Bounds local = LocalBounds;
-				Bounds world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3 corner = new Vector3((i & 1) == 0 ? local.min.x : local.max.x, (i & 2) == 0 ? local.min.y : local.max.y, (i & 4) == 0 ? local.min.z : local.max.z);
-					world.Encapsulate(transform.TransformPoint(corner));
-				}
-				return world;
+				return Physics.ToWorld(transform, local);
 			}
 		}
 
@@ -194,40 +147,8 @@ namespace UnityEngine
 		}
 	}
 
-	public partial class CapsuleCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		public float height = 2f;
-		public int direction = 1;
-
-		protected override Bounds LocalBounds
-		{
-			get
-			{
-				Vector3 size = Vector3.one * radius * 2;
-				size[direction] = Mathf.Max(height, radius * 2);
-				return new Bounds(center, size);
-			}
-		}
-	}
-
-	public partial class PhysicMaterial : Object
-	{
-	}
-
-	public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
-
 	public partial class Rigidbody : Component
 	{
-		public Vector3 velocity;
-		public Vector3 angularVelocity;
-		public float mass = 1f;
-		public float drag;
-		public float angularDrag = 0.05f;
-		public bool useGravity = true;
-		public bool isKinematic;
-
 		public Vector3 position
 		{
 			get { return transform.position; }
@@ -240,19 +161,15 @@ namespace UnityEngine
 			set { transform.rotation = value; }
 		}
 
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rotation) { transform.rotation = rotation; }
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode) { velocity += mode == ForceMode.VelocityChange ? force : force / mass * (mode == ForceMode.Impulse ? 1f : Time.fixedDeltaTime); }
-		public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { }
+		public void MovePosition(Vector3 position)
+		{
+			transform.position = position;
+		}
 	}
 
 	public partial class Renderer : Component
 	{
 		public bool enabled = true;
-		public bool castShadows;
-		public bool receiveShadows;
 		Material[] materialList = { new Material() };
 
 		public Material material
@@ -273,17 +190,6 @@ namespace UnityEngine
 			set { materialList = value; }
 		}
 
-		public Material[] sharedMaterials
-		{
-			get { return materialList; }
-			set { materialList = value; }
-		}
-
-		public bool isVisible
-		{
-			get { return enabled && gameObject.activeInHierarchy; }
-		}
-
 		// The mesh's bounds in world space (a blank mesh is the unit cube).
 		public Bounds bounds
 		{
@@ -291,13 +197,7 @@ namespace UnityEngine
 			{
 				MeshFilter filter = GetComponent<MeshFilter>();
 				Bounds local = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
-				Bounds world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3 corner = new Vector3((i & 1) == 0 ? local.min.x : local.max.x, (i & 2) == 0 ? local.min.y : local.max.y, (i & 4) == 0 ? local.min.z : local.max.z);
-					world.Encapsulate(transform.TransformPoint(corner));
-				}
-				return world;
+				return Physics.ToWorld(transform, local);
 			}
 		}
 	}

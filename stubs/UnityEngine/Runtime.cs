@@ -12,12 +12,6 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float unscaledDeltaTime { get { return deltaTime; } }
-		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static float fixedTime { get { return time; } }
-		public static float fixedDeltaTime = 1f / 30f;
-		public static float timeScale = 1f;
 		public static int frameCount { get; private set; }
 
 		// A fixed step a frame.
@@ -26,28 +20,16 @@ namespace UnityEngine
 		internal static void Advance()
 		{
 			frameCount++;
-			deltaTime = step * timeScale;
+			deltaTime = step;
 			time += deltaTime;
 		}
 	}
 
 	public static partial class Debug
 	{
-		public static bool isDebugBuild = false;
-
 		public static void Log(object message)
 		{
 			StandIn.Log(message == null ? "Null" : message.ToString());
-		}
-
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
-		public static void LogWarning(object message)
-		{
-			StandIn.Log("Warning: " + message);
 		}
 
 		public static void LogError(object message)
@@ -59,30 +41,12 @@ namespace UnityEngine
 		{
 			StandIn.Log("Exception: " + exception);
 		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 direction, Color color)
-		{
-		}
-
-		public static void Break()
-		{
-		}
 	}
 
 	public static partial class Application
 	{
 		public static int targetFrameRate = -1;
 		public static string dataPath = Path.Combine(Directory.GetCurrentDirectory(), "Data");
-		public static string persistentDataPath = Directory.GetCurrentDirectory();
-		public static bool isEditor { get { return false; } }
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 
 		public static string loadedLevelName
@@ -126,9 +90,6 @@ namespace UnityEngine
 	{
 		public static int width = 2048;
 		public static int height = 1536;
-		public static float dpi = 264;
-		public static bool fullScreen = true;
-		public static int sleepTimeout;
 	}
 
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
@@ -137,8 +98,6 @@ namespace UnityEngine
 	{
 		// The game's target by default; the host's --desktop switch makes it a desktop.
 		public static DeviceType deviceType = DeviceType.Handheld;
-		public static string deviceModel = "Stand-in";
-		public static string deviceUniqueIdentifier = "stand-in";
 	}
 
 	public static partial class PlayerPrefs
@@ -214,22 +173,11 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteKey(string key) { values.Remove(key); }
-		public static void DeleteAll() { values.Clear(); }
 	}
 
 	public static partial class Random
 	{
 		static System.Random generator = new System.Random(0);
-
-		public static int seed
-		{
-			set { generator = new System.Random(value); }
-		}
-
-		public static float value
-		{
-			get { return (float)generator.NextDouble(); }
-		}
 
 		public static float Range(float min, float max)
 		{
@@ -269,16 +217,8 @@ namespace UnityEngine
 	public static partial class QualitySettings
 	{
 		public static string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
-		static int level = 3;
-
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges)
 		{
-			level = index;
-		}
-
-		public static int GetQualityLevel()
-		{
-			return level;
 		}
 	}
 }

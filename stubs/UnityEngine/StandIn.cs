@@ -41,8 +41,6 @@ namespace UnityEngine
 		// Drops every object and coroutine (between tests).
 		public static void Clear()
 		{
-			foreach (GameObject go in objects.ToArray())
-				go.keepOnLoad = false;
 			DestroyScene();
 			quitting = false;
 			pendingScene = null;
@@ -64,7 +62,7 @@ namespace UnityEngine
 		static void DestroyScene()
 		{
 			foreach (GameObject go in objects.ToArray())
-				if (go.transform.parent == null && !go.keepOnLoad)
+				if (go.transform.parent == null)
 					Object.Destroy(go);
 			coroutines.RemoveAll(c => c.owner == null);
 		}
@@ -332,7 +330,7 @@ namespace UnityEngine
 			coroutine.waitingFor = current;
 		}
 
-		// What Unity's serializer gives a new component's public and [SerializeField] fields.
+		// What Unity's serializer gives a new component's public fields.
 		internal static void SerializationDefaults(object target)
 		{
 			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
@@ -357,9 +355,7 @@ namespace UnityEngine
 
 		static bool Serialized(FieldInfo field)
 		{
-			if (field.IsStatic || field.IsInitOnly || field.IsNotSerialized)
-				return false;
-			return field.IsPublic || field.GetCustomAttribute<SerializeField>() != null;
+			return field.IsPublic && !field.IsStatic && !field.IsInitOnly && !field.IsNotSerialized;
 		}
 
 		// Instantiate: copies the hierarchy and the components' fields; references inside the copy point into the copy.

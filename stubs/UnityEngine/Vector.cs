@@ -196,27 +196,6 @@ namespace UnityEngine
 			return RotateDir(a / la, b / lb, Angle(a, b) * t) * (la + (lb - la) * t);
 		}
 
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 d = target - current;
-			float m = d.magnitude;
-			if (m <= maxDistanceDelta || m < 1e-6f)
-				return target;
-			return current + d / m * maxDistanceDelta;
-		}
-
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float lc = current.magnitude;
-			float lt = target.magnitude;
-			if (lc < 1e-6f || lt < 1e-6f)
-				return MoveTowards(current, target, maxMagnitudeDelta);
-			float angle = Angle(current, target);
-			float step = Math.Min(maxRadiansDelta * Mathf.Rad2Deg, angle);
-			float len = lc + Mathf.Clamp(lt - lc, -maxMagnitudeDelta, maxMagnitudeDelta);
-			return RotateDir(current / lc, target / lt, step) * len;
-		}
-
 		// Rotates unit vector a towards unit vector b by the given degrees.
 		static Vector3 RotateDir(Vector3 a, Vector3 b, float degrees)
 		{
@@ -229,31 +208,6 @@ namespace UnityEngine
 				axis = Cross(a, Math.Abs(a.x) < 0.9f ? right : up);
 			}
 			return Quaternion.AngleAxis(degrees, axis) * a;
-		}
-
-		public static Vector3 Project(Vector3 v, Vector3 onNormal)
-		{
-			float s = Dot(onNormal, onNormal);
-			if (s < 1e-15f)
-				return zero;
-			return onNormal * (Dot(v, onNormal) / s);
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal)
-		{
-			return v - Project(v, planeNormal);
-		}
-
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
-		}
-
-		public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
-		{
-			if (v.sqrMagnitude > maxLength * maxLength)
-				return v.normalized * maxLength;
-			return v;
 		}
 
 		public static Vector3 Min(Vector3 a, Vector3 b)
