@@ -97,14 +97,6 @@ namespace UnityEngine
 			component.destroyed = true;
 		}
 
-		public static void Destroy(Object obj, float delay)
-		{
-			if (delay <= 0)
-				Destroy(obj);
-			else
-				StandIn.DestroyLater(obj, Time.time + delay);
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			return StandIn.Clone(original);
@@ -411,34 +403,18 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo method = StandIn.FindMethod(GetType(), methodName, value == null ? 0 : 1);
+			MethodInfo method = StandIn.FindMethod(GetType(), methodName);
 			if (method == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			IEnumerator routine = (IEnumerator)method.Invoke(this, value == null ? null : new object[] { value });
-			return StandIn.StartCoroutine(this, routine, methodName);
+			return StandIn.StartCoroutine(this, (IEnumerator)method.Invoke(this, null), methodName);
 		}
 
 		public void StopCoroutine(string methodName)
 		{
-			StandIn.StopCoroutines(this, c => c.methodName == methodName);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			StandIn.StopCoroutines(this, c => c.routine == routine);
-		}
-
-		public void StopCoroutine(Coroutine coroutine)
-		{
-			StandIn.StopCoroutines(this, c => c == coroutine);
+			StandIn.StopCoroutines(this, methodName);
 		}
 	}
 

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<KeyValuePair<Object, float>> destroyLater = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static List<Behaviour> pendingAwake;
 		static string pendingScene;
@@ -124,11 +123,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void DestroyLater(Object obj, float time)
-		{
-			destroyLater.Add(new KeyValuePair<Object, float>(obj, time));
-		}
-
 		// One frame of Unity's player loop.
 		public static void Frame()
 		{
@@ -150,14 +144,6 @@ namespace UnityEngine
 			ForEach("OnGUI");
 			StepCoroutines(true);
 			AudioSource.AdvanceAll(Time.deltaTime);
-			foreach (KeyValuePair<Object, float> entry in destroyLater.ToArray())
-			{
-				if (entry.Value <= Time.time)
-				{
-					destroyLater.Remove(entry);
-					Object.Destroy(entry.Key);
-				}
-			}
 			if (pendingScene != null && Time.time >= pendingTime)
 			{
 				string name = pendingScene;
@@ -208,46 +194,28 @@ namespace UnityEngine
 			}
 		}
 
-		internal static MethodInfo FindMethod(Type type, string name, int parameterCount)
+		// The most derived method of that name without parameters, public or not.
+		internal static MethodInfo FindMethod(Type type, string name)
 		{
-			string key = type.FullName + "." + name + "/" + parameterCount;
+			string key = type.FullName + "." + name;
 			MethodInfo found;
 			if (methods.TryGetValue(key, out found))
 				return found;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
-			{
-				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (method.Name == name && method.GetParameters().Length == parameterCount)
-					{
-						found = method;
-						break;
-					}
-				}
-			}
+				found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
 			methods[key] = found;
 			return found;
 		}
 
 		// Calls a message method such as Awake or Update if the component has one; an exception is logged, as Unity does.
-		internal static bool Call(Component target, string name, object value = null)
+		internal static void Call(Component target, string name)
 		{
-			MethodInfo method = FindMethod(target.GetType(), name, 0);
-			object[] arguments = null;
-			if (value != null || method == null)
-			{
-				MethodInfo withValue = FindMethod(target.GetType(), name, 1);
-				if (withValue != null)
-				{
-					method = withValue;
-					arguments = new object[] { value };
-				}
-			}
+			MethodInfo method = FindMethod(target.GetType(), name);
 			if (method == null)
-				return false;
+				return;
 			try
 			{
-				object result = method.Invoke(target, arguments);
+				object result = method.Invoke(target, null);
 				if (result is IEnumerator && target is MonoBehaviour)
 					StartCoroutine((MonoBehaviour)target, (IEnumerator)result, name);
 			}
@@ -255,7 +223,6 @@ namespace UnityEngine
 			{
 				Debug.LogException(e.InnerException);
 			}
-			return true;
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -266,11 +233,11 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
+		internal static void StopCoroutines(MonoBehaviour owner, string methodName)
 		{
 			foreach (Coroutine coroutine in coroutines.ToArray())
 			{
-				if (coroutine.owner == owner && match(coroutine))
+				if (coroutine.owner == owner && coroutine.methodName == methodName)
 				{
 					coroutine.done = true;
 					coroutines.Remove(coroutine);

@@ -157,20 +157,12 @@ public class zK_Spline
 		return controlPointVectors[i];
 	}
 
-	// de Casteljau over all the control points
 	Vector3 EvaluateBezier(float t)
 	{
-		Vector3[] points = (Vector3[])controlPointVectors.Clone();
-		for(int n = points.Length - 1; n > 0; n--)
-		{
-			for(int i = 0; i < n; i++)
-			{
-				points[i] = Vector3.Lerp(points[i], points[i + 1], t);
-			}
-		}
-		return points[0];
+		return DeCasteljau((Vector3[])controlPointVectors.Clone(), t);
 	}
 
+	// the derivative is the Bezier curve of the scaled differences
 	Vector3 EvaluateBezierDeriv(float t)
 	{
 		int degree = controlPointVectors.Length - 1;
@@ -179,6 +171,12 @@ public class zK_Spline
 		{
 			points[i] = (controlPointVectors[i + 1] - controlPointVectors[i]) * degree;
 		}
+		return DeCasteljau(points, t);
+	}
+
+	// the Bezier curve of the points at t; the array is used up
+	static Vector3 DeCasteljau(Vector3[] points, float t)
+	{
 		for(int n = points.Length - 1; n > 0; n--)
 		{
 			for(int i = 0; i < n; i++)
