@@ -15,6 +15,8 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public int priority = 128;
 		public float time;
+		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
+		public float maxDistance = 500f;
 		public bool isPlaying { get; private set; }
 
 		public int timeSamples
@@ -66,6 +68,8 @@ namespace UnityEngine
 		}
 	}
 
+	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+
 	public partial class Light : Behaviour
 	{
 		public Color color = Color.white;
@@ -112,6 +116,23 @@ namespace UnityEngine
 		public float minEmission;
 		public float maxEmission;
 		public Vector3 localVelocity;
+	}
+
+	public partial class ParticleAnimator : Component
+	{
+		public Color[] colorAnimation = { Color.white, Color.white, Color.white, Color.white, Color.white };
+	}
+
+	// Draws nothing.
+	public static class Graphics
+	{
+		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer, Camera camera, int submeshIndex)
+		{
+		}
+
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex)
+		{
+		}
 	}
 
 	public partial class Terrain : Behaviour

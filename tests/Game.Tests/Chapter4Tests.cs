@@ -192,7 +192,7 @@ public class Chapter4Tests
 			Assert.True(SavedGame.Get("ResetChapter", false));
 			Assert.Equal(0, SavedGame.Get("LastLoadedLevel", -1));
 			play.Do("wait 4");
-			Assert.True(play.Printed("Level 'Chapter 1' (-1) couldn't be loaded"));
+			Assert.Equal("Chapter 1", Application.loadedLevelName);
 		}
 	}
 

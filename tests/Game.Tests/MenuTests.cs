@@ -54,7 +54,9 @@ public class MenuTests
 			Assert.True(MusicVolume() < music);
 			Assert.Contains(GUI.Current, d => d.rect.width == Screen.width && d.color.a > 0.5f);
 			play.Do("wait 1");
-			Assert.True(play.Printed("Level 'Chapter 1' (-1) couldn't be loaded"));
+			Assert.True(play.Printed("[scene] Chapter 1"));
+			Assert.Equal(10, Object.FindObjectsOfType<Puzzle>().Length);
+			Assert.DoesNotContain(Object.FindObjectsOfType<Puzzle>(), puzzle => puzzle.Solved());
 		}
 	}
 

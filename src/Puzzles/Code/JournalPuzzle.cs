@@ -240,7 +240,7 @@ public class JournalPuzzle : Puzzle {
 
             CheckSolved();
         }
-        else if (state == Slider.State.PickedUp) {
+        else if (state == Slider.State.Grabbed) {
             centeringAnimations[slider.helperId].Stop();
         }
     }

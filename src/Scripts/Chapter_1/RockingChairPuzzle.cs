@@ -124,7 +124,7 @@ public class RockingChairPuzzle : Puzzle {
 		smokeTrail.emit = true;
 		GetComponent<zK_DroneSmoke>().Init();
 		CameraViewManager.instance.SnapTo(0, 0);
-		AudioManager.instance.Play("Ambient Birds", FadeInAmbientBirds);
+		AudioManager.instance.Play("Ambient Birds", FadeInAmbientBirds, -1);
 		AudioManager.instance.Play(drone, "Drone Engine");
 	}
 	
@@ -140,7 +140,7 @@ public class RockingChairPuzzle : Puzzle {
 				((Chapter_1)chapter).SetUpTabletop();
 				tableCollider.enabled = true;
 			}
-			AudioManager.instance.PlaySoundtrack(true, 2.5f);
+			AudioManager.instance.PlaySoundtrack(true, 2.5f, 0f);
 		}
 		else {
 			Init();

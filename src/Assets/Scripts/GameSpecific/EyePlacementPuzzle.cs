@@ -132,7 +132,7 @@ public class EyePlacementPuzzle : Puzzle {
 			}
 		}
 
-        float faceRotation = SavedGame.Get(this, "faceRotation", faceplate.transform.localEulerAngles.y);
+        float faceRotation = SavedGame.Get(this, "faceRotation", faceplate.transform.localEulerAngles.z);
         Utilities.SetLocalEulerAngles(faceplate, Vector3.forward * faceRotation);
         for (int i = 0; i < numGears; i++) {
             float defaultRotation = numBigGearRevolutions * 360f * gearMultipler[i];
@@ -199,7 +199,7 @@ public class EyePlacementPuzzle : Puzzle {
         for (int i = 0; i < numEyes; i++) {
             seatingAnimations[i].Update();
             unseatingAnimations[i].Update();
-			if (eyes[i] == brokenEye && inventoryItems[i].state == InventoryItem.State.World) {
+			if (eyes[i] == brokenEye && inventoryItems[i].state == InventoryItem.State.Outside) {
 				aldaNor_LightingInterface.AttenuateItemShadow(aldaNor_LightingInterface.PorchTableItem.EyeHousing, eyes[i].transform);
 			}
         }
@@ -358,3 +358,6 @@ public class EyePlacementPuzzle : Puzzle {
 		panel2.transform.localEulerAngles = Vector3.zero;
 	}
 }
+
+// The drone eye's gears, smallest first; each has a gear light (aldaNor_LightingInterface)
+public enum Gears { Small, Middle, Medium, Large }

@@ -45,7 +45,7 @@ public class EndingPuzzle : Puzzle
 		// when the journal is solved, the last earlierPuzzle solved will be this one since they
 		// are in order, so we can detect a solve here
 	
-		if ( Journal.journalState == Journal.JournalState.Hidden )
+		if ( Journal.journalState == Journal.JournalState.Closed )
 		{
 			journalCallout.Show();
 		}
@@ -66,7 +66,7 @@ public class EndingPuzzle : Puzzle
 	void JournalStateChange(Journal.JournalState journalState)
 	{
 		// when the journal is closed...
-		if ( journalState == Journal.JournalState.Hidden )
+		if ( journalState == Journal.JournalState.Closed )
 		{
 			solved = true;
 

@@ -161,7 +161,7 @@ public class FanAssemblyPuzzle : Puzzle
                 startingLocations[i] = new TransformOnly(fanPieces[i]);
             }
         }
-		dragAndDrop.SetTargetLocations(startingLocations, localYOffset:new Vector3(0.0f, 0.0005f, 0.0f));
+		dragAndDrop.SetTargetLocations(startingLocations, localStagingOffset:new Vector3(0.0f, 0.0005f, 0.0f));
         dragAndDrop.dropTargets[(int)FanPieces.BottomFan][0].target.transform.localRotation = Quaternion.AngleAxis(180.0f, Vector3.forward);
         dragAndDrop.dropTargets[(int)FanPieces.BottomCap][0].target.transform.localRotation = Quaternion.AngleAxis(180.0f, Vector3.forward);
         dragAndDrop.DistributePieces();
