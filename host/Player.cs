@@ -37,7 +37,15 @@ public class Player
 				Drag(from, from + Direction(Arg(words, 2)) * 300f, 4);
 				break;
 			case "circle":
-				Circle(Target(Arg(words, 1)), Number(Arg(words, 2)));
+				Vector2 center = Target(Arg(words, 1));
+				if (words.Length > 3)
+				{
+					// from a handle elsewhere on the object, round the object's centre
+					Vector2 handle = Target(words[3]);
+					Circle(center, Number(Arg(words, 2)), (handle - center).magnitude, Mathf.Atan2(handle.y - center.y, handle.x - center.x));
+				}
+				else
+					Circle(center, Number(Arg(words, 2)), Reach(Arg(words, 1)), 0);
 				break;
 			case "pinch":
 				Pinch();
@@ -124,10 +132,23 @@ public class Player
 		{
 			Collider collider = go.GetComponent<Collider>();
 			Vector3 screen = Camera.main.WorldToScreenPoint(collider != null && collider.enabled ? collider.bounds.center : go.transform.position);
-			if (screen.z > 0)
+			if (screen.z > 0 && screen.x >= 0 && screen.x < Screen.width && screen.y >= 0 && screen.y < Screen.height)
 				return new Vector2(screen.x, Screen.height - screen.y);
 		}
 		throw new ArgumentException("nothing on the screen or in the scene is called '" + target + "'");
+	}
+
+	// How far from its centre a finger can turn a scene object while still touching it (at most 200 pixels).
+	static float Reach(string target)
+	{
+		GameObject go = GameObject.Find(target);
+		Collider collider = go == null ? null : go.GetComponent<Collider>();
+		if (collider == null)
+			return 200f;
+		Bounds bounds = collider.bounds;
+		Vector3 center = Camera.main.WorldToScreenPoint(bounds.center);
+		Vector3 edge = Camera.main.WorldToScreenPoint(bounds.center + Camera.main.transform.right * Mathf.Min(bounds.extents.x, bounds.extents.y));
+		return Mathf.Clamp((edge - center).magnitude * 0.8f, 5f, 200f);
 	}
 
 	public static void Frame()
@@ -179,15 +200,14 @@ public class Player
 		Finger(to, TouchPhase.Ended);
 	}
 
-	// A finger going round the point, starting to its right; positive degrees turn clockwise on the screen.
-	static void Circle(Vector2 center, float degrees)
+	// A finger going round the point, starting at the given angle (0: to its right); positive degrees turn clockwise on the screen.
+	static void Circle(Vector2 center, float degrees, float radius, float start)
 	{
-		const float radius = 200f;
 		int steps = Mathf.Max(2, Mathf.CeilToInt(Mathf.Abs(degrees) / 10f));
-		Finger(center + new Vector2(radius, 0), TouchPhase.Began);
+		Finger(center + new Vector2(Mathf.Cos(start), Mathf.Sin(start)) * radius, TouchPhase.Began);
 		for (int i = 1; i <= steps; i++)
 		{
-			float angle = degrees * i / steps * Mathf.Deg2Rad;
+			float angle = start + degrees * i / steps * Mathf.Deg2Rad;
 			Finger(center + new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * radius, i == steps ? TouchPhase.Ended : TouchPhase.Moved);
 		}
 	}
