@@ -175,7 +175,7 @@ public static class Journal
 
 		UpdateShowHide();
 
-		if(closeIcon.Update())
+		if(showCloseIcon && closeIcon.Update())
 		{
 			HideJournal();
 		}
