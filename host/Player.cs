@@ -32,6 +32,9 @@ public class Player
 			case "drag":
 				Drag(Target(Arg(words, 1)), Target(Arg(words, 2)), 12);
 				break;
+			case "drag2":
+				Drag2(Target(Arg(words, 1)), Target(Arg(words, 2)), Target(Arg(words, 3)), Target(Arg(words, 4)), 12);
+				break;
 			case "swipe":
 				Vector2 from = Target(Arg(words, 1));
 				Drag(from, from + Direction(Arg(words, 2)) * 300f, 4);
@@ -198,6 +201,25 @@ public class Player
 		for (int i = 1; i <= steps; i++)
 			Finger(Vector2.Lerp(from, to, (float)i / steps), TouchPhase.Moved);
 		Finger(to, TouchPhase.Ended);
+	}
+
+	// Two fingers at once, from A to A2 and from B to B2 (on the desktop, only the first: a mouse is one finger).
+	static void Drag2(Vector2 a, Vector2 a2, Vector2 b, Vector2 b2, int steps)
+	{
+		for (int i = 0; i <= steps + 1; i++)
+		{
+			float t = Mathf.Clamp01((float)i / steps);
+			TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+			Vector2 p = Vector2.Lerp(a, a2, t), q = Vector2.Lerp(b, b2, t);
+			Input.SetTouches(
+				new UnityEngine.Touch { fingerId = 0, position = new Vector2(p.x, Screen.height - p.y), phase = phase, tapCount = 1 },
+				new UnityEngine.Touch { fingerId = 1, position = new Vector2(q.x, Screen.height - q.y), phase = phase, tapCount = 1 });
+			Input.SetMouse(new Vector2(p.x, Screen.height - p.y), phase != TouchPhase.Ended);
+			Frame();
+		}
+		Input.SetTouches();
+		Input.SetMouse(new Vector2(a2.x, Screen.height - a2.y), false);
+		Frame();
 	}
 
 	// A finger going round the point, starting at the given angle (0: to its right); positive degrees turn clockwise on the screen.

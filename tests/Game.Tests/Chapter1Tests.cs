@@ -38,14 +38,28 @@ public class Chapter1Tests
 		"drag eyePieces5 \"eyePieces5 Correct Location\"", "wait 2", "circle eyePieces5 33", "wait 2", "pinch", "wait 2",
 	};
 
-	static T Puzzle<T>() where T : Puzzle
+	// The mended eye taken from its close-up, set in the drone's face, and the face turned until the gears line up.
+	static readonly string[] eyePlacement =
+	{
+		"doubletap \"EyePlacementPuzzle View\"", "wait 2", "doubletap zoomedCameraViews0", "wait 2", "tap brokenEye", "wait 3",
+		"pinch", "wait 2", "doubletap faceCameraView", "wait 2", "drag DroneEye \"brokenEye Correct Location\"", "wait 3",
+		"circle faceplate -480 eyes1", "wait 2",
+	};
+
+	internal static T Puzzle<T>() where T : Puzzle
 	{
 		return Object.FindObjectOfType<T>();
 	}
 
-	static Vector3 Position(string name)
+	internal static Vector3 Position(string name)
 	{
 		return GameObject.Find(name).transform.position;
+	}
+
+	// The first half of the chapter played through, back at the table.
+	internal static Play EyePlaced(Play play)
+	{
+		return FansPlaced(play).Do(eyeAssembly).Do(eyePlacement).Do("pinch", "wait 2", "pinch", "wait 2");
 	}
 
 	static Play FansPlaced(Play play)
@@ -126,11 +140,10 @@ public class Chapter1Tests
 	{
 		using (Play play = new Play("Chapter 1"))
 		{
-			FansPlaced(play).Do(eyeAssembly).Do("doubletap \"EyePlacementPuzzle View\"", "wait 2", "doubletap zoomedCameraViews0", "wait 2",
-				"tap brokenEye", "wait 3", "pinch", "wait 2", "doubletap faceCameraView", "wait 2", "drag DroneEye \"brokenEye Correct Location\"", "wait 3");
+			FansPlaced(play).Do(eyeAssembly).Do(eyePlacement.Take(12).ToArray());
 			Assert.False(play.OnScreen("DroneEye"));
 			Assert.False(Puzzle<EyePlacementPuzzle>().Solved());
-			play.Do("circle faceplate -480 eyes1", "wait 2");
+			play.Do(eyePlacement.Skip(12).ToArray());
 			Assert.True(Puzzle<EyePlacementPuzzle>().Solved());
 		}
 	}
