@@ -171,7 +171,7 @@ public class RightPillarLeftPanel : Puzzle {
 	private void SliderUpdateInform( Slider _slider, Slider.State sliderState ) {
 		
 		if (_slider == sliderZ ) { 
-			if ( sliderState == Slider.State.Touched ) {
+			if ( sliderState == Slider.State.Grabbed ) {
 				openDoorAnimation.Stop();
 				sliderY.GrabObject( sliderZ.touchId );
 			}

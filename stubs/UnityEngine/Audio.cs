@@ -17,6 +17,7 @@ namespace UnityEngine
 		public float time;
 		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 		public float maxDistance = 500f;
+		public float minDistance = 1f;
 		public bool isPlaying { get; private set; }
 
 		public int timeSamples

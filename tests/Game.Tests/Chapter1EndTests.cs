@@ -107,7 +107,7 @@ public class Chapter1EndTests
 	}
 
 	[Fact]
-	public void TheJournalPagesUpToTheAllowedPageAndClosingItThereEndsTheChapter()
+	public void TheJournalPagesUpToTheAllowedPageAndClosingItThereEndsTheChapterAndChapter2Begins()
 	{
 		using (Play play = Played(new Play("Chapter 1"), panel, engine, controller, journal))
 		{
@@ -120,10 +120,11 @@ public class Chapter1EndTests
 			Assert.True(play.OnScreen("Page4"));
 			play.Do("tap \"x, red\"", "wait 2");
 			Assert.True(Puzzle<EndingPuzzle>().Solved());
-			play.Do("wait 20");
-			Assert.Equal("Chapter Transition", Application.loadedLevelName);
+			play.Do("wait 25");
+			Assert.True(play.Printed("[scene] Chapter Transition"));
+			Assert.Equal("Chapter 2", Application.loadedLevelName);
 			Assert.Equal(1, SavedGame.Get("LastLoadedLevel", 0));
-			Assert.True(play.Printed("Level 'Chapter 2' (-1) couldn't be loaded"));
+			Assert.Equal(22, Object.FindObjectsOfType<Puzzle>().Count(puzzle => !puzzle.Solved()));
 		}
 	}
 

@@ -236,9 +236,8 @@ public class Chapter4Tests
 				play.Do("tap Close");
 				Assert.False(play.OnScreen("Close") || play.OnScreen("Start Chapter 1"));
 				play.Do("key LeftControl", "tap Open", "tap \"Start Chapter 2\"", "wait 0.1");
-				Assert.True(play.Printed("Level 'Chapter 2' (-1) couldn't be loaded"));
-				Assert.True(SavedGame.Get("ResetChapter", false));
-				Assert.True(SavedGame.Get("DisableFade", false));
+				Assert.Equal("Chapter 2", Application.loadedLevelName);
+				Assert.True(play.Printed("Resetting Chapter_2"));
 			}
 		}
 		finally

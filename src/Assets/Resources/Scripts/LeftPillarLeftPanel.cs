@@ -102,8 +102,8 @@ public class LeftPillarLeftPanel : Puzzle
 	{
 		gemCameraView.allowed = solved;
 
-		crankHandlePlaced = solved || SavedGame.Get(this, "crankHandlePlaced", defaultValue: false);
-		closedUp = SavedGame.Get(this, "closedUp", defaultValue: false);
+		crankHandlePlaced = solved || SavedGame.Get(this, "crankHandlePlaced", noExistDefault: false);
+		closedUp = SavedGame.Get(this, "closedUp", noExistDefault: false);
 		allowDynamicPanel = !closedUp;
 
 		if (!closedUp)
@@ -127,11 +127,11 @@ public class LeftPillarLeftPanel : Puzzle
 			position.x = SavedGame.Get(this, "sliderPosition", position.x);
 			slider.transform.localPosition = position;
 
-			leftDoorOpen = solved || SavedGame.Get(this, "leftDoorOpen", defaultValue: false);
+			leftDoorOpen = solved || SavedGame.Get(this, "leftDoorOpen", noExistDefault: false);
 			if (leftDoorOpen)
 				SetLeftDoorOpened();
 
-			rightDoorOpen = solved || SavedGame.Get(this, "rightDoorOpen", defaultValue: false);
+			rightDoorOpen = solved || SavedGame.Get(this, "rightDoorOpen", noExistDefault: false);
 			if (rightDoorOpen)
 				SetRightDoorOpened();
 

@@ -304,3 +304,5 @@ public class ObeliskCombinationPuzzle : Puzzle {
 		Journal.SetPageAllowed(Journal.JournalPage.CombinationLock);
 	}
 }
+
+public enum Direction { CW, CCW }

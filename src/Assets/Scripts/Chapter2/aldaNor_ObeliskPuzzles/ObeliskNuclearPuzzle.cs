@@ -75,13 +75,13 @@ public class ObeliskNuclearPuzzle : Puzzle {
 		personKeyOriginalParent = personKey.transform.parent.gameObject;
 		
 		roverKeyInventoryItem = new InventoryItem(
-			id:InventoryItemId.NuclearRoverKey,
-			itemGameObject:roverKey,
-			inventoryTexture:Resources.Load<Texture2D>("InventoryIcons/RoverKey"),
-			stagingDistance:farStagingDistance,
-			dropCameraView:((Chapter_2)chapter).obeliskRoverCamPuzzle.defaultCameraView,
-			zoomCameraView:roverKeyCameraView,
-			stateChangeCallback:InventoryItemStateChange
+			InventoryItemId.NuclearRoverKey,
+			roverKey,
+			Resources.Load<Texture2D>("InventoryIcons/RoverKey"),
+			farStagingDistance,
+			((Chapter_2)chapter).obeliskRoverCamPuzzle.defaultCameraView,
+			roverKeyCameraView,
+			InventoryItemStateChange
 		);
 		roverKeyInventoryItem.dropNormal = Vector3.forward;
 		roverKeyInventoryItem.CanPickUpCustom = CanPickUpKey;
@@ -90,13 +90,13 @@ public class ObeliskNuclearPuzzle : Puzzle {
 		InventoryManager.instance.Register(roverKeyInventoryItem);
 
 		personKeyInventoryItem = new InventoryItem(
-			id:InventoryItemId.NuclearPersonKey,
-			itemGameObject:personKey,
-			inventoryTexture:Resources.Load<Texture2D>("InventoryIcons/PersonKey"),
-			stagingDistance:farStagingDistance,
-			dropCameraView:((Chapter_2)chapter).obeliskRoverCamPuzzle.defaultCameraView,
-			zoomCameraView:personKeyCameraView,
-			stateChangeCallback:InventoryItemStateChange
+			InventoryItemId.NuclearPersonKey,
+			personKey,
+			Resources.Load<Texture2D>("InventoryIcons/PersonKey"),
+			farStagingDistance,
+			((Chapter_2)chapter).obeliskRoverCamPuzzle.defaultCameraView,
+			personKeyCameraView,
+			InventoryItemStateChange
 		);
 		personKeyInventoryItem.dropNormal = Vector3.forward;
 		personKeyInventoryItem.CanPickUpCustom = CanPickUpKey;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LightingInterface_Ch2 = aldaNor_LightingInterface_Ch2;
 
 public class GateEntryPuzzle : Puzzle {
 	private const int numKeys = 3;

@@ -179,7 +179,7 @@ public class Chapter_2 : Chapter
         base.Update();
 
         // Don't crank the quality up forever
-        if (qualityHelper.quality != QualityLevel.FASTEST && qualityHelper.weightedAverageFps < lowFps &&
+        if (qualityHelper.quality != QualityHelper.Quality.Low && qualityHelper.weightedAverageFps < lowFps &&
             qualityHelper.timeAtCurrentQualityLevel > 30f)
             qualityHelper.DecreaseQuality();
 
