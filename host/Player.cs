@@ -30,7 +30,7 @@ public class Player
 				Press(point);
 				break;
 			case "drag":
-				Drag(Target(Arg(words, 1)), Target(Arg(words, 2)), 12);
+				Drag(words.Skip(1).Select(Target).ToArray(), 12);
 				break;
 			case "drag2":
 				Drag2(Target(Arg(words, 1)), Target(Arg(words, 2)), Target(Arg(words, 3)), Target(Arg(words, 4)), 12);
@@ -197,10 +197,19 @@ public class Player
 
 	public static void Drag(Vector2 from, Vector2 to, int steps)
 	{
-		Finger(from, TouchPhase.Began);
-		for (int i = 1; i <= steps; i++)
-			Finger(Vector2.Lerp(from, to, (float)i / steps), TouchPhase.Moved);
-		Finger(to, TouchPhase.Ended);
+		Drag(new[] { from, to }, steps);
+	}
+
+	// One finger through each point in turn.
+	static void Drag(Vector2[] points, int steps)
+	{
+		if (points.Length < 2)
+			throw new ArgumentException("a drag needs two targets");
+		Finger(points[0], TouchPhase.Began);
+		for (int k = 1; k < points.Length; k++)
+			for (int i = 1; i <= steps; i++)
+				Finger(Vector2.Lerp(points[k - 1], points[k], (float)i / steps), TouchPhase.Moved);
+		Finger(points[points.Length - 1], TouchPhase.Ended);
 	}
 
 	// Two fingers at once, from A to A2 and from B to B2 (on the desktop, only the first: a mouse is one finger).
