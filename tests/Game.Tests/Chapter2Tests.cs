@@ -7,6 +7,28 @@ public class Chapter2Tests
 {
 	static readonly string[] toObelisk = { "wait 2", "doubletap \"Obelisk Distant Orbit\"", "wait 3" };
 
+	// The intercom's cells traced; the dial's knob taken from the intercom.
+	static readonly string[] ruzzle =
+	{
+		"doubletap \"RuzzlePuzzle View\"", "wait 3", "tap Intercom/IntercomButton", "wait 5",
+		"drag 1071,327 1040,327 1008,327 1008,358 977,358 977,389 977,421 1008,421 1040,421 1040,389", "wait 8", "tap DialKnob", "wait 3", "pinch", "wait 3",
+	};
+
+	// The latch to both ends, the knob dropped on the dial, the dial cranked about two and a half turns; the gem behind the iris taken.
+	static readonly string[] leftPillar =
+	{
+		"doubletap \"LeftPillarLeftPanel View\"", "wait 3", "drag DialDoor_Frame/DialDoor_Latch 600,700", "wait 2",
+		"drag DialDoor_Frame/DialDoor_Latch 1500,700", "wait 3", "drag DialKnob \"DialKnob Correct Location\"", "wait 3",
+		"circle Dial 1000 DialKnob", "wait 5", "tap Gem", "wait 3", "pinch", "wait 3",
+	};
+
+	// The slider back, then up; the purple gem dropped in its holder.
+	static readonly string[] rightPillar =
+	{
+		"doubletap \"RightPillarLeftPanel View\"", "wait 3", "drag \"RSP - Left Panel/Slider\" 500,700", "wait 2",
+		"drag \"RSP - Left Panel/Slider\" 500,200", "wait 3", "drag Gem_Purple \"Gem Correct Location\"", "wait 15",
+	};
+
 	static T Puzzle<T>() where T : Puzzle
 	{
 		return Object.FindObjectOfType<T>();
@@ -17,10 +39,9 @@ public class Chapter2Tests
 	{
 		using (Play play = new Play("Chapter 2"))
 		{
-			play.Do(toObelisk).Do("doubletap \"RuzzlePuzzle View\"", "wait 3", "tap Intercom/IntercomButton", "wait 5",
-				"drag 1071,327 1040,327 1040,358 1008,358", "wait 2");
+			play.Do(toObelisk).Do(ruzzle.Take(4).ToArray()).Do("drag 1071,327 1040,327 1040,358 1008,358", "wait 2");
 			Assert.False(Puzzle<RuzzlePuzzle>().Solved());
-			play.Do("drag 1071,327 1040,327 1008,327 1008,358 977,358 977,389 977,421 1008,421 1040,421 1040,389", "wait 8");
+			play.Do(ruzzle.Skip(4).Take(2).ToArray());
 			Assert.True(Puzzle<RuzzlePuzzle>().Done());
 		}
 	}
@@ -37,6 +58,44 @@ public class Chapter2Tests
 			Assert.False(Puzzle<ButtonPyramidPuzzle>().Solved());
 			play.Do("tap " + buttons[5], "wait 3");
 			Assert.True(Puzzle<ButtonPyramidPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheLatchToBothEndsTheKnobOnTheDialAndTwoAndAHalfTurnsOpenTheLeftPillarsIris()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(toObelisk).Do(ruzzle).Do(leftPillar.Take(8).ToArray()).Do("circle Dial 360 DialKnob", "wait 3");
+			Assert.False(Puzzle<LeftPillarLeftPanel>().Solved());
+			play.Do("circle Dial 640 DialKnob", "wait 3");
+			Assert.True(Puzzle<LeftPillarLeftPanel>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheSliderBackAndUpAndThePurpleGemSolveTheRightPillarAndItsBackPanelsButtonTheBackPanel()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(toObelisk).Do(ruzzle).Do(leftPillar).Do(rightPillar);
+			Assert.True(Puzzle<RightPillarLeftPanel>().Solved());
+			Assert.False(Puzzle<BackPanelPuzzle>().Solved());
+			play.Do("wait 20", "tap \"Back of Left Panel/Button\"", "wait 4");
+			Assert.True(Puzzle<BackPanelPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void EachRotoscopePieceTappedBackToItsSideSolvesItOneTappedTwiceDoesNot()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(toObelisk).Do("doubletap \"RotoscopePuzzle View\"", "wait 3", "tap \"Pieces 0\"", "tap \"Pieces 1\"", "tap \"Pieces 2\"",
+				"tap \"Pieces 2\"", "tap \"Pieces 3\"", "wait 1");
+			Assert.False(Puzzle<RotoscopePuzzle>().Solved());
+			play.Do("tap \"Pieces 2\"", "wait 1");
+			Assert.True(Puzzle<RotoscopePuzzle>().Solved());
 		}
 	}
 }
