@@ -98,4 +98,25 @@ public class Chapter2Tests
 			Assert.True(Puzzle<RotoscopePuzzle>().Solved());
 		}
 	}
+
+	[Fact]
+	public void TheDialTo1CWThen4CCW7CWAnd10CCWSolvesTheCombinationAWrongNumberStartsItOver()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(toObelisk).Do("doubletap \"ObeliskCombinationPuzzle View\"", "wait 3", "circle ComboLock_Dial 44", "wait 2");
+			Renderer firstLight = GameObject.Find("Progress_Light_Holder").transform.GetChild(0).renderer;
+			Assert.Equal(Color.green, firstLight.material.color);
+			play.Do("circle ComboLock_Dial -250", "wait 2");
+			Assert.Equal(Color.red, firstLight.material.color);
+		}
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(toObelisk).Do("doubletap \"ObeliskCombinationPuzzle View\"", "wait 3", "circle ComboLock_Dial 44", "wait 2",
+				"circle ComboLock_Dial -284", "wait 2", "circle ComboLock_Dial 90", "wait 2");
+			Assert.False(Puzzle<ObeliskCombinationPuzzle>().Solved());
+			play.Do("circle ComboLock_Dial -282", "wait 2");
+			Assert.True(Puzzle<ObeliskCombinationPuzzle>().Solved());
+		}
+	}
 }
