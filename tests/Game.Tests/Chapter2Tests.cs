@@ -29,6 +29,31 @@ public class Chapter2Tests
 		"drag \"RSP - Left Panel/Slider\" 500,200", "wait 3", "drag Gem_Purple \"Gem Correct Location\"", "wait 15",
 	};
 
+	// The six pyramid buttons; the levitating cubes' key taken from behind the pyramid's door.
+	static readonly string[] pyramid =
+	{
+		"doubletap \"ButtonPyramidPuzzle View\"", "wait 3", "tap Pyramid_Puzzle_Door/Button_000", "wait 1", "tap Pyramid_Puzzle_Door/Button_001", "wait 1",
+		"tap Pyramid_Puzzle_Door/Button_002", "wait 1", "tap RotoscopePuzzle1/Button_003", "wait 1", "tap RotoscopePuzzle1/Button_004", "wait 1",
+		"tap RotoscopePuzzle1/Button_005", "wait 6", "tap LevCubes_Key", "wait 3", "pinch", "wait 3",
+	};
+
+	// The key in and turned; the three latches down, left and right; each cube spun until its face looks out of its door.
+	static readonly string[] levitatingCubes =
+	{
+		"doubletap \"LevitatingCubesPuzzle View\"", "wait 3", "drag LevCubesKey \"LevCubes_Key Correct Location\"", "wait 3",
+		"circle LevCubes_KeyHole 140 LevCubes_Key", "wait 3", "drag LevCubes_Panel/LevCube_Slider_000 900,1400", "wait 4",
+		"drag LevCubes_Panel/LevCube_Slider_001 100,700", "wait 4", "drag LevCubes_Panel/LevCube_Slider_002 1900,700", "wait 4",
+		"drag LevCube_000 1399,839", "wait 3", "drag LevCube_001 802,940", "wait 3", "drag LevCube_001 666,838", "wait 3",
+		"drag LevCube_002 1024,938", "wait 3", "drag LevCube_002 888,836", "wait 8",
+	};
+
+	// The blue gem taken from the vacuum tube, the gem door turned twice, the gem dropped.
+	static readonly string[] pneumatic =
+	{
+		"tap 814,1030", "wait 3", "pinch", "wait 3", "doubletap \"PneumaticPuzzle View\"", "wait 3", "drag Gem_Door 322,374", "wait 3",
+		"drag Gem_Door 322,374", "wait 3", "drag Gem_Blue \"Gem_Holder/Gem Correct Location\"", "wait 15",
+	};
+
 	static T Puzzle<T>() where T : Puzzle
 	{
 		return Object.FindObjectOfType<T>();
@@ -117,6 +142,35 @@ public class Chapter2Tests
 			Assert.False(Puzzle<ObeliskCombinationPuzzle>().Solved());
 			play.Do("circle ComboLock_Dial -282", "wait 2");
 			Assert.True(Puzzle<ObeliskCombinationPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheKeyTurnedTheLatchesOpenedAndEachCubeSpunToItsFaceSolveTheLevitatingCubes()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(toObelisk).Do(pyramid).Do(levitatingCubes.Take(18).ToArray());
+			Assert.False(Puzzle<LevitatingCubesPuzzle>().Solved());
+			play.Do(levitatingCubes.Skip(18).ToArray());
+			Assert.True(Puzzle<LevitatingCubesPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheBlueGemDropsOnlyWithTheGemDoorTurnedAndSolvesThePneumaticThenTheRockRingsButtonRingAndPiece()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(toObelisk).Do(pyramid).Do(levitatingCubes).Do(pneumatic.Take(6).ToArray()).Do("drag Gem_Blue \"Gem_Holder/Gem Correct Location\"", "wait 3");
+			Assert.False(Puzzle<PneumaticPuzzle>().Solved());
+			play.Do(pneumatic.Skip(6).ToArray());
+			Assert.True(Puzzle<PneumaticPuzzle>().Solved());
+			play.Do("doubletap \"Obelisk Distant Orbit\"", "wait 3", "doubletap \"RockRingPanelPuzzle View\"", "wait 3",
+				"tap PowerButton_Flap/PowerButton", "wait 15", "circle RockRing -165 RockRing/Moveable_Piece", "wait 3");
+			Assert.False(Puzzle<RockRingPanelPuzzle>().Solved());
+			play.Do("drag RockRing/Moveable_Piece 1100,1400", "wait 8");
+			Assert.True(Puzzle<RockRingPanelPuzzle>().Solved());
 		}
 	}
 }
