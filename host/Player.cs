@@ -281,6 +281,10 @@ public class Player
 		if (chapter != null && CameraViewManager.instance != null)
 			Print("camera view: " + CameraViewManager.instance.currentCameraView.name + "  theta " + chapter.cameraController.theta.ToString("0.#", CultureInfo.InvariantCulture)
 				+ ", phi " + chapter.cameraController.phi.ToString("0.#", CultureInfo.InvariantCulture) + ", camera at " + Camera.main.transform.position);
+		Chapter_2 obelisk = chapter as Chapter_2;
+		if (obelisk != null && obelisk.obeliskManager != null)
+			Print("obelisk: big window " + obelisk.obeliskManager.GetBigWindowPanel() + ", slider window " + obelisk.obeliskManager.GetSliderWindowPanel()
+				+ ", cubby " + obelisk.obeliskManager.CubbyX + "," + obelisk.obeliskManager.CubbyY);
 		foreach (AudioSource audio in UnityEngine.Object.FindObjectsOfType<AudioSource>())
 			if (audio.isPlaying)
 				Print("playing " + audio.clip.name + " at volume " + audio.volume.ToString("0.###", CultureInfo.InvariantCulture));

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -172,5 +173,29 @@ public class Chapter2Tests
 			play.Do("drag RockRing/Moveable_Piece 1100,1400", "wait 8");
 			Assert.True(Puzzle<RockRingPanelPuzzle>().Solved());
 		}
+	}
+
+	[Fact]
+	public void TheSolvedPuzzlesAndTheObelisksTurnedWindowAreKeptAfterQuitAndResume()
+	{
+		string prefs = Path.GetTempFileName();
+		using (Play play = new Play("Chapter 2", prefsFile: prefs))
+		{
+			play.Do(toObelisk).Do(pyramid).Do("doubletap \"ObeliskCombinationPuzzle View\"", "wait 3", "circle ComboLock_Dial 44", "wait 2",
+				"circle ComboLock_Dial -284", "wait 2", "circle ComboLock_Dial 90", "wait 2", "circle ComboLock_Dial -282", "wait 25",
+				"swipe Ruzzle2Puzzle left", "wait 2");
+			Assert.NotNull(GameObject.Find("RoverCamPuzzle"));
+			play.Do("tap 1988,60", "wait 1.5", "tap 1023,1268");
+		}
+		using (Play play = new Play(SceneBuilder.Boot, prefsFile: prefs))
+		{
+			play.Do("wait 1.5", "tap MenuItem_ResumeGame", "wait 5");
+			Assert.Equal("Chapter 2", Application.loadedLevelName);
+			Assert.True(Puzzle<ButtonPyramidPuzzle>().Done() && Puzzle<ObeliskCombinationPuzzle>().Done());
+			Assert.False(Puzzle<RuzzlePuzzle>().Solved());
+			Assert.NotNull(GameObject.Find("RoverCamPuzzle"));
+			Assert.Null(GameObject.Find("Ruzzle2Puzzle"));
+		}
+		File.Delete(prefs);
 	}
 }
