@@ -1,0 +1,46 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Chapter 2, the obelisk's panels: played once the combination has raised the obelisk, the panels in its windows and cubby.
+public class Chapter2PanelTests
+{
+	// The combination dialled: the obelisk rises and its panels can be entered.
+	static readonly string[] obeliskRaised =
+	{
+		"wait 2", "doubletap \"Obelisk Distant Orbit\"", "wait 3", "doubletap \"ObeliskCombinationPuzzle View\"", "wait 3", "circle ComboLock_Dial 44", "wait 2",
+		"circle ComboLock_Dial -284", "wait 2", "circle ComboLock_Dial 90", "wait 2", "circle ComboLock_Dial -282", "wait 25",
+	};
+
+	// Each key taken from the cubby the code names (the slider window's swipes move the cubby), dropped in its door and turned.
+	static readonly string[] fourKey =
+	{
+		"doubletap \"ObeliskFourKeyPuzzle View\"", "wait 3", "swipe \"4-Key Puzzle\" left", "wait 2", "swipe \"4-Key Puzzle\" down", "wait 2",
+		"tap \"Door_001 0 0\"", "wait 3", "drag FourKey_Hourglass \"Door_001 0 0 Correct Location\"", "wait 3", "circle \"Door_001 0 0\" 100", "wait 4",
+		"swipe \"4-Key Puzzle\" right", "wait 2", "swipe \"4-Key Puzzle\" up", "wait 2", "swipe \"4-Key Puzzle\" up", "wait 2",
+		"tap \"Door_002 0 0\"", "wait 3", "drag FourKey_Circle \"Door_002 0 0 Correct Location\"", "wait 3", "circle \"Door_002 0 0\" 100", "wait 4",
+		"swipe \"4-Key Puzzle\" left", "wait 2", "swipe \"4-Key Puzzle\" down", "wait 2",
+		"tap \"Door_003 0 0\"", "wait 3", "drag FourKey_Figure8 \"Door_003 0 0 Correct Location\"", "wait 3", "circle \"Door_003 0 0\" 100", "wait 4",
+		"swipe \"4-Key Puzzle\" right", "wait 2", "swipe \"4-Key Puzzle\" right", "wait 2", "swipe \"4-Key Puzzle\" down", "wait 2",
+		"tap \"Door_004 0 0\"", "wait 3", "drag FourKey_Triangles \"Door_004 0 0 Correct Location\"", "wait 3", "circle \"Door_004 0 0\" 100", "wait 4",
+	};
+
+	static T Puzzle<T>() where T : Puzzle
+	{
+		return Object.FindObjectOfType<T>();
+	}
+
+	[Fact]
+	public void EachKeyFromItsCubbyInsertedAndTurnedSolvesTheFourKeyAKeyInTheWrongDoorDoesNotSeat()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(obeliskRaised).Do(fourKey.Take(8).ToArray()).Do("drag FourKey_Hourglass \"Door_002 0 0 Correct Location\"", "wait 3");
+			Assert.True(play.OnScreen("FourKey_Hourglass"));
+			play.Do(fourKey.Skip(8).Take(34).ToArray());
+			Assert.False(Puzzle<ObeliskFourKeyPuzzle>().Solved());
+			play.Do(fourKey.Skip(42).ToArray());
+			Assert.True(Puzzle<ObeliskFourKeyPuzzle>().Solved());
+		}
+	}
+}
