@@ -25,6 +25,15 @@ public class Chapter2PanelTests
 		"tap \"Door_004 0 0\"", "wait 3", "drag FourKey_Triangles \"Door_004 0 0 Correct Location\"", "wait 3", "circle \"Door_004 0 0\" 100", "wait 4",
 	};
 
+	// The ruzzle hack's key taken beside the four keys, dropped and turned; its cells traced; the drawer and the door inside opened.
+	static readonly string[] ruzzleHack =
+	{
+		"tap RuzzlePuzzle2Key", "wait 3", "pinch", "wait 3", "doubletap \"ObeliskRuzzleHackPuzzle View\"", "wait 3",
+		"drag Ruzzle2Key \"RuzzlePuzzle2Key Correct Location\"", "wait 3", "circle RuzzlePuzzle2KeyHolder 100", "wait 5",
+		"drag 553,384 552,374 542,374 541,363 551,363 561,363 571,363 572,374 573,384 563,384 564,394 554,394 544,394", "wait 5",
+		"tap Ruzzle2Puzzle/Inside_Drawer_000", "wait 2", "tap Ruzzle2Puzzle/Inside_Door_000", "wait 2",
+	};
+
 	static T Puzzle<T>() where T : Puzzle
 	{
 		return Object.FindObjectOfType<T>();
@@ -41,6 +50,18 @@ public class Chapter2PanelTests
 			Assert.False(Puzzle<ObeliskFourKeyPuzzle>().Solved());
 			play.Do(fourKey.Skip(42).ToArray());
 			Assert.True(Puzzle<ObeliskFourKeyPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheKeyTurnedTheCellsTracedAndTheDrawerAndDoorInsideSolveTheRuzzleHack()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack.Take(14).ToArray());
+			Assert.False(Puzzle<ObeliskRuzzleHackPuzzle>().Solved());
+			play.Do(ruzzleHack.Skip(14).ToArray());
+			Assert.True(Puzzle<ObeliskRuzzleHackPuzzle>().Solved());
 		}
 	}
 }
