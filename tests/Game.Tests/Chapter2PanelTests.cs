@@ -34,6 +34,18 @@ public class Chapter2PanelTests
 		"tap Ruzzle2Puzzle/Inside_Drawer_000", "wait 2", "tap Ruzzle2Puzzle/Inside_Door_000", "wait 2",
 	};
 
+	// The octagon taken from the ruzzle hack's drawer; the slider window turned to the eight buttons; the octagon inserted.
+	static readonly string[] octagon =
+	{
+		"tap Inside_Drawer_000/Button_001", "wait 3", "pinch", "wait 3", "swipe \"4-Key Puzzle\" left", "wait 2", "doubletap \"ObeliskEightButtonPuzzle View\"",
+		"wait 3", "drag OctagonButton \"ButtonHolder_001/Button_001 Correct Location\"", "wait 4",
+	};
+
+	static string[] EightButtons(params int[] buttons)
+	{
+		return buttons.SelectMany(i => new[] { "tap ButtonHolder_00" + i + "/Button_00" + i, "wait 1" }).ToArray();
+	}
+
 	static T Puzzle<T>() where T : Puzzle
 	{
 		return Object.FindObjectOfType<T>();
@@ -62,6 +74,20 @@ public class Chapter2PanelTests
 			Assert.False(Puzzle<ObeliskRuzzleHackPuzzle>().Solved());
 			play.Do(ruzzleHack.Skip(14).ToArray());
 			Assert.True(Puzzle<ObeliskRuzzleHackPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheOctagonInsertedAndTheEightButtonsPressedInOrderSolveItAWrongButtonStartsOver()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack).Do(octagon);
+			Assert.Null(GameObject.Find("4-Key Puzzle"));
+			play.Do(EightButtons(1, 2, 4)).Do(EightButtons(3, 4, 5, 6, 7, 8)).Do("wait 5");
+			Assert.False(Puzzle<ObeliskEightButtonPuzzle>().Solved());
+			play.Do(EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do("wait 5");
+			Assert.True(Puzzle<ObeliskEightButtonPuzzle>().Solved());
 		}
 	}
 }
