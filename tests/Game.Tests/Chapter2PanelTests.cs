@@ -41,6 +41,24 @@ public class Chapter2PanelTests
 		"wait 3", "drag OctagonButton \"ButtonHolder_001/Button_001 Correct Location\"", "wait 4",
 	};
 
+	// The big window turned to the rover key; its spare key taken from the eight buttons' cubby, inserted, the nut screwed down; the
+	// gem behind the turned door taken.
+	static readonly string[] roverKey =
+	{
+		"wait 5", "pinch", "wait 3", "swipe Ruzzle2Puzzle right", "wait 2", "doubletap \"ObeliskEightButtonPuzzle View\"", "wait 3",
+		"tap \"Spare_Key_for_hidden_place 1\"", "wait 3", "pinch", "wait 3", "doubletap \"ObeliskRoverKeyPuzzle View\"", "wait 3",
+		"drag RoverKeyPuzzleDoorKey \"Spare_Key_for_hidden_place Correct Location\"", "wait 4", "drag RoverKeyPuzzle/Nut 551,1500", "wait 3",
+		"tap Panel5Key", "wait 3",
+	};
+
+	// The slider window turned to the person key; the gem inserted, both bars' sliders pulled, the frame slid.
+	static readonly string[] personKey =
+	{
+		"pinch", "wait 3", "swipe \"9-Button Puzzle\" left", "wait 2", "doubletap \"ObeliskPersonKeyPuzzle View\"", "wait 3",
+		"drag Gem_BluePink \"Panel5Key Correct Location\"", "wait 4", "drag PersonKeyPuzzle/Slider_Horizontal 200,700", "wait 2",
+		"drag PersonKeyPuzzle/Slider_Vert 900,1500", "wait 2", "drag PersonKeyPuzzle/Slider_Frame 200,700", "wait 2",
+	};
+
 	static string[] EightButtons(params int[] buttons)
 	{
 		return buttons.SelectMany(i => new[] { "tap ButtonHolder_00" + i + "/Button_00" + i, "wait 1" }).ToArray();
@@ -88,6 +106,22 @@ public class Chapter2PanelTests
 			Assert.False(Puzzle<ObeliskEightButtonPuzzle>().Solved());
 			play.Do(EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do("wait 5");
 			Assert.True(Puzzle<ObeliskEightButtonPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheSpareKeyInsertedAndTheNutTurnedOpenTheRoverKeyPanelAndItsGemSolvesThePersonKeyWithTheFrameSlid()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack).Do(octagon).Do(EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do(roverKey.Take(15).ToArray());
+			Assert.False(Puzzle<ObeliskRoverKeyPuzzle>().GetRotatingGemDoorOpen());
+			play.Do(roverKey.Skip(15).ToArray());
+			Assert.True(Puzzle<ObeliskRoverKeyPuzzle>().Solved());
+			play.Do(personKey.Take(12).ToArray());
+			Assert.False(Puzzle<ObeliskPersonKeyPuzzle>().Solved());
+			play.Do(personKey.Skip(12).ToArray());
+			Assert.True(Puzzle<ObeliskPersonKeyPuzzle>().Solved());
 		}
 	}
 }
