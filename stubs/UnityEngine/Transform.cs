@@ -70,6 +70,15 @@ namespace UnityEngine
 			return children[index];
 		}
 
+		// this transform or one of its parents is the given one
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; t != null; t = t.parent)
+				if (t == parent)
+					return true;
+			return false;
+		}
+
 		public Transform Find(string path)
 		{
 			Transform current = this;

@@ -10,6 +10,7 @@ public class ObeliskManager
 	public enum CubbyPuzzles { EightButtonCubby, PersonKeyCubby, FourKeyCubby }
 
 	const float cubbyMovePeriod = 1f;
+	const float minSwipe = 0.05f;	// of the screen: less is a tap
 
 	// the panels of each window, in the order the window turns through them
 	Panel[][] windows = new Panel[][] {
@@ -53,9 +54,9 @@ public class ObeliskManager
 	{
 		cubbyAnimation.Update();
 
-		if (IM.downThisFrame && !IM.InputConsumed && IM.ClickedObject != null && (IM.ClickedObject == WindowPanel(bigWindow) || IM.ClickedObject == WindowPanel(sliderWindow)))
+		if (IM.downThisFrame && !IM.InputConsumed && IM.ClickedObject != null && (OnPanel(bigWindow) || OnPanel(sliderWindow)))
 		{
-			swipedPanel = IM.ClickedObject;
+			swipedPanel = OnPanel(bigWindow) ? WindowPanel(bigWindow) : WindowPanel(sliderWindow);
 			IM.InputConsumed = true;
 		}
 		else if (swipedPanel != null && IM.upThisFrame)
@@ -64,10 +65,11 @@ public class ObeliskManager
 			int window = swipedPanel == WindowPanel(bigWindow) ? bigWindow : sliderWindow;
 			Vector3 swipe = IM.deltaPositionTotalScaled;
 			swipedPanel = null;
-			if (Mathf.Abs(swipe.x) > Mathf.Abs(swipe.y) && windowTurningAllowed)
+			bool across = Mathf.Abs(swipe.x) > Mathf.Abs(swipe.y);
+			if (swipe.magnitude >= minSwipe && across && windowTurningAllowed)
 				TurnWindow(window, swipe.x < 0 ? 1 : -1);
-			else if (window == sliderWindow && windowSlidersAllowed && !windowTurningAllowed)
-				Slide(Mathf.Abs(swipe.x) > Mathf.Abs(swipe.y) ? (swipe.x > 0 ? 1 : -1) : 0, Mathf.Abs(swipe.x) > Mathf.Abs(swipe.y) ? 0 : (swipe.y > 0 ? 1 : -1));
+			else if (swipe.magnitude >= minSwipe && window == sliderWindow && windowSlidersAllowed && !windowTurningAllowed)
+				Slide(across ? (swipe.x > 0 ? 1 : -1) : 0, across ? 0 : (swipe.y > 0 ? 1 : -1));
 		}
 
 		// the top's puzzles are shown only from the side they face
@@ -198,6 +200,12 @@ public class ObeliskManager
 	GameObject WindowPanel(int window)
 	{
 		return panels.ContainsKey(windowPanels[window]) ? panels[windowPanels[window]] : null;
+	}
+
+	// whether the pointer went down on the window's panel or one of its parts
+	bool OnPanel(int window)
+	{
+		return WindowPanel(window) != null && IM.ClickedObject.transform.IsChildOf(WindowPanel(window).transform);
 	}
 
 	void TurnWindow(int window, int step)
