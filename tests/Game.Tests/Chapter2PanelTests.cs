@@ -59,6 +59,22 @@ public class Chapter2PanelTests
 		"drag PersonKeyPuzzle/Slider_Vert 900,1500", "wait 2", "drag PersonKeyPuzzle/Slider_Frame 200,700", "wait 2",
 	};
 
+	// The rover camera's three buttons gathered from the rover key's, ruzzle hack's and eight buttons' panels (the windows turned to
+	// each), dropped in their sockets; the big window turned to the rover camera.
+	static readonly string[] roverCamButtons =
+	{
+		"pinch", "wait 3", "doubletap \"ObeliskRoverKeyPuzzle View\"", "wait 3", "tap RoverCamButton_000", "wait 3", "pinch", "wait 3",
+		"swipe RoverKeyPuzzle left", "wait 2", "doubletap \"ObeliskRuzzleHackPuzzle View\"", "wait 3", "tap RoverCamButton_001", "wait 3", "pinch", "wait 3",
+		"swipe PersonKeyPuzzle right", "wait 2", "doubletap \"ObeliskEightButtonPuzzle View\"", "wait 3", "tap RoverCamButton_002", "wait 3", "pinch", "wait 3",
+		"swipe Ruzzle2Puzzle left", "wait 2", "doubletap \"ObeliskRoverCamPuzzle View\"", "wait 3",
+		"drag RoverCamButton0 \"RoverCamButton_000 Correct Location\"", "wait 3", "drag RoverCamButton1 \"RoverCamButton_001 Correct Location\"", "wait 3",
+		"drag RoverCamButton2 \"RoverCamButton_002 Correct Location\"", "wait 3",
+	};
+
+	// The dials turned +300°, +90° and -120°.
+	static readonly string[] roverCamDials =
+		{ "drag RoverCamPuzzle/Dial-8_000 549,876", "wait 2", "drag RoverCamPuzzle/Dial-8_001 409,431", "wait 2", "drag RoverCamPuzzle/Dial-8_002 477,44", "wait 3" };
+
 	static string[] EightButtons(params int[] buttons)
 	{
 		return buttons.SelectMany(i => new[] { "tap ButtonHolder_00" + i + "/Button_00" + i, "wait 1" }).ToArray();
@@ -122,6 +138,19 @@ public class Chapter2PanelTests
 			Assert.False(Puzzle<ObeliskPersonKeyPuzzle>().Solved());
 			play.Do(personKey.Skip(12).ToArray());
 			Assert.True(Puzzle<ObeliskPersonKeyPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheThreeButtonsInTheirSocketsAndTheDialsTurnedToTheirGlyphsSolveTheRoverCam()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack).Do(octagon).Do(EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do(roverKey).Do(personKey)
+				.Do(roverCamButtons).Do(roverCamDials.Take(4).ToArray());
+			Assert.False(Puzzle<ObeliskRoverCamPuzzle>().Solved());
+			play.Do(roverCamDials.Skip(4).ToArray());
+			Assert.True(Puzzle<ObeliskRoverCamPuzzle>().Solved());
 		}
 	}
 }
