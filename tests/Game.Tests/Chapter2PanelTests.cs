@@ -75,6 +75,15 @@ public class Chapter2PanelTests
 	static readonly string[] roverCamDials =
 		{ "drag RoverCamPuzzle/Dial-8_000 549,876", "wait 2", "drag RoverCamPuzzle/Dial-8_001 409,431", "wait 2", "drag RoverCamPuzzle/Dial-8_002 477,44", "wait 3" };
 
+	// The two keys taken from the rover camera's panel, the windows turned back to the rover key and person key, the rover key inserted
+	// (the rover flies round to look at it), then the person key.
+	static readonly string[] nuclearKeys =
+	{
+		"wait 3", "tap RoverKey", "wait 3", "tap PersonKey", "wait 3", "pinch", "wait 3", "swipe \"9-Button Puzzle\" left", "wait 2",
+		"swipe RoverCamPuzzle left", "wait 2", "doubletap \"ObeliskRoverKeyPuzzle View\"", "wait 3", "drag RoverKey \"RoverKey Correct Location\"",
+		"wait 12", "pinch", "wait 3", "doubletap \"ObeliskPersonKeyPuzzle View\"", "wait 3", "drag PersonKey \"PersonKey Correct Location\"", "wait 4",
+	};
+
 	static string[] EightButtons(params int[] buttons)
 	{
 		return buttons.SelectMany(i => new[] { "tap ButtonHolder_00" + i + "/Button_00" + i, "wait 1" }).ToArray();
@@ -151,6 +160,20 @@ public class Chapter2PanelTests
 			Assert.False(Puzzle<ObeliskRoverCamPuzzle>().Solved());
 			play.Do(roverCamDials.Skip(4).ToArray());
 			Assert.True(Puzzle<ObeliskRoverCamPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void ThePersonKeyTurnedThenTheRoverKeySolveTheNuclearTheRoverKeyAloneTurnsBack()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack).Do(octagon).Do(EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do(roverKey).Do(personKey)
+				.Do(roverCamButtons).Do(roverCamDials).Do(nuclearKeys).Do("doubletap RoverKey", "wait 3", "circle RoverKey 100", "wait 3");
+			Assert.Equal(0f, Quaternion.Angle(GameObject.Find("RoverKeyHole").transform.rotation, GameObject.Find("RoverKey").transform.rotation), 0);
+			Assert.False(Puzzle<ObeliskNuclearPuzzle>().Solved());
+			play.Do("pinch", "wait 3", "circle PersonKey 100", "wait 3", "doubletap RoverKey", "wait 3", "circle RoverKey 100", "wait 3");
+			Assert.True(Puzzle<ObeliskNuclearPuzzle>().Solved());
 		}
 	}
 }
