@@ -6,14 +6,14 @@ using Xunit;
 public class Chapter2PanelTests
 {
 	// The combination dialled: the obelisk rises and its panels can be entered.
-	static readonly string[] obeliskRaised =
+	internal static readonly string[] obeliskRaised =
 	{
 		"wait 2", "doubletap \"Obelisk Distant Orbit\"", "wait 3", "doubletap \"ObeliskCombinationPuzzle View\"", "wait 3", "circle ComboLock_Dial 44", "wait 2",
 		"circle ComboLock_Dial -284", "wait 2", "circle ComboLock_Dial 90", "wait 2", "circle ComboLock_Dial -282", "wait 25",
 	};
 
 	// Each key taken from the cubby the code names (the slider window's swipes move the cubby), dropped in its door and turned.
-	static readonly string[] fourKey =
+	internal static readonly string[] fourKey =
 	{
 		"doubletap \"ObeliskFourKeyPuzzle View\"", "wait 3", "swipe \"4-Key Puzzle\" left", "wait 2", "swipe \"4-Key Puzzle\" down", "wait 2",
 		"tap \"Door_001 0 0\"", "wait 3", "drag FourKey_Hourglass \"Door_001 0 0 Correct Location\"", "wait 3", "circle \"Door_001 0 0\" 100", "wait 4",
@@ -26,7 +26,7 @@ public class Chapter2PanelTests
 	};
 
 	// The ruzzle hack's key taken beside the four keys, dropped and turned; its cells traced; the drawer and the door inside opened.
-	static readonly string[] ruzzleHack =
+	internal static readonly string[] ruzzleHack =
 	{
 		"tap RuzzlePuzzle2Key", "wait 3", "pinch", "wait 3", "doubletap \"ObeliskRuzzleHackPuzzle View\"", "wait 3",
 		"drag Ruzzle2Key \"RuzzlePuzzle2Key Correct Location\"", "wait 3", "circle RuzzlePuzzle2KeyHolder 100", "wait 5",
@@ -35,7 +35,7 @@ public class Chapter2PanelTests
 	};
 
 	// The octagon taken from the ruzzle hack's drawer; the slider window turned to the eight buttons; the octagon inserted.
-	static readonly string[] octagon =
+	internal static readonly string[] octagon =
 	{
 		"tap Inside_Drawer_000/Button_001", "wait 3", "pinch", "wait 3", "swipe \"4-Key Puzzle\" left", "wait 2", "doubletap \"ObeliskEightButtonPuzzle View\"",
 		"wait 3", "drag OctagonButton \"ButtonHolder_001/Button_001 Correct Location\"", "wait 4",
@@ -43,7 +43,7 @@ public class Chapter2PanelTests
 
 	// The big window turned to the rover key; its spare key taken from the eight buttons' cubby, inserted, the nut screwed down; the
 	// gem behind the turned door taken.
-	static readonly string[] roverKey =
+	internal static readonly string[] roverKey =
 	{
 		"wait 5", "pinch", "wait 3", "swipe Ruzzle2Puzzle right", "wait 2", "doubletap \"ObeliskEightButtonPuzzle View\"", "wait 3",
 		"tap \"Spare_Key_for_hidden_place 1\"", "wait 3", "pinch", "wait 3", "doubletap \"ObeliskRoverKeyPuzzle View\"", "wait 3",
@@ -52,7 +52,7 @@ public class Chapter2PanelTests
 	};
 
 	// The slider window turned to the person key; the gem inserted, both bars' sliders pulled, the frame slid.
-	static readonly string[] personKey =
+	internal static readonly string[] personKey =
 	{
 		"pinch", "wait 3", "swipe \"9-Button Puzzle\" left", "wait 2", "doubletap \"ObeliskPersonKeyPuzzle View\"", "wait 3",
 		"drag Gem_BluePink \"Panel5Key Correct Location\"", "wait 4", "drag PersonKeyPuzzle/Slider_Horizontal 200,700", "wait 2",
@@ -61,7 +61,7 @@ public class Chapter2PanelTests
 
 	// The rover camera's three buttons gathered from the rover key's, ruzzle hack's and eight buttons' panels (the windows turned to
 	// each), dropped in their sockets; the big window turned to the rover camera.
-	static readonly string[] roverCamButtons =
+	internal static readonly string[] roverCamButtons =
 	{
 		"pinch", "wait 3", "doubletap \"ObeliskRoverKeyPuzzle View\"", "wait 3", "tap RoverCamButton_000", "wait 3", "pinch", "wait 3",
 		"swipe RoverKeyPuzzle left", "wait 2", "doubletap \"ObeliskRuzzleHackPuzzle View\"", "wait 3", "tap RoverCamButton_001", "wait 3", "pinch", "wait 3",
@@ -72,19 +72,19 @@ public class Chapter2PanelTests
 	};
 
 	// The dials turned +300°, +90° and -120°.
-	static readonly string[] roverCamDials =
+	internal static readonly string[] roverCamDials =
 		{ "drag RoverCamPuzzle/Dial-8_000 549,876", "wait 2", "drag RoverCamPuzzle/Dial-8_001 409,431", "wait 2", "drag RoverCamPuzzle/Dial-8_002 477,44", "wait 3" };
 
 	// The two keys taken from the rover camera's panel, the windows turned back to the rover key and person key, the rover key inserted
 	// (the rover flies round to look at it), then the person key.
-	static readonly string[] nuclearKeys =
+	internal static readonly string[] nuclearKeys =
 	{
 		"wait 3", "tap RoverKey", "wait 3", "tap PersonKey", "wait 3", "pinch", "wait 3", "swipe \"9-Button Puzzle\" left", "wait 2",
 		"swipe RoverCamPuzzle left", "wait 2", "doubletap \"ObeliskRoverKeyPuzzle View\"", "wait 3", "drag RoverKey \"RoverKey Correct Location\"",
 		"wait 12", "pinch", "wait 3", "doubletap \"ObeliskPersonKeyPuzzle View\"", "wait 3", "drag PersonKey \"PersonKey Correct Location\"", "wait 4",
 	};
 
-	static string[] EightButtons(params int[] buttons)
+	internal static string[] EightButtons(params int[] buttons)
 	{
 		return buttons.SelectMany(i => new[] { "tap ButtonHolder_00" + i + "/Button_00" + i, "wait 1" }).ToArray();
 	}

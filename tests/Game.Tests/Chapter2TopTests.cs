@@ -1,0 +1,37 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Chapter 2, the obelisk's top: played once the nuclear keys have raised it.
+public class Chapter2TopTests
+{
+	// The obelisk raised by the base's and panels' puzzles, as Chapter2PanelTests plays them.
+	static Play TopRaised(Play play)
+	{
+		play.Do(Chapter2PanelTests.obeliskRaised).Do(Chapter2PanelTests.fourKey).Do(Chapter2PanelTests.ruzzleHack).Do(Chapter2PanelTests.octagon)
+			.Do(Chapter2PanelTests.EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do(Chapter2PanelTests.roverKey).Do(Chapter2PanelTests.personKey)
+			.Do(Chapter2PanelTests.roverCamButtons).Do(Chapter2PanelTests.roverCamDials).Do(Chapter2PanelTests.nuclearKeys);
+		return play.Do("circle PersonKey 100", "wait 3", "doubletap RoverKey", "wait 3", "circle RoverKey 100", "wait 20", "pinch", "wait 3");
+	}
+
+	// The opening slider to its end, the button, then the slats: left row 3 out, left row 4 across, left row 3 across, left row 4 out,
+	// left row 2 across, left row 4 across, right row 5 out, right row 2 out.
+	static readonly string[] slats =
+	{
+		"doubletap \"TopSlatsPuzzle View\"", "wait 3", "drag OpeningSlider 200,374", "wait 3", "tap SlatsPuzzle_OpenButton", "wait 8",
+		"drag 437,430 237,430", "wait 3", "drag 454,547 654,547", "wait 3", "drag 437,430 637,430", "wait 3", "drag 454,547 254,547", "wait 3",
+		"drag 419,306 619,306", "wait 3", "drag 454,547 654,547", "wait 3", "drag 692,657 892,657", "wait 3", "drag 661,306 861,306", "wait 5",
+	};
+
+	[Fact]
+	public void TheOpeningSliderTheButtonAndTheEightSlatMovesTheCodeWantsSolveTheSlats()
+	{
+		using (Play play = TopRaised(new Play("Chapter 2")))
+		{
+			play.Do(slats.Take(20).ToArray());
+			Assert.False(Object.FindObjectOfType<TopSlatsPuzzle>().Solved());
+			play.Do(slats.Skip(20).ToArray());
+			Assert.True(Object.FindObjectOfType<TopSlatsPuzzle>().Solved());
+		}
+	}
+}
