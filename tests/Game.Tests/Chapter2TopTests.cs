@@ -6,7 +6,7 @@ using Xunit;
 public class Chapter2TopTests
 {
 	// The obelisk raised by the base's and panels' puzzles, as Chapter2PanelTests plays them.
-	static Play TopRaised(Play play)
+	internal static Play TopRaised(Play play)
 	{
 		play.Do(Chapter2PanelTests.obeliskRaised).Do(Chapter2PanelTests.fourKey).Do(Chapter2PanelTests.ruzzleHack).Do(Chapter2PanelTests.octagon)
 			.Do(Chapter2PanelTests.EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do(Chapter2PanelTests.roverKey).Do(Chapter2PanelTests.personKey)
@@ -16,11 +16,22 @@ public class Chapter2TopTests
 
 	// The opening slider to its end, the button, then the slats: left row 3 out, left row 4 across, left row 3 across, left row 4 out,
 	// left row 2 across, left row 4 across, right row 5 out, right row 2 out.
-	static readonly string[] slats =
+	internal static readonly string[] slats =
 	{
 		"doubletap \"TopSlatsPuzzle View\"", "wait 3", "drag OpeningSlider 200,374", "wait 3", "tap SlatsPuzzle_OpenButton", "wait 8",
 		"drag 437,430 237,430", "wait 3", "drag 454,547 654,547", "wait 3", "drag 437,430 637,430", "wait 3", "drag 454,547 254,547", "wait 3",
 		"drag 419,306 619,306", "wait 3", "drag 454,547 654,547", "wait 3", "drag 692,657 892,657", "wait 3", "drag 661,306 861,306", "wait 5",
+	};
+
+	// The ring taken from under the slats and dropped in the iris; the three rings turned to 0; the top gear cranked five turns; the
+	// rings, turned over, to 0 again; the bottom gear cranked.
+	internal static readonly string[] iris =
+	{
+		"wait 10", "tap RingPuzzle_001", "wait 3", "pinch", "wait 3", "doubletap \"TopIrisPuzzle View\"", "wait 3",
+		"drag IrisRing \"RingPuzzle_001 Correct Location\"", "wait 4", "circle RingPuzzle_001 -77 316,339", "wait 2", "circle RingPuzzle_002 -165",
+		"wait 2", "circle RingPuzzle_003 -107", "wait 3", "circle Gear_Top 1850 Gear_Top/GearCrank", "wait 8", "circle RingPuzzle_001 110 425,333",
+		"wait 2", "circle RingPuzzle_002 60 447,374", "wait 2", "circle RingPuzzle_003 160 498,414", "wait 6",
+		"circle Gear_Bottom 1850 Gear_Bottom/GearCrank", "wait 8",
 	};
 
 	[Fact]
@@ -32,6 +43,18 @@ public class Chapter2TopTests
 			Assert.False(Object.FindObjectOfType<TopSlatsPuzzle>().Solved());
 			play.Do(slats.Skip(20).ToArray());
 			Assert.True(Object.FindObjectOfType<TopSlatsPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheRingsTurnedToZeroTwiceAndBothGearsCrankedSolveTheIris()
+	{
+		using (Play play = TopRaised(new Play("Chapter 2")))
+		{
+			play.Do(slats).Do(iris.Take(23).ToArray());
+			Assert.False(Object.FindObjectOfType<TopIrisPuzzle>().Solved());
+			play.Do(iris.Skip(23).ToArray());
+			Assert.True(Object.FindObjectOfType<TopIrisPuzzle>().Solved());
 		}
 	}
 }
