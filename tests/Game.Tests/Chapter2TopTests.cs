@@ -34,6 +34,19 @@ public class Chapter2TopTests
 		"circle Gear_Bottom 1850 Gear_Bottom/GearCrank", "wait 8",
 	};
 
+	// The crank taken from the iris's bottom gear, dropped on the gyroscope's gear and turned five times.
+	internal static readonly string[] gyroscopeCrank =
+	{
+		"wait 5", "tap Gear_Bottom/GearCrank", "wait 3", "pinch", "wait 3", "doubletap \"TopGyroscopePuzzle View\"", "wait 3",
+		"drag GearCrank \"Gear/GearCrank Correct Location\"", "wait 4", "circle GyroscopePuzzle/Gear 1850 Gear/GearCrank", "wait 8",
+	};
+
+	// The marbles tapped in the code's two sequences (Marble_000..007: red, green, orange, yellow, cyan, white, magenta, gray).
+	internal static string[] Marbles(params int[] marbles)
+	{
+		return marbles.SelectMany(marble => new[] { "tap Marble_00" + marble, "wait 2" }).ToArray();
+	}
+
 	[Fact]
 	public void TheOpeningSliderTheButtonAndTheEightSlatMovesTheCodeWantsSolveTheSlats()
 	{
@@ -55,6 +68,22 @@ public class Chapter2TopTests
 			Assert.False(Object.FindObjectOfType<TopIrisPuzzle>().Solved());
 			play.Do(iris.Skip(23).ToArray());
 			Assert.True(Object.FindObjectOfType<TopIrisPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheCrankAndBothMarbleSequencesOpenTheGyroscopeItsKeyTakenSolvesItAMarbleWithNowhereToGoStays()
+	{
+		using (Play play = TopRaised(new Play("Chapter 2")))
+		{
+			play.Do(slats).Do(iris).Do(gyroscopeCrank);
+			Vector3 cyan = GameObject.Find("Marble_004").transform.position;
+			play.Do(Marbles(4));
+			Assert.Equal(cyan, GameObject.Find("Marble_004").transform.position);
+			play.Do(Marbles(0, 3, 1, 2, 3, 1, 2, 0)).Do("wait 10").Do(Marbles(0, 3, 6, 5, 7, 4, 5, 7, 4, 2, 1, 6, 0, 6, 5, 2, 1, 6)).Do("wait 8");
+			Assert.False(Object.FindObjectOfType<TopGyroscopePuzzle>().Solved());
+			play.Do("tap BoxKey", "wait 3");
+			Assert.True(Object.FindObjectOfType<TopGyroscopePuzzle>().Solved());
 		}
 	}
 }
