@@ -209,9 +209,9 @@ public class ObeliskBoxPuzzle : Puzzle
 			SetObeliskOpen();
 		else
 			SetObeliskInnardsSemiActive(false);
-		if(state == State.KeyInserted)
+		if(state >= State.KeyInserted)
 			SetKeyInserted();
-		if(state == State.LatchOpened)
+		if(state >= State.LatchOpened)
 			SetLatchOpened();
 		if(state == State.LidOpened)
 		{

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -47,6 +48,17 @@ public class Chapter2TopTests
 		return marbles.SelectMany(marble => new[] { "tap Marble_00" + marble, "wait 2" }).ToArray();
 	}
 
+	// The gyroscope's marbles in both sequences and its key taken.
+	internal static readonly string[] gyroscopeMarbles = Marbles(0, 3, 1, 2, 3, 1, 2, 0).Concat(new[] { "wait 10" })
+		.Concat(Marbles(0, 3, 6, 5, 7, 4, 5, 7, 4, 2, 1, 6, 0, 6, 5, 2, 1, 6)).Concat(new[] { "wait 8", "tap BoxKey", "wait 3" }).ToArray();
+
+	// The box's key inserted, the latch pulled up past three quarters, the lid lifted.
+	internal static readonly string[] box =
+	{
+		"wait 10", "doubletap \"ObeliskBoxPuzzle View\"", "wait 3", "drag BoxKey \"BoxKey Correct Location\"", "wait 5", "drag Box/Latch 494,79",
+		"wait 3", "drag Box/Box_Lid 557,179", "wait 15",
+	};
+
 	[Fact]
 	public void TheOpeningSliderTheButtonAndTheEightSlatMovesTheCodeWantsSolveTheSlats()
 	{
@@ -80,10 +92,36 @@ public class Chapter2TopTests
 			Vector3 cyan = GameObject.Find("Marble_004").transform.position;
 			play.Do(Marbles(4));
 			Assert.Equal(cyan, GameObject.Find("Marble_004").transform.position);
-			play.Do(Marbles(0, 3, 1, 2, 3, 1, 2, 0)).Do("wait 10").Do(Marbles(0, 3, 6, 5, 7, 4, 5, 7, 4, 2, 1, 6, 0, 6, 5, 2, 1, 6)).Do("wait 8");
+			play.Do(gyroscopeMarbles.Take(gyroscopeMarbles.Length - 2).ToArray());
 			Assert.False(Object.FindObjectOfType<TopGyroscopePuzzle>().Solved());
-			play.Do("tap BoxKey", "wait 3");
+			play.Do(gyroscopeMarbles.Skip(gyroscopeMarbles.Length - 2).ToArray());
 			Assert.True(Object.FindObjectOfType<TopGyroscopePuzzle>().Solved());
 		}
+	}
+
+	[Fact]
+	public void TheKeyTheLatchAndTheLidOpenTheBoxAndTheKeyStaysInTheLockAfterQuitAndResume()
+	{
+		string prefs = Path.GetTempFileName();
+		Vector3 keyPosition;
+		Quaternion keyRotation;
+		using (Play play = TopRaised(new Play("Chapter 2", prefsFile: prefs)))
+		{
+			play.Do(slats).Do(iris).Do(gyroscopeCrank).Do(gyroscopeMarbles).Do(box.Take(7).ToArray());
+			Assert.False(Object.FindObjectOfType<ObeliskBoxPuzzle>().Solved());
+			play.Do(box.Skip(7).ToArray());
+			Assert.True(Object.FindObjectOfType<ObeliskBoxPuzzle>().Solved());
+			keyPosition = GameObject.Find("BoxKey").transform.localPosition;
+			keyRotation = GameObject.Find("BoxKey").transform.localRotation;
+			play.Do("tap 1988,60", "wait 1.5", "tap 1023,1268");
+		}
+		using (Play play = new Play(SceneBuilder.Boot, prefsFile: prefs))
+		{
+			play.Do("wait 1.5", "tap MenuItem_ResumeGame", "wait 5");
+			Assert.True(Object.FindObjectOfType<ObeliskBoxPuzzle>().Solved());
+			Assert.Equal(0f, Vector3.Distance(keyPosition, GameObject.Find("BoxKey").transform.localPosition), 4);
+			Assert.Equal(0f, Quaternion.Angle(keyRotation, GameObject.Find("BoxKey").transform.localRotation), 1);
+		}
+		File.Delete(prefs);
 	}
 }
