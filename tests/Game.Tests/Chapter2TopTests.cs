@@ -59,6 +59,17 @@ public class Chapter2TopTests
 		"wait 3", "drag Box/Box_Lid 557,179", "wait 15",
 	};
 
+	// The gate's three keys: the sun key from the box's pedestal turned a full turn, the moon key half a turn, the star key put in;
+	// then a double-tap toward the house, and another once it has appeared.
+	internal static readonly string[] gate =
+	{
+		"wait 8", "tap GateKey", "wait 3", "pinch", "wait 3", "doubletap \"GateEntryPuzzle View\"", "wait 3", "drag GateKey \"GateKey Correct Location\"",
+		"wait 4", "circle GateKeyHole 380 GateKeyHole/GateKey", "wait 8", "doubletap GateMoonOrbit", "wait 3", "tap Moon_Key_Final", "wait 3",
+		"drag MoonKey \"Moon_Key_Final Correct Location\"", "wait 4", "circle Moon_KeyHole 190 Moon_KeyHole/Moon_Key_Final", "wait 8",
+		"doubletap GateStarKeyOrbit", "wait 3", "tap StarKey_Final", "wait 3", "pinch", "wait 3", "doubletap GateStarKeyholeOrbit", "wait 3",
+		"drag StarKey \"StarKey_Final Correct Location\"", "wait 10", "doubletap 1024,700", "wait 12", "doubletap 1024,700", "wait 10",
+	};
+
 	[Fact]
 	public void TheOpeningSliderTheButtonAndTheEightSlatMovesTheCodeWantsSolveTheSlats()
 	{
@@ -123,5 +134,17 @@ public class Chapter2TopTests
 			Assert.Equal(0f, Quaternion.Angle(keyRotation, GameObject.Find("BoxKey").transform.localRotation), 1);
 		}
 		File.Delete(prefs);
+	}
+
+	[Fact]
+	public void TheSunMoonAndStarKeysAndADoubleTapTowardTheHouseOpenTheGate()
+	{
+		using (Play play = TopRaised(new Play("Chapter 2")))
+		{
+			play.Do(slats).Do(iris).Do(gyroscopeCrank).Do(gyroscopeMarbles).Do(box).Do(gate.Take(29).ToArray());
+			Assert.False(Object.FindObjectOfType<GateEntryPuzzle>().Solved());
+			play.Do(gate.Skip(29).ToArray());
+			Assert.True(Object.FindObjectOfType<GateEntryPuzzle>().Solved());
+		}
 	}
 }
