@@ -6,17 +6,17 @@ using Xunit;
 // Chapter 2, the obelisk's base: its puzzles, each played in its view from the obelisk's distant orbit.
 public class Chapter2Tests
 {
-	static readonly string[] toObelisk = { "wait 2", "doubletap \"Obelisk Distant Orbit\"", "wait 3" };
+	internal static readonly string[] toObelisk = { "wait 2", "doubletap \"Obelisk Distant Orbit\"", "wait 3" };
 
 	// The intercom's cells traced; the dial's knob taken from the intercom.
-	static readonly string[] ruzzle =
+	internal static readonly string[] ruzzle =
 	{
 		"doubletap \"RuzzlePuzzle View\"", "wait 3", "tap Intercom/IntercomButton", "wait 5",
 		"drag 1071,327 1040,327 1008,327 1008,358 977,358 977,389 977,421 1008,421 1040,421 1040,389", "wait 8", "tap DialKnob", "wait 3", "pinch", "wait 3",
 	};
 
 	// The latch to both ends, the knob dropped on the dial, the dial cranked about two and a half turns; the gem behind the iris taken.
-	static readonly string[] leftPillar =
+	internal static readonly string[] leftPillar =
 	{
 		"doubletap \"LeftPillarLeftPanel View\"", "wait 3", "drag DialDoor_Frame/DialDoor_Latch 600,700", "wait 2",
 		"drag DialDoor_Frame/DialDoor_Latch 1500,700", "wait 3", "drag DialKnob \"DialKnob Correct Location\"", "wait 3",
@@ -24,14 +24,14 @@ public class Chapter2Tests
 	};
 
 	// The slider back, then up; the purple gem dropped in its holder.
-	static readonly string[] rightPillar =
+	internal static readonly string[] rightPillar =
 	{
 		"doubletap \"RightPillarLeftPanel View\"", "wait 3", "drag \"RSP - Left Panel/Slider\" 500,700", "wait 2",
 		"drag \"RSP - Left Panel/Slider\" 500,200", "wait 3", "drag Gem_Purple \"Gem Correct Location\"", "wait 15",
 	};
 
 	// The six pyramid buttons; the levitating cubes' key taken from behind the pyramid's door.
-	static readonly string[] pyramid =
+	internal static readonly string[] pyramid =
 	{
 		"doubletap \"ButtonPyramidPuzzle View\"", "wait 3", "tap Pyramid_Puzzle_Door/Button_000", "wait 1", "tap Pyramid_Puzzle_Door/Button_001", "wait 1",
 		"tap Pyramid_Puzzle_Door/Button_002", "wait 1", "tap RotoscopePuzzle1/Button_003", "wait 1", "tap RotoscopePuzzle1/Button_004", "wait 1",
@@ -39,7 +39,7 @@ public class Chapter2Tests
 	};
 
 	// The key in and turned; the three latches down, left and right; each cube spun until its face looks out of its door.
-	static readonly string[] levitatingCubes =
+	internal static readonly string[] levitatingCubes =
 	{
 		"doubletap \"LevitatingCubesPuzzle View\"", "wait 3", "drag LevCubesKey \"LevCubes_Key Correct Location\"", "wait 3",
 		"circle LevCubes_KeyHole 140 LevCubes_Key", "wait 3", "drag LevCubes_Panel/LevCube_Slider_000 900,1400", "wait 4",
@@ -49,7 +49,7 @@ public class Chapter2Tests
 	};
 
 	// The blue gem taken from the vacuum tube, the gem door turned twice, the gem dropped.
-	static readonly string[] pneumatic =
+	internal static readonly string[] pneumatic =
 	{
 		"tap 814,1030", "wait 3", "pinch", "wait 3", "doubletap \"PneumaticPuzzle View\"", "wait 3", "drag Gem_Door 322,374", "wait 3",
 		"drag Gem_Door 322,374", "wait 3", "drag Gem_Blue \"Gem_Holder/Gem Correct Location\"", "wait 15",

@@ -9,7 +9,13 @@ public class Chapter2TopTests
 	// The obelisk raised by the base's and panels' puzzles, as Chapter2PanelTests plays them.
 	internal static Play TopRaised(Play play)
 	{
-		play.Do(Chapter2PanelTests.obeliskRaised).Do(Chapter2PanelTests.fourKey).Do(Chapter2PanelTests.ruzzleHack).Do(Chapter2PanelTests.octagon)
+		return PanelsSolved(play.Do(Chapter2PanelTests.obeliskRaised));
+	}
+
+	// The obelisk's seven panels, once it has risen.
+	static Play PanelsSolved(Play play)
+	{
+		play.Do(Chapter2PanelTests.fourKey).Do(Chapter2PanelTests.ruzzleHack).Do(Chapter2PanelTests.octagon)
 			.Do(Chapter2PanelTests.EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do(Chapter2PanelTests.roverKey).Do(Chapter2PanelTests.personKey)
 			.Do(Chapter2PanelTests.roverCamButtons).Do(Chapter2PanelTests.roverCamDials).Do(Chapter2PanelTests.nuclearKeys);
 		return play.Do("circle PersonKey 100", "wait 3", "doubletap RoverKey", "wait 3", "circle RoverKey 100", "wait 20", "pinch", "wait 3");
@@ -145,6 +151,28 @@ public class Chapter2TopTests
 			Assert.False(Object.FindObjectOfType<GateEntryPuzzle>().Solved());
 			play.Do(gate.Skip(29).ToArray());
 			Assert.True(Object.FindObjectOfType<GateEntryPuzzle>().Solved());
+		}
+	}
+
+	[Fact]
+	public void TheWholeObeliskAndTheGateEndTheStoryAndTheEndScreensLeadToTheMenu()
+	{
+		using (Play play = new Play("Chapter 2"))
+		{
+			play.Do(Chapter2Tests.toObelisk).Do(Chapter2Tests.ruzzle).Do(Chapter2Tests.leftPillar).Do(Chapter2Tests.rightPillar)
+				.Do("wait 20", "tap \"Back of Left Panel/Button\"", "wait 4", "doubletap \"Obelisk Distant Orbit\"", "wait 3", "doubletap \"RotoscopePuzzle View\"",
+					"wait 3", "tap \"Pieces 0\"", "tap \"Pieces 1\"", "tap \"Pieces 2\"", "tap \"Pieces 3\"", "wait 2", "pinch", "wait 3")
+				.Do(Chapter2Tests.pyramid).Do(Chapter2Tests.levitatingCubes).Do(Chapter2Tests.pneumatic)
+				.Do("doubletap \"Obelisk Distant Orbit\"", "wait 3", "doubletap \"RockRingPanelPuzzle View\"", "wait 3", "tap PowerButton_Flap/PowerButton", "wait 15",
+					"circle RockRing -165 RockRing/Moveable_Piece", "wait 3", "drag RockRing/Moveable_Piece 1100,1400", "wait 8", "pinch", "wait 3")
+				.Do(Chapter2PanelTests.obeliskRaised.Skip(3).ToArray());
+			PanelsSolved(play).Do(slats).Do(iris).Do(gyroscopeCrank).Do(gyroscopeMarbles).Do(box).Do(gate).Do("wait 20");
+			Assert.True(play.OnScreen("EndScreen"));
+			Assert.False(PlayerPrefs.HasKey("LastLoadedLevel"));
+			play.Do("tap 1848,127", "wait 2", "tap 882,1192", "wait 2", "tap 637,1038", "wait 2");
+			Assert.True(play.Printed("[OpenURL] market://details?id=com.MiteRex.PuzzleHouse"));
+			play.Do("tap 1848,127", "wait 3");
+			Assert.Equal("zB_Menu", Application.loadedLevelName);
 		}
 	}
 }
