@@ -281,6 +281,8 @@ public class Player
 		if (chapter != null && CameraViewManager.instance != null)
 			Print("camera view: " + CameraViewManager.instance.currentCameraView.name + "  theta " + chapter.cameraController.theta.ToString("0.#", CultureInfo.InvariantCulture)
 				+ ", phi " + chapter.cameraController.phi.ToString("0.#", CultureInfo.InvariantCulture) + ", camera at " + Camera.main.transform.position);
+		if (chapter != null)
+			Print("chapter components: " + string.Join(", ", chapter.GetComponents<MonoBehaviour>().Where(c => !(c is Puzzle)).Select(c => c.GetType().Name)));
 		Chapter_2 obelisk = chapter as Chapter_2;
 		if (obelisk != null && obelisk.obeliskManager != null)
 			Print("obelisk: big window " + obelisk.obeliskManager.GetBigWindowPanel() + ", slider window " + obelisk.obeliskManager.GetSliderWindowPanel()
