@@ -20,13 +20,13 @@ public class Chapter_3 : Chapter
         base.Start();
 
         // First room
-        AddPuzzle(GetComponent<ControlDeskPuzzle>());
+        AddPuzzle(controlDeskPuzzle = GetComponent<ControlDeskPuzzle>());
 
         // Second room
-        AddPuzzle(GetComponent<ControlRoomDoorPuzzle>());
+        AddPuzzle(controlRoomDoorPuzzle = GetComponent<ControlRoomDoorPuzzle>());
 
         // Chapter-end puzzle
-        AddPuzzle(GetComponent<DoorEntryPuzzle>());
+        AddPuzzle(doorEntryPuzzle = GetComponent<DoorEntryPuzzle>());
 
         LoadChapter();
     }
