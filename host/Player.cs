@@ -287,6 +287,10 @@ public class Player
 		if (obelisk != null && obelisk.obeliskManager != null)
 			Print("obelisk: big window " + obelisk.obeliskManager.GetBigWindowPanel() + ", slider window " + obelisk.obeliskManager.GetSliderWindowPanel()
 				+ ", cubby " + obelisk.obeliskManager.CubbyX + "," + obelisk.obeliskManager.CubbyY);
+		Chapter_5 dock = chapter as Chapter_5;
+		if (dock != null)
+			Print("pirate ship at " + dock.pirateShip.transform.position + " heading " + dock.pirateShip.transform.eulerAngles.y.ToString("0", CultureInfo.InvariantCulture)
+				+ ", searchlights " + dock.pirateShip.GetComponentInChildren<Searchlights>().transform.eulerAngles);
 		foreach (AudioSource audio in UnityEngine.Object.FindObjectsOfType<AudioSource>())
 			if (audio.isPlaying)
 				Print("playing " + audio.clip.name + " at volume " + audio.volume.ToString("0.###", CultureInfo.InvariantCulture));

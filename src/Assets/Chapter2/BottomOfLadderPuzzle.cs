@@ -31,6 +31,7 @@ public class BottomOfLadderPuzzle : Puzzle
 			solved = true;
 			IM.InputConsumed = true;
 			splineMovementDone = false;
+			chapter.FollowCustomCameraTrack((int)zK_Chapter5CameraTransitions.CameraTrack.LadderToView, transitionTime, laterPuzzles[0].defaultCameraView.gameObject, SplineMovementDone);
 		}
 	}
 

@@ -25,19 +25,19 @@ public class Chapter_5 : Chapter
         base.Start();
 
         // First hallway
-        AddPuzzle(GetComponent<SubmarineRisingPuzzle>());
+        AddPuzzle(submarineRisingPuzzle = GetComponent<SubmarineRisingPuzzle>());
 
         // Second hallway
-        AddPuzzle(GetComponent<EndOfDockPuzzle>());
+        AddPuzzle(endOfDockPuzzle = GetComponent<EndOfDockPuzzle>());
 
         // Third hallway
-        AddPuzzle(GetComponent<TopOfSubPuzzle>());
+        AddPuzzle(topOfSubPuzzle = GetComponent<TopOfSubPuzzle>());
 
         // Fourth hallway
-        AddPuzzle(GetComponent<BottomOfLadderPuzzle>());
+        AddPuzzle(bottomOfLadderPuzzle = GetComponent<BottomOfLadderPuzzle>());
 
         // Fifth hallway
-        AddPuzzle(GetComponent<ViewingChamberPuzzle>());
+        AddPuzzle(viewingChamberPuzzle = GetComponent<ViewingChamberPuzzle>());
 
         LoadChapter();
     }
@@ -58,6 +58,12 @@ public class Chapter_5 : Chapter
         Debug.Log("Resetting " + GetType());
 
         base.ResetChapter();
+    }
+
+    public override void Update()
+    {
+        base.Update();
+        base.PostUpdate();
     }
 
     // Save chapter
