@@ -261,6 +261,7 @@ namespace UnityEngine
 			set { explicitBounds = value; }
 		}
 
+		public int vertexCount { get { return vertices.Length; } }
 		public void RecalculateBounds() { explicitBounds = null; }
 		public void RecalculateNormals() { }
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }

@@ -207,6 +207,26 @@ namespace UnityEngine
 			return value;
 		}
 
+		public delegate void WindowFunction(int id);
+
+		// A window that holds the input until it is closed: its frame with the title, and inside it what the function draws.
+		public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text)
+		{
+			Record("window", text, clientRect);
+			BeginGroup(clientRect);
+			func(id);
+			EndGroup();
+			return clientRect;
+		}
+
+		// The scene's enabled GUITexts, which the engine draws (their position is in viewport units).
+		internal static void DrawTexts()
+		{
+			foreach (GUIText guiText in Object.FindObjectsOfType<GUIText>())
+				if (guiText.enabled)
+					Record("guitext", guiText.text, new Rect(guiText.transform.position.x * Screen.width, (1 - guiText.transform.position.y) * Screen.height, 0, 0));
+		}
+
 		public static void BeginGroup(Rect position)
 		{
 			groups.Push(groupOffset);
@@ -229,5 +249,11 @@ namespace UnityEngine
 		{
 			groupOffset = groups.Pop();
 		}
+	}
+
+	// A text on the screen, drawn by the engine while the component is enabled.
+	public partial class GUIText : Behaviour
+	{
+		public string text = string.Empty;
 	}
 }

@@ -137,10 +137,12 @@ namespace UnityEngine
 				}
 			}
 			ForEach("FixedUpdate");
+			MouseEvents();
 			ForEach("Update");
 			StepCoroutines(false);
 			ForEach("LateUpdate");
 			GUI.BeginFrame();
+			GUI.DrawTexts();
 			ForEach("OnGUI");
 			StepCoroutines(true);
 			AudioSource.AdvanceAll(Time.deltaTime);
@@ -154,6 +156,35 @@ namespace UnityEngine
 				if (operation != null)
 					operation.isDone = true;
 			}
+		}
+
+		static GameObject mouseTarget;
+
+		// Unity's mouse events: OnMouseDown to the object whose collider is under the pointer (through the main camera),
+		// OnMouseDrag to it while the button is held, OnMouseUp when it is let go.
+		static void MouseEvents()
+		{
+			if (Input.GetMouseButtonDown(0))
+			{
+				RaycastHit hit;
+				mouseTarget = Camera.main != null && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit) ? hit.collider.gameObject : null;
+				Send(mouseTarget, "OnMouseDown");
+			}
+			else if (Input.GetMouseButton(0))
+				Send(mouseTarget, "OnMouseDrag");
+			else if (Input.GetMouseButtonUp(0))
+			{
+				Send(mouseTarget, "OnMouseUp");
+				mouseTarget = null;
+			}
+		}
+
+		static void Send(GameObject target, string message)
+		{
+			if (target != null)
+				foreach (Component component in target.components.ToArray())
+					if (component is MonoBehaviour && Alive((Behaviour)component) && ((Behaviour)component).started)
+						Call(component, message);
 		}
 
 		// Application.Quit, or the player closing the game.
