@@ -287,6 +287,14 @@ public class Player
 		if (obelisk != null && obelisk.obeliskManager != null)
 			Print("obelisk: big window " + obelisk.obeliskManager.GetBigWindowPanel() + ", slider window " + obelisk.obeliskManager.GetSliderWindowPanel()
 				+ ", cubby " + obelisk.obeliskManager.CubbyX + "," + obelisk.obeliskManager.CubbyY);
+		// outside the chapters, the colours the code gave the scene's objects
+		if (chapter == null)
+			foreach (Renderer renderer in UnityEngine.Object.FindObjectsOfType<Renderer>())
+				if (renderer.material != null && renderer.material.color != Color.white)
+					Print("colour of " + renderer.name + ": " + renderer.material.color);
+		if (chapter == null)
+			foreach (Light light in UnityEngine.Object.FindObjectsOfType<Light>())
+				Print("light " + light.name + ": " + light.color);
 		Chapter_5 dock = chapter as Chapter_5;
 		if (dock != null)
 			Print("pirate ship at " + dock.pirateShip.transform.position + " heading " + dock.pirateShip.transform.eulerAngles.y.ToString("0", CultureInfo.InvariantCulture)
