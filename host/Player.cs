@@ -295,6 +295,11 @@ public class Player
 		if (chapter == null)
 			foreach (Light light in UnityEngine.Object.FindObjectsOfType<Light>())
 				Print("light " + light.name + ": " + light.color);
+		// in the scene of a script that only a scene attaches, where its pieces are
+		if (chapter == null && typeof(Chapter).Assembly.GetType(Application.loadedLevelName) != null)
+			foreach (GameObject go in StandIn.objects.Where(go => go.activeInHierarchy && go.name != Application.loadedLevelName
+				&& go.GetComponents<MonoBehaviour>().Any(c => c.GetType().Assembly == typeof(Chapter).Assembly)))
+				Print(go.name + " at " + go.transform.position + ", turned " + go.transform.eulerAngles);
 		Chapter_5 dock = chapter as Chapter_5;
 		if (dock != null)
 			Print("pirate ship at " + dock.pirateShip.transform.position + " heading " + dock.pirateShip.transform.eulerAngles.y.ToString("0", CultureInfo.InvariantCulture)

@@ -1,4 +1,5 @@
-// Part of the plain stand-in for the Unity engine: Camera (perspective projection by the real math; it renders nothing).
+// Part of the plain stand-in for the Unity engine: Camera (perspective or orthographic projection by the real math; it renders
+// nothing).
 using System.Linq;
 
 namespace UnityEngine
@@ -14,6 +15,8 @@ namespace UnityEngine
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0, 0, 1, 1);
+		public bool orthographic;
+		public float orthographicSize = 5f;
 
 		public static Camera main
 		{
@@ -53,6 +56,8 @@ namespace UnityEngine
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			if (orthographic)
+				return new Vector3(0.5f + local.x / (orthographicSize * aspect) * 0.5f, 0.5f + local.y / orthographicSize * 0.5f, local.z);
 			float halfHeight = (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			float halfWidth = halfHeight * aspect;
 			return new Vector3(0.5f + local.x / (local.z * halfWidth) * 0.5f, 0.5f + local.y / (local.z * halfHeight) * 0.5f, local.z);
@@ -77,6 +82,8 @@ namespace UnityEngine
 
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
+			if (orthographic)
+				return transform.position + transform.rotation * new Vector3((position.x - 0.5f) * 2 * orthographicSize * aspect, (position.y - 0.5f) * 2 * orthographicSize, position.z);
 			Ray ray = ViewportPointToRay(position);
 			Vector3 forward = transform.forward;
 			float along = Vector3.Dot(ray.direction, forward);
@@ -90,6 +97,8 @@ namespace UnityEngine
 
 		public Ray ViewportPointToRay(Vector3 position)
 		{
+			if (orthographic)
+				return new Ray(ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), transform.forward);
 			float halfHeight = (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			float halfWidth = halfHeight * aspect;
 			float x = (position.x - 0.5f) * 2;

@@ -105,7 +105,7 @@ public class Tsuro : MonoBehaviour
 
     public static void Log(GameObject go)
     {
-        correctRotations[rowDict[go]][colDict[go]] += 60;
+        correctRotations[rowDict[go]][colDict[go]] = (correctRotations[rowDict[go]][colDict[go]] + 60) % 360;
 
         string printString = "static int[][] correctRotations = new int[][] {\n";
         for (int i = 0; i < correctRotations.Length; i++)
