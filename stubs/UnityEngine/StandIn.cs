@@ -425,6 +425,9 @@ namespace UnityEngine
 					if (t == typeof(Component) || t == typeof(Behaviour))
 						continue;
 					object value = field.GetValue(from);
+					// the copy has arrays of its own (a renderer's materials), as Unity's copy has
+					if (value is Array)
+						value = ((Array)value).Clone();
 					object mapped;
 					if (value != null && map.TryGetValue(value, out mapped))
 						value = mapped;
