@@ -299,6 +299,10 @@ public class Player
 		if (dock != null)
 			Print("pirate ship at " + dock.pirateShip.transform.position + " heading " + dock.pirateShip.transform.eulerAngles.y.ToString("0", CultureInfo.InvariantCulture)
 				+ ", searchlights " + dock.pirateShip.GetComponentInChildren<Searchlights>().transform.eulerAngles);
+		// the hinge simulation's plugs, and their wires' last segments (the child before the plug)
+		if (UnityEngine.Object.FindObjectOfType<zK_HingeSimulation>() != null)
+			foreach (Rigidbody plug in UnityEngine.Object.FindObjectsOfType<Rigidbody>())
+				Print("plug at " + plug.position.ToString("F2") + ", its wire's last segment at " + plug.transform.parent.GetChild(plug.transform.parent.childCount - 2).position.ToString("F2"));
 		foreach (AudioSource audio in UnityEngine.Object.FindObjectsOfType<AudioSource>())
 			if (audio.isPlaying)
 				Print("playing " + audio.clip.name + " at volume " + audio.volume.ToString("0.###", CultureInfo.InvariantCulture));
