@@ -87,7 +87,8 @@ namespace UnityEngine
 			Ray ray = ViewportPointToRay(position);
 			Vector3 forward = transform.forward;
 			float along = Vector3.Dot(ray.direction, forward);
-			return ray.origin + ray.direction * (position.z / along);
+			// z is the distance from the camera's plane
+			return transform.position + ray.direction * (position.z / along);
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 position)
