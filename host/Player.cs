@@ -295,6 +295,8 @@ public class Player
 		if (chapter == null)
 			foreach (Light light in UnityEngine.Object.FindObjectsOfType<Light>())
 				Print("light " + light.name + ": " + light.color);
+		if (UnityEngine.Object.FindObjectOfType<Planets>() != null)
+			Print("bullets at: " + string.Join(", ", StandIn.objects.Where(go => go.name == "Bullet(Clone)").Select(go => go.transform.position)));
 		Chapter_5 dock = chapter as Chapter_5;
 		if (dock != null)
 			Print("pirate ship at " + dock.pirateShip.transform.position + " heading " + dock.pirateShip.transform.eulerAngles.y.ToString("0", CultureInfo.InvariantCulture)
