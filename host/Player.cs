@@ -300,6 +300,8 @@ public class Player
 			foreach (GameObject go in StandIn.objects.Where(go => go.activeInHierarchy && go.name != Application.loadedLevelName
 				&& go.GetComponents<MonoBehaviour>().Any(c => c.GetType().Assembly == typeof(Chapter).Assembly)))
 				Print(go.name + " at " + go.transform.position + ", turned " + go.transform.eulerAngles);
+		if (UnityEngine.Object.FindObjectOfType<Planets>() != null)
+			Print("bullets at: " + string.Join(", ", StandIn.objects.Where(go => go.name == "Bullet(Clone)").Select(go => go.transform.position)));
 		Chapter_5 dock = chapter as Chapter_5;
 		if (dock != null)
 			Print("pirate ship at " + dock.pirateShip.transform.position + " heading " + dock.pirateShip.transform.eulerAngles.y.ToString("0", CultureInfo.InvariantCulture)
