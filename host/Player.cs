@@ -289,12 +289,13 @@ public class Player
 				+ ", cubby " + obelisk.obeliskManager.CubbyX + "," + obelisk.obeliskManager.CubbyY);
 		// outside the chapters, the colours the code gave the scene's objects
 		if (chapter == null)
+		{
 			foreach (Renderer renderer in UnityEngine.Object.FindObjectsOfType<Renderer>())
 				if (renderer.material != null && renderer.material.color != Color.white)
 					Print("colour of " + renderer.name + ": " + renderer.material.color);
-		if (chapter == null)
 			foreach (Light light in UnityEngine.Object.FindObjectsOfType<Light>())
 				Print("light " + light.name + ": " + light.color);
+		}
 		// in the scene of a script that only a scene attaches, where its pieces are
 		if (chapter == null && typeof(Chapter).Assembly.GetType(Application.loadedLevelName) != null)
 			foreach (GameObject go in StandIn.objects.Where(go => go.activeInHierarchy && go.name != Application.loadedLevelName
