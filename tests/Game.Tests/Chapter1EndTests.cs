@@ -23,7 +23,7 @@ public class Chapter1EndTests
 	// The three rings turned back to 0 (from 60°, 150° and 250°), then the controller taken.
 	static readonly string[] controller =
 	{
-		"circle rings0 -72", "wait 2", "circle rings1 -160", "wait 2", "circle rings2 114", "wait 4",
+		"circle rings0 -72", "wait 2", "circle rings1 -160", "wait 2", "circle rings2 128", "wait 4",
 		"doubletap \"ControllerPuzzle View\"", "wait 2", "tap controller", "wait 3", "pinch", "wait 2",
 	};
 
@@ -63,11 +63,13 @@ public class Chapter1EndTests
 	}
 
 	[Fact]
-	public void TheCrankTurnedThreeTimesStartsTheEngineOneTurnDoesNot()
+	public void TheCrankTurnedThreeTimesStartsTheEngineOneTurnDoesNotAndTheCrankWaitsForThePanel()
 	{
-		using (Play play = Played(new Play("Chapter 1"), panel))
+		using (Play play = Played(new Play("Chapter 1")))
 		{
-			play.Do(engine.Take(10).ToArray());
+			play.Do(panel.Take(2).ToArray()).Do("tap EngineCrank", "wait 3");
+			Assert.False(play.OnScreen("EngineCrank"));
+			play.Do(panel.Skip(2).ToArray()).Do(engine.Take(10).ToArray());
 			Assert.False(Puzzle<EngineAccessPuzzle>().Solved());
 			play.Do(engine.Skip(10).ToArray());
 			Assert.True(Puzzle<EngineAccessPuzzle>().Done());
@@ -76,13 +78,13 @@ public class Chapter1EndTests
 	}
 
 	[Fact]
-	public void TheRingsTurnedToZeroSolveTheControllerWhichOpensAndClosesFromItsSlot()
+	public void TheRingsTurnedToZeroSolveTheControllerWhichOpensAndClosesFromItsSlotEvenWhenItIsTakenFirst()
 	{
 		using (Play play = Played(new Play("Chapter 1"), panel, engine))
 		{
-			play.Do(controller.Take(4).ToArray());
+			play.Do("tap controller", "wait 3").Do(controller.Take(4).ToArray());
 			Assert.False(Puzzle<ControllerPuzzle>().Solved());
-			play.Do(controller.Skip(4).ToArray());
+			play.Do(controller.Skip(4).Take(2).ToArray());
 			Assert.True(Puzzle<ControllerPuzzle>().Done());
 			play.Do("tap Controller_small", "wait 2");
 			Assert.True(play.OnScreen("VelveRio_wLines"));

@@ -87,7 +87,7 @@ public class Chapter1Tests
 			play.Do("doubletap tableCollider", "wait 3");
 			Assert.True(Puzzle<RockingChairPuzzle>().Done());
 			Assert.Equal("tableCameraView", CameraViewManager.instance.currentCameraView.name);
-			Assert.Equal(Position("droneTableLocation").z, Position("Drone").z, 3);
+			Assert.True(Position("droneTableLocation") == Position("Drone"));
 		}
 	}
 

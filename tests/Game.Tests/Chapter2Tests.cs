@@ -73,16 +73,16 @@ public class Chapter2Tests
 	}
 
 	[Fact]
-	public void EachOfThePyramidsSixButtonsTappedOnceSolvesIt()
+	public void EachOfThePyramidsSixButtonsTappedOnceInAnyOrderSolvesIt()
 	{
 		using (Play play = new Play("Chapter 2"))
 		{
 			play.Do(toObelisk).Do("doubletap \"ButtonPyramidPuzzle View\"", "wait 3");
 			string[] buttons = { "Pyramid_Puzzle_Door/Button_000", "Pyramid_Puzzle_Door/Button_001", "Pyramid_Puzzle_Door/Button_002",
 				"RotoscopePuzzle1/Button_003", "RotoscopePuzzle1/Button_004", "RotoscopePuzzle1/Button_005" };
-			play.Do(buttons.Take(5).SelectMany(button => new[] { "tap " + button, "wait 1" }).ToArray());
+			play.Do(new[] { 5, 1, 4, 2, 3 }.SelectMany(i => new[] { "tap " + buttons[i], "wait 1" }).ToArray());
 			Assert.False(Puzzle<ButtonPyramidPuzzle>().Solved());
-			play.Do("tap " + buttons[5], "wait 3");
+			play.Do("tap " + buttons[0], "wait 3");
 			Assert.True(Puzzle<ButtonPyramidPuzzle>().Solved());
 		}
 	}
