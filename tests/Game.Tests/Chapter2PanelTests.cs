@@ -156,7 +156,15 @@ public class Chapter2PanelTests
 		using (Play play = new Play("Chapter 2"))
 		{
 			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack).Do(octagon).Do(EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do(roverKey).Do(personKey)
-				.Do(roverCamButtons).Do(roverCamDials.Take(4).ToArray());
+				.Do(roverCamButtons);
+			// each button, pressed, turns the rover's camera to its glyph
+			foreach (int i in new[] { 0, 1, 2 })
+			{
+				play.Do("tap RoverCamButton_00" + i, "wait 3");
+				Vector3 glyph = Object.FindObjectOfType<Chapter_2>().obeliskManager.glyphs[new[] { 2, 9, 4 }[i]].transform.position;
+				Assert.Equal(0f, Vector3.Angle(Controller.roverCam.transform.forward, glyph - Controller.roverCam.transform.position), 0);
+			}
+			play.Do(roverCamDials.Take(4).ToArray());
 			Assert.False(Puzzle<ObeliskRoverCamPuzzle>().Solved());
 			play.Do(roverCamDials.Skip(4).ToArray());
 			Assert.True(Puzzle<ObeliskRoverCamPuzzle>().Solved());
