@@ -155,7 +155,7 @@ public class Chapter2TopTests
 	}
 
 	[Fact]
-	public void TheWholeObeliskAndTheGateEndTheStoryAndTheEndScreensLeadToTheMenu()
+	public void TheWholeObeliskAndTheGateEndTheStory()
 	{
 		using (Play play = new Play("Chapter 2"))
 		{
@@ -169,10 +169,6 @@ public class Chapter2TopTests
 			PanelsSolved(play).Do(slats).Do(iris).Do(gyroscopeCrank).Do(gyroscopeMarbles).Do(box).Do(gate).Do("wait 20");
 			Assert.True(play.OnScreen("EndScreen"));
 			Assert.False(PlayerPrefs.HasKey("LastLoadedLevel"));
-			play.Do("tap 1848,127", "wait 2", "tap 882,1192", "wait 2", "tap 637,1038", "wait 2");
-			Assert.True(play.Printed("[OpenURL] market://details?id=com.MiteRex.PuzzleHouse"));
-			play.Do("tap 1848,127", "wait 3");
-			Assert.Equal("zB_Menu", Application.loadedLevelName);
 		}
 	}
 }

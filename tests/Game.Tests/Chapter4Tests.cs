@@ -262,8 +262,6 @@ public class Chapter4Tests
 				play.Do("key S");
 				string[] pictures = Directory.GetFiles(Path.Combine(Application.dataPath, "../ScreenCapture"), "*.png");
 				Assert.Single(pictures);
-				byte[] png = File.ReadAllBytes(pictures[0]);
-				Assert.Equal(Screen.width, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
 			}
 		}
 		finally

@@ -37,10 +37,6 @@ public class ObeliskManager
 	Animate cubbyAnimation = new Animate();
 	Vector3 obeliskCenter;
 
-	public ObeliskManager()
-	{
-	}
-
 	public void Start()
 	{
 		obeliskCenter = Utilities.LoadGameObject("Obelisk Base").transform.position;
