@@ -143,9 +143,9 @@ public class Chapter2PanelTests
 			Assert.False(Puzzle<ObeliskRoverKeyPuzzle>().GetRotatingGemDoorOpen());
 			play.Do(roverKey.Skip(15).ToArray());
 			Assert.True(Puzzle<ObeliskRoverKeyPuzzle>().Solved());
-			play.Do(personKey.Take(12).ToArray());
+			play.Do(personKey.Take(6).ToArray()).Do("drag PersonKeyPuzzle/Slider_Frame 200,700", "wait 2");
 			Assert.False(Puzzle<ObeliskPersonKeyPuzzle>().Solved());
-			play.Do(personKey.Skip(12).ToArray());
+			play.Do(personKey.Skip(6).ToArray());
 			Assert.True(Puzzle<ObeliskPersonKeyPuzzle>().Solved());
 		}
 	}

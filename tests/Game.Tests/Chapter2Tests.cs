@@ -163,7 +163,9 @@ public class Chapter2Tests
 	{
 		using (Play play = new Play("Chapter 2"))
 		{
-			play.Do(toObelisk).Do(pyramid).Do(levitatingCubes).Do(pneumatic.Take(6).ToArray()).Do("drag Gem_Blue \"Gem_Holder/Gem Correct Location\"", "wait 3");
+			play.Do(toObelisk).Do(pyramid).Do(levitatingCubes.Take(2).ToArray()).Do("tap 814,1030", "wait 3");
+			Assert.False(play.OnScreen("Gem_Blue"));
+			play.Do(levitatingCubes.Skip(2).ToArray()).Do(pneumatic.Take(6).ToArray()).Do("drag Gem_Blue \"Gem_Holder/Gem Correct Location\"", "wait 3");
 			Assert.False(Puzzle<PneumaticPuzzle>().Solved());
 			play.Do(pneumatic.Skip(6).ToArray());
 			Assert.True(Puzzle<PneumaticPuzzle>().Solved());
