@@ -37,7 +37,7 @@ public static class Program
 			{
 				player.Run(line);
 			}
-			catch (ArgumentException e)
+			catch (Exception e) when (e is ArgumentException || e is FormatException)
 			{
 				Console.WriteLine("? " + e.Message);
 			}

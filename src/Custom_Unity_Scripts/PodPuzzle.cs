@@ -151,7 +151,7 @@ public class PodPuzzle : Puzzle
 
 				//position animation contains a delay so that the wedge is rotated back to its original rotation before moving ('winding up')
 				//no need to animate back along the same path because they should be in the door bay anyways
-				Animate wedgeDownAnimation = new Animate(podDoors[bayIndex].transform.GetChild(wedgeIndex).gameObject, doorWedgePositionAnimationPeriod, doorWedgeRotationAnimationPeriod);
+				Animate wedgeDownAnimation = new Animate(podDoors[bayIndex].transform.GetChild(wedgeIndex).gameObject, doorWedgePositionAnimationPeriod, wedgeAnimationDelay + wedgeAnimationPeriod);
 				wedgeDownAnimation.SetPositionOffset(Vector3.down * wedgeTranslations[wedgeIndex]);
 				closeLipAnimation.AddChild(wedgeDownAnimation);
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -68,26 +69,38 @@ public class Chapter1Tests
 			.Do("drag Fan_Big \"brokenFan Correct Location\"", "wait 3", "drag Fan_Small \"fans1 Correct Location\"", "wait 25");
 	}
 
+	// The drone's recorded flight is read alike on a device whose numbers have a decimal comma.
 	[Fact]
 	public void TheDroneCrashesAndADoubleTapOnTheTableSolvesTheRockingChair()
 	{
-		using (Play play = new Play("Chapter 1"))
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
 		{
-			play.Do("wait 3", "tap Binoc", "wait 1");
-			Assert.True(play.OnScreen("Binoculars_005"));
-			play.Do("tap 1000,700", "wait 1");
-			Assert.False(play.OnScreen("Binoculars_005"));
-			play.Do("wait 38");
-			Assert.True(play.OnScreen("double tap"));
-			float chocolate = Position("Chocloate").y;
-			play.Do("tap \"x, red\"", "tap \"x, red\"", "tap Mug_pivot", "wait 2");
-			Assert.False(play.OnScreen("double tap"));
-			Assert.True(Position("Chocloate").y < chocolate);
-			Assert.False(Puzzle<RockingChairPuzzle>().Solved());
-			play.Do("doubletap tableCollider", "wait 3");
-			Assert.True(Puzzle<RockingChairPuzzle>().Done());
-			Assert.Equal("tableCameraView", CameraViewManager.instance.currentCameraView.name);
-			Assert.True(Position("droneTableLocation") == Position("Drone"));
+			using (Play play = new Play("Chapter 1"))
+			{
+				play.Do("wait 3", "tap Binoc", "wait 1");
+				Assert.True(play.OnScreen("Binoculars_005"));
+				play.Do("tap 1000,700", "wait 1");
+				Assert.False(play.OnScreen("Binoculars_005"));
+				play.Do("wait 38");
+				Assert.True(play.OnScreen("double tap"));
+				GameObject sparks = Object.FindObjectOfType<zK_DroneSmoke>().sparks;
+				Assert.True(sparks.activeSelf && sparks.GetComponent<ParticleEmitter>().enabled);
+				float chocolate = Position("Chocloate").y;
+				play.Do("tap \"x, red\"", "tap \"x, red\"", "tap Mug_pivot", "wait 2");
+				Assert.False(play.OnScreen("double tap"));
+				Assert.True(Position("Chocloate").y < chocolate);
+				Assert.False(Puzzle<RockingChairPuzzle>().Solved());
+				play.Do("doubletap tableCollider", "wait 3");
+				Assert.True(Puzzle<RockingChairPuzzle>().Done());
+				Assert.Equal("tableCameraView", CameraViewManager.instance.currentCameraView.name);
+				Assert.True(Position("droneTableLocation") == Position("Drone"));
+			}
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 
@@ -146,6 +159,13 @@ public class Chapter1Tests
 			play.Do(eyePlacement.Skip(12).ToArray());
 			Assert.True(Puzzle<EyePlacementPuzzle>().Solved());
 		}
+		// the face turned before the broken eye is in: the small gear's light turns green, the broken eye's gear has none yet
+		using (Play play = new Play("Chapter 1"))
+		{
+			FansPlaced(play).Do(eyeAssembly).Do(eyePlacement.Take(10).ToArray()).Do(eyePlacement.Skip(12).ToArray());
+			Assert.True(EyeGearLights.Small.g > 0.9f);
+			Assert.False(Puzzle<EyePlacementPuzzle>().Solved());
+		}
 	}
 
 	[Fact]
@@ -170,5 +190,14 @@ public class Chapter1Tests
 			Assert.Equal(Position("droneTableLocation"), Position("Drone"));
 		}
 		File.Delete(prefs);
+	}
+}
+
+// The drone eye's gear lights as the lighting interface coloured them: the small gear's light.
+class EyeGearLights : aldaNor_LightingInterface
+{
+	internal static Color Small
+	{
+		get { return material_GearLight0.color; }
 	}
 }

@@ -113,7 +113,10 @@ public class Chapter2PanelTests
 	{
 		using (Play play = new Play("Chapter 2"))
 		{
-			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack.Take(14).ToArray());
+			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack.Take(12).ToArray());
+			// the traced pattern stays green when the finger is lifted (cell 3 is the model's material 11)
+			Assert.Equal(Color.green, GameObject.Find("RuzzlePuzzle2Game").renderer.materials[11].color);
+			play.Do(ruzzleHack.Skip(12).Take(2).ToArray());
 			Assert.False(Puzzle<ObeliskRuzzleHackPuzzle>().Solved());
 			play.Do(ruzzleHack.Skip(14).ToArray());
 			Assert.True(Puzzle<ObeliskRuzzleHackPuzzle>().Solved());

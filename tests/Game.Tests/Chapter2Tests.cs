@@ -44,8 +44,8 @@ public class Chapter2Tests
 		"doubletap \"LevitatingCubesPuzzle View\"", "wait 3", "drag LevCubesKey \"LevCubes_Key Correct Location\"", "wait 3",
 		"circle LevCubes_KeyHole 140 LevCubes_Key", "wait 3", "drag LevCubes_Panel/LevCube_Slider_000 900,1400", "wait 4",
 		"drag LevCubes_Panel/LevCube_Slider_001 100,700", "wait 4", "drag LevCubes_Panel/LevCube_Slider_002 1900,700", "wait 4",
-		"drag LevCube_000 1399,839", "wait 3", "drag LevCube_001 802,940", "wait 3", "drag LevCube_001 666,838", "wait 3",
-		"drag LevCube_002 1024,938", "wait 3", "drag LevCube_002 888,836", "wait 8",
+		"drag LevCube_000 1480,839", "wait 3", "drag LevCube_001 802,1170", "wait 3", "drag LevCube_001 355,838", "wait 3",
+		"drag LevCube_002 1024,1170", "wait 3", "drag LevCube_002 578,836", "wait 8",
 	};
 
 	// The blue gem taken from the vacuum tube, the gem door turned twice, the gem dropped.

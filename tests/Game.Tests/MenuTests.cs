@@ -25,6 +25,18 @@ public class MenuTests
 			Assert.Equal("zB_Menu", Application.loadedLevelName);
 			Assert.Equal(new[] { "NewGame", "Settings", "Credits" }, MenuButtons());
 		}
+		// the start's gesture script: a line with a bad number is reported, and the lines after it are played
+		string script = Path.GetTempFileName(), prefs = Path.GetTempFileName();
+		File.WriteAllLines(script, new[] { "wait soon", "wait 1.5", "quit" });
+		System.Environment.SetEnvironmentVariable("PUZZLEHOUSE_PREFS", prefs);
+		using (Play play = new Play(SceneBuilder.Boot))
+		{
+			Assert.Equal(0, Program.Main(new[] { script }));
+			Assert.True(play.Printed("[quit]"));
+		}
+		System.Environment.SetEnvironmentVariable("PUZZLEHOUSE_PREFS", null);
+		File.Delete(script);
+		File.Delete(prefs);
 	}
 
 	[Fact]

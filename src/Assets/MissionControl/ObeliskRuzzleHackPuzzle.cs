@@ -334,6 +334,7 @@ public class ObeliskRuzzleHackPuzzle : Puzzle {
                 TurnButtonGreen(button);
 
                 if (userPattern.Count == solvedPattern.Length) {
+                    dragging = false;
                     panelOpen = true;
                     openPanelAnimation.Start();
                 }

@@ -49,6 +49,7 @@ public class zK_DroneSmoke : MonoBehaviour
 		smokeScreenMaterial.SetColor("_Color", new Color(0,0,0,0));
 		
 		// Reset the color animation in case we replay
+		droneSmoke.SetActive(true);
 		if (initialSmokeColors == null) {
 			initialSmokeColors = droneSmoke.GetComponent<ParticleAnimator>().colorAnimation;
 		} else {
@@ -98,6 +99,9 @@ public class zK_DroneSmoke : MonoBehaviour
 				droneState = DroneState.Crashed;
 				startTime = TimeHelper.time;
 				// Set spark shower settings, ignition
+				sparks.SetActive(true);
+				sparksEmmitter.enabled = true;
+				sparksEmmitter.emit = true;
 				sparksEmmitter.maxEnergy = 2.0f;
 				sparkMaterial.SetColor("_TintColor", new Color32(255, 114, 48, 230));
 				sparkState = SparkState.Sparking;

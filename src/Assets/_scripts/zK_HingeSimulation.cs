@@ -99,7 +99,7 @@ public class zK_HingeSimulation : MonoBehaviour
 					target.x = -Mathf.Abs(target.x);
 					target.z = zOffsets[i];
 					wires[i].rbPlug.MovePosition(target);
-					initWithRandomTarget = false;
+					movingToInitialTarget = true;
 				}
 				else
 				{
@@ -113,6 +113,7 @@ public class zK_HingeSimulation : MonoBehaviour
 					}
 				}
 			}
+			initWithRandomTarget = false;
 		}
 		
 		// Mouse logic

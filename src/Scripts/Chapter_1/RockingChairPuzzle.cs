@@ -343,16 +343,16 @@ public class RockingChairPuzzle : Puzzle {
 		}
 		
 		for (int i = 0; i < COUNT * SIZE_OF_POSITION; i = i + SIZE_OF_POSITION) {
-			float x = System.Convert.ToSingle(positionsArray[i]);
-			float y = System.Convert.ToSingle(positionsArray[i+1]);
-			float z = System.Convert.ToSingle(positionsArray[i+2]);
+			float x = System.Convert.ToSingle(positionsArray[i], System.Globalization.CultureInfo.InvariantCulture);
+			float y = System.Convert.ToSingle(positionsArray[i+1], System.Globalization.CultureInfo.InvariantCulture);
+			float z = System.Convert.ToSingle(positionsArray[i+2], System.Globalization.CultureInfo.InvariantCulture);
 			positionsList.Add(new Vector3(x, y, z));
 		}
 		for (int i = 0; i < COUNT * SIZE_OF_ROTATION; i = i + SIZE_OF_ROTATION) {
-			float x = System.Convert.ToSingle(rotationsArray[i]);
-			float y = System.Convert.ToSingle(rotationsArray[i+1]);
-			float z = System.Convert.ToSingle(rotationsArray[i+2]);
-			float w = System.Convert.ToSingle(rotationsArray[i+3]);
+			float x = System.Convert.ToSingle(rotationsArray[i], System.Globalization.CultureInfo.InvariantCulture);
+			float y = System.Convert.ToSingle(rotationsArray[i+1], System.Globalization.CultureInfo.InvariantCulture);
+			float z = System.Convert.ToSingle(rotationsArray[i+2], System.Globalization.CultureInfo.InvariantCulture);
+			float w = System.Convert.ToSingle(rotationsArray[i+3], System.Globalization.CultureInfo.InvariantCulture);
 			rotationsList.Add(new Quaternion(x, y, z, w));
 		}
 	}

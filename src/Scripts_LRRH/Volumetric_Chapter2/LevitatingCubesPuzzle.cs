@@ -328,7 +328,7 @@ public class LevitatingCubesPuzzle : Puzzle
                     }
                 }
 
-                if(axisOfSpin != UnityEngine.Vector3.zero)
+                if(axisOfSpin != UnityEngine.Vector3.zero && i == spinningIndex)
                 {
                     float screenFractionOfRotation = 0f;
                     if(axisOfSpin == UnityEngine.Vector3.up)

@@ -20,7 +20,7 @@ public class Searchlights : MonoBehaviour
 
     void InitRandomWalk ()
     {
-        int nextQuadrant = Random.Range(0, 3);
+        int nextQuadrant = Random.Range(0, 4);
         if(nextQuadrant == this.quadrant) nextQuadrant = (nextQuadrant + 1) % 4;
         this.quadrant = nextQuadrant;
         startAngles = transform.rotation;

@@ -359,5 +359,5 @@ public class EyePlacementPuzzle : Puzzle {
 	}
 }
 
-// The drone eye's gears, smallest first; each has a gear light (aldaNor_LightingInterface)
-public enum Gears { Small, Middle, Medium, Large }
+// The drone eye's gears in the puzzle's order (largest first, the middle gear last); each has a gear light (aldaNor_LightingInterface)
+public enum Gears { Large, Medium, Small, Middle }

@@ -330,7 +330,8 @@ public class RockRingPanelPuzzle : Puzzle
         for (int i = 0; i < numLowerPetals; ++i)
         {
             lowerPetals[i].transform.Rotate(openingRotation);
-            lowerPetals[i].transform.Translate(upperPetalOpeningTranslation);
+            worldTranslationDirection = -lowerPetals[i].transform.up;
+            lowerPetals[i].transform.Translate(Vector3.down * worldTranslationOffset);
 
             lowerPetals[i].transform.Rotate(lowerPetalOpeningRotation * ((i == 0) ? -1 : +1));
         }
@@ -450,7 +451,7 @@ public class RockRingPanelPuzzle : Puzzle
 
     private void SetRockOpen()
     {
-        Vector3 rotation = Vector3.right * 170;
+        Vector3 rotation = Vector3.right * maxHingeAngle;
         hinge.transform.Rotate(rotation);
         rock.transform.Rotate(-rotation);
     }

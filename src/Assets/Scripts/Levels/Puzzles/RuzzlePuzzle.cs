@@ -72,7 +72,7 @@ public class RuzzlePuzzle : Puzzle
 		buttonHelper.Load();
 		if (panelOpen = SavedGame.Get(this, "panelOpen", false))
 		{
-			rail.transform.localPosition = railEjectPosition;
+			rail.transform.localPosition = railEjectPosition / 2.0f;
 			panel.transform.localEulerAngles = panelRotation;
 			panelPlane = new Plane(-panel.transform.forward, panel.transform.position);
 		}

@@ -477,7 +477,8 @@ public class aldaNor_LightingInterface : MonoBehaviour
 
 
 		// as long as the lights are not the plain gray, draw the overlay meshes on top of them
-		if (material_GearLight0.color.r != 0.5f || material_GearPanelLight0.color.r != 0.5f)
+		if (material_GearLight0.color.r != 0.5f || material_GearPanelLight0.color.r != 0.5f || material_GearLight1.color.r != 0.5f || material_GearPanelLight1.color.r != 0.5f
+		    || material_GearLight2.color.r != 0.5f || material_GearPanelLight2.color.r != 0.5f || material_GearLight3.color.r != 0.5f || material_GearPanelLight3.color.r != 0.5f)
 		{
 			if (meshEyeLightOverlay == null) { meshEyeLightOverlay = CreateQuadMesh(); }
 
