@@ -144,9 +144,9 @@ public class ChapterGuiScreens
 			}
 			else if (currentScreen == ScreenId.Credits)
 			{
-				if (backIconRect.Contains(IM.guiPosition))
+				if (backIconRect.Contains(IM.guiPosition) && previousScreen != ScreenId.LovedTheGame && previousScreen != ScreenId.RateTheGame)
 					TransitionTo (previousScreen);
-				else if (forwardIconRect.Contains(IM.guiPosition))
+				else if (forwardIconRect.Contains(IM.guiPosition) && (previousScreen == ScreenId.LovedTheGame || previousScreen == ScreenId.RateTheGame))
 					TransitionTo(ScreenId.Stop);
 			}
 			else if (currentScreen == ScreenId.ToBeContinued)

@@ -185,6 +185,8 @@ public static class Journal
 			cheater = !cheater;
 			if(cheater)
 				journalApi.SetLastSheetThatCanBeTurned(journalApi.numPages-1);
+			else
+				journalApi.SetLastSheetThatCanBeTurned(lastAllowedPage);
 		}
 
 		//Disable journal dragging if other code wants exclusive input rights

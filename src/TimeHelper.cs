@@ -29,6 +29,10 @@ public static class TimeHelper
 	
 	public static void Pause(bool pause)
 	{
+		if(paused == pause)
+		{
+			return;
+		}
 		paused = pause;
 		
 		if(paused)

@@ -110,7 +110,7 @@ public class AudioManager : MonoBehaviour {
   }
 
   public void SetTempVolume(float _volume) {
-    if (soundtrackEnabled) {
+    if (soundtrackEnabled && currentSoundtrack >= 0) {
       soundtracks[currentSoundtrack].volume = _volume;
     }
   }
@@ -130,7 +130,7 @@ public class AudioManager : MonoBehaviour {
     this.playingSoundtrack = _playingSoundtrack;
     if (currentSoundtrack >= 0) {
       if (this.playingSoundtrack && soundtrackEnabled) {
-        soundtracks[currentSoundtrack].volume = soundtrackBuildTime > 0 ? 0f : soundtrackVolume;
+        soundtracks[currentSoundtrack].volume = _soundtrackBuildTime > 0 ? 0f : soundtrackVolume;
         soundtrackStartTime = TimeHelper.time;
         this.soundtrackBuildTime = _soundtrackBuildTime;
         this.soundtrackDelay = _soundtrackDelay;
@@ -190,8 +190,8 @@ public class AudioManager : MonoBehaviour {
   }
 
   public void Play(AudioSource sfx, UpdateDelegate updateCallback, bool play, float customVolume, float buildTime) {
-    if (sfx == null) { Debug.Log("No sound effect found"); }
-    if (!soundEffectsEnabled) {
+    if (sfx == null) { Debug.Log("No sound effect found"); return; }
+    if (!soundEffectsEnabled && play) {
       return;
     }
 
@@ -260,11 +260,11 @@ public class AudioManager : MonoBehaviour {
   public void DoUpdate() {
     float soundtrackElapsed = TimeHelper.time - soundtrackStartTime;
 
-    if (soundtrackEnabled && playingSoundtrack) {
+    if (soundtrackEnabled && playingSoundtrack && currentSoundtrack >= 0) {
       if (delayingSoundtrack && soundtrackElapsed > soundtrackDelay) {
         delayingSoundtrack = false;
         soundtracks[currentSoundtrack].Play();
-      } else if (!soundtracks[currentSoundtrack].isPlaying) {
+      } else if (!delayingSoundtrack && !soundtracks[currentSoundtrack].isPlaying) {
         currentSoundtrack = (currentSoundtrack + 1) % soundtracks.Length;
         soundtracks[currentSoundtrack].Play();
       }

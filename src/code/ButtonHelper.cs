@@ -151,6 +151,7 @@ public class ButtonHelper {
   }
 
   void PressButton(bool internallyTriggered) {
+    ejectedAnimation.Stop();
     stateChangeInternallyTriggered = internallyTriggered;
     SetState(State.Pressing);
     pressedAnimation.Translate(GetPressOffset());
@@ -163,6 +164,7 @@ public class ButtonHelper {
   }
 
   void EjectButton(bool internallyTriggered) {
+    pressedAnimation.Stop();
     stateChangeInternallyTriggered = internallyTriggered;
     SetState(State.Ejecting);
     ejectedAnimation.Translate(GetEjectOffset());

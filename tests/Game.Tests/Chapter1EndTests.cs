@@ -122,7 +122,10 @@ public class Chapter1EndTests
 			Assert.True(play.OnScreen("Page4"));
 			play.Do("tap \"x, red\"", "wait 2");
 			Assert.True(Puzzle<EndingPuzzle>().Solved());
+			float clock = TimeHelper.time;
 			play.Do("wait 25");
+			// the game's clock goes on into the next chapter
+			Assert.True(TimeHelper.time > clock);
 			Assert.True(play.Printed("[scene] Chapter Transition"));
 			Assert.Equal("Chapter 2", Application.loadedLevelName);
 			Assert.Equal(1, SavedGame.Get("LastLoadedLevel", 0));

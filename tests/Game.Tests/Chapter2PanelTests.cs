@@ -130,6 +130,9 @@ public class Chapter2PanelTests
 		{
 			play.Do(obeliskRaised).Do(fourKey).Do(ruzzleHack).Do(octagon);
 			Assert.Null(GameObject.Find("4-Key Puzzle"));
+			// a wrong button while the second is still going in: the second comes back all the way out
+			play.Do("tap ButtonHolder_001/Button_001", "wait 1", "tap ButtonHolder_002/Button_002", "tap ButtonHolder_004/Button_004", "wait 1");
+			Assert.Equal(0f, GameObject.Find("9-Button Puzzle/ButtonHolder_002/Button_002").transform.localPosition.z, 4);
 			play.Do(EightButtons(1, 2, 4)).Do(EightButtons(3, 4, 5, 6, 7, 8)).Do("wait 5");
 			Assert.False(Puzzle<ObeliskEightButtonPuzzle>().Solved());
 			play.Do(EightButtons(1, 2, 3, 4, 5, 6, 7, 8)).Do("wait 5");

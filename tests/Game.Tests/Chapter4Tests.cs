@@ -145,6 +145,9 @@ public class Chapter4Tests
 			play.Do("tap 637,1038", "wait 1.5");
 			Assert.True(play.Printed("[OpenURL] market://details?id=com.MiteRex.PuzzleHouse"));
 			Assert.True(play.OnScreen("Credits"));
+			// from the end screens only the forward arrow is drawn: a tap where the back arrow would be does nothing
+			play.Do("tap 200,127", "wait 1.5");
+			Assert.True(play.OnScreen("Credits"));
 			play.Do("tap 1848,127", "wait 1.5");
 			Assert.Equal("zB_Menu", Application.loadedLevelName);
 		}
@@ -172,6 +175,10 @@ public class Chapter4Tests
 			string saved = File.ReadAllLines(play.prefs).Single(l => l.StartsWith("f\tCurrentCameraTargetTheta\t")).Split('\t')[2];
 			Assert.Equal(Chapter().cameraController.theta, float.Parse(saved, System.Globalization.CultureInfo.InvariantCulture), 3);
 			play.Do("tap 1023,1142", "wait 1.5");
+			Assert.True(play.OnScreen("Credits"));
+			// from the pause screen only the back arrow is drawn: a tap where the forward arrow would be does nothing
+			play.Do("tap 1848,127", "wait 1.5");
+			Assert.Equal("Chapter 4", Application.loadedLevelName);
 			Assert.True(play.OnScreen("Credits"));
 			play.Do("tap 200,127", "wait 1.5");
 			Assert.True(play.OnScreen("PauseScreenIndieRes"));

@@ -59,7 +59,10 @@ public class MenuTests
 	{
 		using (Play play = new Play("zB_Menu"))
 		{
-			play.Do("wait 1.5");
+			// the fade-in waits half a second and fades for half a second
+			play.Do("wait 1.1");
+			Assert.True(GUIManager.fadeIn.done);
+			play.Do("wait 0.4");
 			float music = MusicVolume();
 			play.Do("tap MenuItem_NewGame", "wait 0.4");
 			Assert.True(SavedGame.Get("ResetChapter", false));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,9 @@ public class Play : IDisposable
 		IM.Reset();
 		IM.inputs.Clear();
 		IM.previousFingerId = InputData.noFingerId;
+		// the game's clock as a new launch has it
+		foreach (FieldInfo field in typeof(TimeHelper).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+			field.SetValue(null, Activator.CreateInstance(field.FieldType));
 		StandIn.Log = printed.Add;
 		Player.Print = printed.Add;
 		Program.Start(desktop, prefs, scene);

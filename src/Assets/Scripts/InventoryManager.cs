@@ -183,6 +183,7 @@ public class InventoryManager {
 		if(journalInInventory) {
 			if(journalInventoryItem == null) { // for best practices style, journal should have an ID and have been registered before we load
 				journalInventoryItem = new InventoryItem(InventoryItemId.Journal, null, Journal.icon);
+				journalInventoryItem.iconSmall = Journal.iconSmall;
 			}
 			journalInventoryItem.SetGuiRect(journalSlot);
 			journalInventoryItem.LoadIntoInventory();

@@ -45,7 +45,7 @@ public class ChapterList : GUIScreen {
             if (i != 0)
                 yValue += boxSpacing;//if we weren't the first iteration, add the space in between boxes.
 
-            GUI.BeginGroup(new Rect(0, yValue, viewWindow.width, yValue + chapterHeight));
+            GUI.BeginGroup(new Rect(0, yValue, viewWindow.width, chapterHeight));
             GUI.Box(new Rect(0, 0, viewWindow.width, chapterHeight), string.Empty);
             if (firstScene)
             {

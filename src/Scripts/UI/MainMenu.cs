@@ -16,13 +16,14 @@ public class MainMenu : GUIScreen {
         ResumeGame,
         Settings
     }
-    Rect screen = new Rect(0,0, Screen.width, Screen.height);
+    Rect screen;
     Texture[] buttons = new Texture[6];
     Rect[] buttonRects = { new Rect(200, 825, 0, 0), new Rect(200, 1150, 0, 0), new Rect(200, 847, 0, 0), new Rect(200, 1306, 0, 0), new Rect(200, 847, 0, 0), new Rect(200, 997, 0, 0) };
     System.Collections.Generic.List<MenuSelection> displayedButtons = new System.Collections.Generic.List<MenuSelection>();
 
     public void Start()
     {
+        screen = new Rect(0,0, Screen.width, Screen.height);
         background = Resources.Load<Texture>("UI/Templates/Title_NoMenu");
         scale = Utilities.GetAspectRatio(background.width, background.height, Screen.width, Screen.height);
         buttonOffset = new Vector2(Screen.width / 2 - (background.width * scale / 2f), Screen.height / 2 - (background.height * scale / 2f));

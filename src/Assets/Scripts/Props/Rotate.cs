@@ -124,6 +124,7 @@ public class Rotate
                         this.dragging = true;
                         this.startingOffset = Utilities.AngleSigned(point - this.gameObject.transform.position, - this.gameObject.transform.position, worldAxisOfRotation);
                     }
+                    else if(StoppedRotatingCallback != null) StoppedRotatingCallback(this);
                 }
             }
         }

@@ -180,6 +180,7 @@ public static class SavedGame
 
     public static void DeleteKey (string key)
     {
+        dirty = true;
         PlayerPrefs.DeleteKey(key);
     }
     

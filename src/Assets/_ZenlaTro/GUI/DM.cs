@@ -50,6 +50,10 @@ public class DM
         {
             guiStyle.fontSize = fontSize;
         }
+        else
+        {
+            guiStyle.fontSize = 0;
+        }
 		
 		Matrix4x4 oldMatrix = GUI.matrix;
 		GUI.matrix *= Matrix4x4.TRS( new Vector3(x, y, 0f), Quaternion.AngleAxis(rotation, Vector3.forward), Vector3.one);

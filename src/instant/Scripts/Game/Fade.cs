@@ -105,7 +105,7 @@ public class Fade
             }
             else
             {
-                fadeFractionDone = Mathf.Clamp01((timeNow - (startTime + waitDuration)) / (waitDuration + fadeDuration));
+                fadeFractionDone = Mathf.Clamp01((timeNow - (startTime + waitDuration)) / fadeDuration);
                 color.a = AnimationCurve.EaseInOut(0f, fadeStartFraction, 1f, fadeEndFraction).Evaluate(fadeFractionDone);
                 if (done == false && color.a == 0)
                 {

@@ -100,7 +100,7 @@ public class Functions
         if (x < 0.33333334f)
             return Mathf.Sin(3 * x * Mathf.PI - Mathf.PI / 2) / 2 + 0.5f;
         else if (x < 0.6666667f)
-            return -Mathf.Sin(3 * x * Mathf.PI + Mathf.PI);
+            return -Mathf.Sin(3 * x * Mathf.PI + Mathf.PI / 2);
         else
             return Mathf.Sin(3 * x * Mathf.PI - Mathf.PI / 2) / 2 - 0.5f;
     }

@@ -118,7 +118,7 @@ public class IM
 
 		//assigning the clicked objects for all the inputs
 		Camera currentCamera = Controller.GetPrimaryCamera ();
-		for (int i = 0; i < inputs.Count; i++) {
+		foreach (int i in inputs.Keys) {
 			//if the input is up and within the game area, assign the clicked object
 			bool inside = !Controller.Open || Controller.effectiveImageRect.Contains (inputs [i].guiPosition);
 			if (inputs [i].downThisFrame && inside) {

@@ -389,7 +389,7 @@ public class CameraViewManager : MonoBehaviour {
 	
 	public bool CurrentCameraViewIsOrIsChildOf(CameraViewId cameraViewId)
 	{
-		if(cameraViewId == CameraViewId.NotApplicable)
+		if(cameraViewId == CameraViewId.NotApplicable || GetCameraView(cameraViewId) == null)
 		{
 			return false;
 		}
