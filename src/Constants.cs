@@ -144,9 +144,9 @@ public class ChapterGuiScreens
 			}
 			else if (currentScreen == ScreenId.Credits)
 			{
-				if (backIconRect.Contains(IM.guiPosition) && previousScreen != ScreenId.LovedTheGame && previousScreen != ScreenId.RateTheGame)
+				if (backIconRect.Contains(IM.guiPosition) && !CreditsGoForward())
 					TransitionTo (previousScreen);
-				else if (forwardIconRect.Contains(IM.guiPosition) && (previousScreen == ScreenId.LovedTheGame || previousScreen == ScreenId.RateTheGame))
+				else if (forwardIconRect.Contains(IM.guiPosition) && CreditsGoForward())
 					TransitionTo(ScreenId.Stop);
 			}
 			else if (currentScreen == ScreenId.ToBeContinued)
@@ -308,11 +308,17 @@ public class ChapterGuiScreens
 		GUI.DrawTexture(stretchedScreen, currentTextures[(int) PauseTextures.Background], ScaleMode.StretchToFill, true, 0);
 	}
 	
+	// Credits reached from the end screens show the forward arrow, from the pause screen the back arrow
+	private bool CreditsGoForward()
+	{
+		return previousScreen == ScreenId.LovedTheGame || previousScreen == ScreenId.RateTheGame;
+	}
+	
 	private void DrawCreditsScreen()
 	{
 		GUI.DrawTexture(stretchedScreen, currentTextures[(int) CreditTextures.Background], ScaleMode.StretchToFill, true, 0);
 		
-		if (previousScreen == ScreenId.LovedTheGame || previousScreen == ScreenId.RateTheGame)
+		if (CreditsGoForward())
 			GUI.DrawTexture(forwardIconRect, forwardIconTexture, ScaleMode.ScaleToFit, true, 0);
 		else
 			GUI.DrawTexture(backIconRect, backIconTexture, ScaleMode.ScaleToFit, true, 0);
