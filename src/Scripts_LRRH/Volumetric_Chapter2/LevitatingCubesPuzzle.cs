@@ -15,8 +15,8 @@ public class LevitatingCubesPuzzle : Puzzle
 
     // slide panes
     Animate showSlidersAnimation;
-    UnityEngine.GameObject[] sliderDoors = new UnityEngine.GameObject[numCubes];    // the panes that slide into place
-    UnityEngine.GameObject[] sliderLatches = new UnityEngine.GameObject[numCubes];  // the handle that we drag to open these
+    GameObject[] sliderDoors = new GameObject[numCubes];    // the panes that slide into place
+    GameObject[] sliderLatches = new GameObject[numCubes];  // the handle that we drag to open these
 
     // sliders that slide the panes
     Slider[] sliders = new Slider[numCubes];
@@ -24,37 +24,37 @@ public class LevitatingCubesPuzzle : Puzzle
     // doors
     enum Doors { Top, Left, Right };
 
-    UnityEngine.GameObject[] doors = new UnityEngine.GameObject[numCubes];          // the doors that open
+    GameObject[] doors = new GameObject[numCubes];          // the doors that open
     Animate[] doorAnimations = new Animate[numCubes];                               // animates how the doors open
     bool[] doorsOpen = new bool[numCubes];                                          // track whether we have opened the doors yet (but just for the sake of updating door state)
 
     // cubes
 
-    UnityEngine.GameObject[] cubes = new UnityEngine.GameObject[numCubes];
+    GameObject[] cubes = new GameObject[numCubes];
     bool bob = true;                                                                // whether to make the cubes bob up and down
-    UnityEngine.Vector3[] cubeStartPositions = new UnityEngine.Vector3[numCubes];   // the starting positions of the cubes, used for the bobbing
+    Vector3[] cubeStartPositions = new Vector3[numCubes];   // the starting positions of the cubes, used for the bobbing
     bool spinning;                                                                  // whether the player is dragging a cube
-    UnityEngine.GameObject spinningGameObject;                                      // which cube we are dragging
+    GameObject spinningGameObject;                                      // which cube we are dragging
     int spinningIndex;
-    UnityEngine.Vector3 axisOfSpin = UnityEngine.Vector3.zero;                      // about what axis to rotate the cube when being dragged
+    Vector3 axisOfSpin = Vector3.zero;                      // about what axis to rotate the cube when being dragged
     Animate[] correctionAnimations = new Animate[numCubes];                         // regularize the cube face at the end
 
-    UnityEngine.Vector3[] scramble = { UnityEngine.Vector3.back, UnityEngine.Vector3.down, UnityEngine.Vector3.right };
-    UnityEngine.Vector3[] localSolution = { UnityEngine.Vector3.forward, UnityEngine.Vector3.back, UnityEngine.Vector3.down };
-    UnityEngine.Vector3[] globalSolution = new UnityEngine.Vector3[numCubes];   // has to be set at runtime, once we are done scrambling
+    Vector3[] scramble = { Vector3.back, Vector3.down, Vector3.right };
+    Vector3[] localSolution = { Vector3.forward, Vector3.back, Vector3.down };
+    Vector3[] globalSolution = new Vector3[numCubes];   // has to be set at runtime, once we are done scrambling
 
     // gem door
 
-    UnityEngine.GameObject gemDoor;
-    UnityEngine.Vector3 gemDoorRotation = UnityEngine.Vector3.right * keyTurnDegrees;
+    GameObject gemDoor;
+    Vector3 gemDoorRotation = Vector3.right * keyTurnDegrees;
     Animate gemDoorAnimation;
     bool gemDoorOpen;
 
     // key
 
-    UnityEngine.GameObject key;
-    UnityEngine.GameObject keyPuzzleLocation;
-    UnityEngine.GameObject keyOriginalParent;
+    GameObject key;
+    GameObject keyPuzzleLocation;
+    GameObject keyOriginalParent;
     public InventoryItem keyInventoryItem;
     bool keyInserted;
     Rotate keyRotator;
@@ -62,13 +62,13 @@ public class LevitatingCubesPuzzle : Puzzle
 
     // rover over
 
-    UnityEngine.GameObject keyDoor;
-    UnityEngine.Vector3 keyDoorRotation = UnityEngine.Vector3.right * 180f;
+    GameObject keyDoor;
+    Vector3 keyDoorRotation = Vector3.right * 180f;
     Animate roverOverAnimation;
 
     // panel
 
-    public UnityEngine.GameObject dynamicPanel, staticPanel;
+    public GameObject dynamicPanel, staticPanel;
     bool showingDynamicPanel = true;
     bool allowDynamicPanel = true;
     bool closedUp;
@@ -95,7 +95,7 @@ public class LevitatingCubesPuzzle : Puzzle
         for (int i = 0; i < numCubes; i++)
         {
             Utilities.LoadGameObject(ref sliderLatches[i], "LevCube_Slider_00" + i);
-            Utilities.AddBoxCollider(sliderLatches[i], new UnityEngine.Vector3(3f, 3f, 0f));
+            Utilities.AddBoxCollider(sliderLatches[i], new Vector3(3f, 3f, 0f));
         }
 
         CreateSliders();
@@ -129,7 +129,7 @@ public class LevitatingCubesPuzzle : Puzzle
 
         // audio
 
-        float cameraViewSeparation = UnityEngine.Vector3.Distance(defaultCameraView.cameraViewGameObject.transform.position,
+        float cameraViewSeparation = Vector3.Distance(defaultCameraView.cameraViewGameObject.transform.position,
                                                          defaultCameraView.parent.cameraViewGameObject.transform.position);
 
         float upperDistance = defaultCameraView.GetFrameData().orbitOnly_Distance;
@@ -140,7 +140,7 @@ public class LevitatingCubesPuzzle : Puzzle
 
         // panel
 
-        UnityEngine.GameObject panel = Utilities.LoadGameObject("LevCubes_Panel");
+        GameObject panel = Utilities.LoadGameObject("LevCubes_Panel");
         Utilities.AddMeshCollider(panel);
 
         // solution vector
@@ -168,9 +168,9 @@ public class LevitatingCubesPuzzle : Puzzle
         keyOriginalParent = key.transform.parent.gameObject;
 
         keyInventoryItem = new InventoryItem(InventoryItemId.LevitatingCubesKey, key,
-            Resources.Load<Texture2D>("InventoryIcons/LevCubesKey"), UnityEngine.Vector3.back * farStagingDistance,
+            Resources.Load<Texture2D>("InventoryIcons/LevCubesKey"), Vector3.back * farStagingDistance,
             earlierPuzzles[0].defaultCameraView, defaultCameraView, InventoryItemStateChange);
-        keyInventoryItem.dropNormal = UnityEngine.Vector3.back;
+        keyInventoryItem.dropNormal = Vector3.back;
         keyInventoryItem.CanPickUpCustom = CanPickUpKey;
         keyInventoryItem.includeChildDropCameraViews = true;
         keyInventoryItem.dropDistanceThreshold *= 2f;
@@ -190,7 +190,7 @@ public class LevitatingCubesPuzzle : Puzzle
 
         // key rotator
 
-        keyRotator = new Rotate(this, key.transform.parent.gameObject, UnityEngine.Vector3.forward);
+        keyRotator = new Rotate(this, key.transform.parent.gameObject, Vector3.forward);
         keyRotator.AddRotateHandle(key);
         keyRotator.SetLimits(0f, keyTurnDegrees);
         keyRotator.RotatedCallback = KeyRotated;
@@ -234,7 +234,7 @@ public class LevitatingCubesPuzzle : Puzzle
             {
                 // position it in its starting orientation to make the puzzle solved
 
-                cubes[i].transform.localEulerAngles = UnityEngine.Vector3.zero;
+                cubes[i].transform.localEulerAngles = Vector3.zero;
             }
             else
             {
@@ -307,31 +307,31 @@ public class LevitatingCubesPuzzle : Puzzle
                 spinningIndex = i;
 
                 correctionAnimations[i].Stop();
-                axisOfSpin = UnityEngine.Vector3.zero;  // don't know which direction the player will drag, so we initialize it to meaningless
+                axisOfSpin = Vector3.zero;  // don't know which direction the player will drag, so we initialize it to meaningless
             }
             else if(spinning && !IM.upThisFrame)
             {
                 IM.InputConsumed = true;
 
-                if(axisOfSpin == UnityEngine.Vector3.zero)
+                if(axisOfSpin == Vector3.zero)
                 {
                     if (IM.deltaGuiPositionTotalScaled.magnitude > nearStagingDistance)
                     {
                         if (Mathf.Abs(IM.deltaGuiPositionTotalScaled.x) > Mathf.Abs(IM.deltaGuiPositionTotalScaled.y))
                         {
-                            axisOfSpin = UnityEngine.Vector3.up;
+                            axisOfSpin = Vector3.up;
                         }
                         else
                         {
-                            axisOfSpin = UnityEngine.Vector3.forward;
+                            axisOfSpin = Vector3.forward;
                         }
                     }
                 }
 
-                if(axisOfSpin != UnityEngine.Vector3.zero && i == spinningIndex)
+                if(axisOfSpin != Vector3.zero && i == spinningIndex)
                 {
                     float screenFractionOfRotation = 0f;
-                    if(axisOfSpin == UnityEngine.Vector3.up)
+                    if(axisOfSpin == Vector3.up)
                     {
                         screenFractionOfRotation = -IM.deltaGuiPositionScaled.x / screenFraction;
                     }
@@ -369,7 +369,7 @@ public class LevitatingCubesPuzzle : Puzzle
 
             if (bob)
             {
-                cubes[i].transform.position = cubeStartPositions[i] + UnityEngine.Vector3.up * 0.005f * Mathf.Sin((float)TimeHelper.time * 5f + i);
+                cubes[i].transform.position = cubeStartPositions[i] + Vector3.up * 0.005f * Mathf.Sin(TimeHelper.time * 5f + i);
             }
         }
     }
@@ -381,7 +381,7 @@ public class LevitatingCubesPuzzle : Puzzle
         for (int i = 0; i < numCubes; i++)
         {
             Animate rotateAnimation = new Animate(sliderDoors[i], 1.0f);
-            rotateAnimation.SetRotationOffset(UnityEngine.Vector3.right * 180f);
+            rotateAnimation.SetRotationOffset(Vector3.right * 180f);
 
             showSlidersAnimation.AddChild(rotateAnimation);
         }
@@ -390,13 +390,13 @@ public class LevitatingCubesPuzzle : Puzzle
     void CreateDoorAnimations()
     {
         doorAnimations[0] = new Animate(doors[0], 3f);
-        doorAnimations[0].SetRotationOffset(UnityEngine.Vector3.left * doorOpenDegrees);
+        doorAnimations[0].SetRotationOffset(Vector3.left * doorOpenDegrees);
 
         doorAnimations[1] = new Animate(doors[1], 3f);
-        doorAnimations[1].SetRotationOffset(UnityEngine.Vector3.up * doorOpenDegrees);
+        doorAnimations[1].SetRotationOffset(Vector3.up * doorOpenDegrees);
 
         doorAnimations[2] = new Animate(doors[2], 3f);
-        doorAnimations[2].SetRotationOffset(UnityEngine.Vector3.down * doorOpenDegrees);
+        doorAnimations[2].SetRotationOffset(Vector3.down * doorOpenDegrees);
 
         for (int i = 0; i < numCubes; i++)
         {
@@ -418,17 +418,17 @@ public class LevitatingCubesPuzzle : Puzzle
 
     void CreateSliders()
     {
-        UnityEngine.Vector3 startLocation = sliderLatches[0].transform.localPosition;
-        UnityEngine.Vector3 endLocation = startLocation + UnityEngine.Vector3.down * 0.15f;
-        sliders[0] = new Slider(this, sliderLatches[0], UnityEngine.Vector3.forward, startLocation, endLocation);
+        Vector3 startLocation = sliderLatches[0].transform.localPosition;
+        Vector3 endLocation = startLocation + Vector3.down * 0.15f;
+        sliders[0] = new Slider(this, sliderLatches[0], Vector3.forward, startLocation, endLocation);
 
         startLocation = sliderLatches[1].transform.localPosition;
-        endLocation = startLocation + UnityEngine.Vector3.right * 0.15f;
-        sliders[1] = new Slider(this, sliderLatches[1], UnityEngine.Vector3.forward, startLocation, endLocation);
+        endLocation = startLocation + Vector3.right * 0.15f;
+        sliders[1] = new Slider(this, sliderLatches[1], Vector3.forward, startLocation, endLocation);
 
         startLocation = sliderLatches[2].transform.localPosition;
-        endLocation = startLocation + UnityEngine.Vector3.left * 0.15f;
-        sliders[2] = new Slider(this, sliderLatches[2], UnityEngine.Vector3.forward, startLocation, endLocation);
+        endLocation = startLocation + Vector3.left * 0.15f;
+        sliders[2] = new Slider(this, sliderLatches[2], Vector3.forward, startLocation, endLocation);
 
         for (int i = 0; i < numCubes; i++)
         {
@@ -440,8 +440,8 @@ public class LevitatingCubesPuzzle : Puzzle
 
     void FinishCubeRotation(int cubeIndex)
     {
-        UnityEngine.Vector3 eulerAngles = correctionAnimations[cubeIndex].gameObject.transform.eulerAngles;
-        UnityEngine.Vector3 goalAngles = eulerAngles;
+        Vector3 eulerAngles = correctionAnimations[cubeIndex].gameObject.transform.eulerAngles;
+        Vector3 goalAngles = eulerAngles;
 
         float largestRotation = 0f;
         for (int i = 0; i < numCubes; i++)
@@ -499,27 +499,27 @@ public class LevitatingCubesPuzzle : Puzzle
         }
     }
 
-    void SetFaceTowardsDoor(int cubeIndex, UnityEngine.Vector3 face)
+    void SetFaceTowardsDoor(int cubeIndex, Vector3 face)
     {
-        if(face == UnityEngine.Vector3.right)
+        if(face == Vector3.right)
         {
-            cubes[cubeIndex].transform.Rotate(UnityEngine.Vector3.up * -90f);
+            cubes[cubeIndex].transform.Rotate(Vector3.up * -90f);
         }
-        else if(face == UnityEngine.Vector3.left)
+        else if(face == Vector3.left)
         {
-            cubes[cubeIndex].transform.Rotate(UnityEngine.Vector3.up * 90f);
+            cubes[cubeIndex].transform.Rotate(Vector3.up * 90f);
         }
-        else if(face == UnityEngine.Vector3.down)
+        else if(face == Vector3.down)
         {
-            cubes[cubeIndex].transform.Rotate(UnityEngine.Vector3.right * -90f);
+            cubes[cubeIndex].transform.Rotate(Vector3.right * -90f);
         }
-        else if(face == UnityEngine.Vector3.up)
+        else if(face == Vector3.up)
         {
-            cubes[cubeIndex].transform.Rotate(UnityEngine.Vector3.right * 90f);
+            cubes[cubeIndex].transform.Rotate(Vector3.right * 90f);
         }
-        else if(face == UnityEngine.Vector3.back)
+        else if(face == Vector3.back)
         {
-            cubes[cubeIndex].transform.Rotate(UnityEngine.Vector3.right * 180f);
+            cubes[cubeIndex].transform.Rotate(Vector3.right * 180f);
         }
     }
 
@@ -541,7 +541,7 @@ public class LevitatingCubesPuzzle : Puzzle
     {
         for (int i = 0; i < numCubes; i++)
         {
-            sliderDoors[i].transform.Rotate(UnityEngine.Vector3.right * 180f);
+            sliderDoors[i].transform.Rotate(Vector3.right * 180f);
         }
     }
 
@@ -549,15 +549,15 @@ public class LevitatingCubesPuzzle : Puzzle
     {
         if (doorIndex == (int)Doors.Top)
         {
-            doors[doorIndex].transform.Rotate(UnityEngine.Vector3.left * doorOpenDegrees);
+            doors[doorIndex].transform.Rotate(Vector3.left * doorOpenDegrees);
         }
         else if (doorIndex == (int)Doors.Left)
         {
-            doors[doorIndex].transform.Rotate(UnityEngine.Vector3.up * doorOpenDegrees);
+            doors[doorIndex].transform.Rotate(Vector3.up * doorOpenDegrees);
         }
         else
         {
-            doors[doorIndex].transform.Rotate(UnityEngine.Vector3.down * doorOpenDegrees);
+            doors[doorIndex].transform.Rotate(Vector3.down * doorOpenDegrees);
         }
 
         sliders[doorIndex].gameObject.transform.localPosition = sliders[doorIndex].endPosition;
@@ -590,7 +590,7 @@ public class LevitatingCubesPuzzle : Puzzle
 
             if(CameraViewManager.instance.currentCameraView.cameraViewId == CameraViewId.LevCubesKeyholeOrbit)
             {
-                inventoryItem.localStagingOffset = UnityEngine.Vector3.back * nearStagingDistance;
+                inventoryItem.localStagingOffset = Vector3.back * nearStagingDistance;
             }
         }
         else if(inventoryItem.state == InventoryItem.State.Placed)
@@ -606,7 +606,7 @@ public class LevitatingCubesPuzzle : Puzzle
         if(solved) ((Chapter_2)chapter).rotoscopePuzzle.DebugSetClosedUp();
         if(!solved)
         {
-            if(chapter.debugPuzzle == (Puzzle)this)
+            if(chapter.debugPuzzle == this)
             {
                 InventoryManager.instance.DebugAdd(keyInventoryItem);
                 ((Chapter_2)chapter).rotoscopePuzzle.DebugSetClosedUp();
@@ -627,7 +627,7 @@ public class LevitatingCubesPuzzle : Puzzle
     {
         roverOverAnimation = new Animate(DroneBehavior.instance.gameObject, 3f);
         roverOverAnimation.AnimationDone = RoverOverDone;
-        roverOverAnimation.Translate(new UnityEngine.Vector3(1.5f, 3.5f, 0f));
+        roverOverAnimation.Translate(new Vector3(1.5f, 3.5f, 0f));
     }
 
     void RoverOverDone(Animate animation)
@@ -714,14 +714,14 @@ public class LevitatingCubesPuzzle : Puzzle
         keyDoorAnimation.Rotate(keyDoorRotation);
         closeUpAnimation.AddChild(keyDoorAnimation);
 
-        Animate gemDoorAnimation = new Animate(gemDoor, 1f);
-        gemDoorAnimation.SetRotation(UnityEngine.Quaternion.identity);
-        closeUpAnimation.AddChild(gemDoorAnimation);
+        Animate closeGemDoorAnimation = new Animate(gemDoor, 1f);
+        closeGemDoorAnimation.SetRotation(Quaternion.identity);
+        closeUpAnimation.AddChild(closeGemDoorAnimation);
 
         for (int i = 0; i < numCubes; i++)
         {
             Animate doorAnimation = new Animate(doors[i], 2f);
-            doorAnimation.SetRotation(UnityEngine.Quaternion.identity);
+            doorAnimation.SetRotation(Quaternion.identity);
 
             if(i == 0)
             {
@@ -734,7 +734,7 @@ public class LevitatingCubesPuzzle : Puzzle
         for (int i = 0; i < numCubes; i++)
         {
             Animate sliderAnimation = new Animate(sliderDoors[i], 1f);
-            sliderAnimation.SetRotation(UnityEngine.Quaternion.identity);
+            sliderAnimation.SetRotation(Quaternion.identity);
 
             closeUpAnimation.AddChild(sliderAnimation);
         }
