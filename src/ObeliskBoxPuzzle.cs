@@ -436,9 +436,9 @@ public class ObeliskBoxPuzzle : Puzzle
 			
 			floor = obeliskFanTranslateR;
 		}
-		Animate obeliskFloor = new Animate(this.obeliskFloor, 1);
-		obeliskFloor.Translate(floorTranslation);
-		floor.AddChild(obeliskFloor);
+		Animate obeliskFloorAnimation = new Animate(obeliskFloor, 1);
+		obeliskFloorAnimation.Translate(floorTranslation);
+		floor.AddChild(obeliskFloorAnimation);
 	}
 	
 	private void StartZoomOut(Animate animation)
@@ -549,9 +549,9 @@ public class ObeliskBoxPuzzle : Puzzle
 		anim.AnimationUpdate = CustomPopLidAnimation;
 		popLidAnimation.AddChild(anim);
 		
-		Animate key = new Animate(this.key, .5f);
-		key.Translate(keyEjectDistance);
-		popLidAnimation.AddChild(key);
+		Animate keyEjectAnimation = new Animate(key, .5f);
+		keyEjectAnimation.Translate(keyEjectDistance);
+		popLidAnimation.AddChild(keyEjectAnimation);
 	}
 	
 	private void CustomPopLidAnimation(Animate animation)

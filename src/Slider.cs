@@ -22,7 +22,7 @@ public class Slider
 	
 	public delegate bool CanDragDelegate(Slider slider);
 	public delegate bool CanGrabDelegate(Slider slider);
-	public CanDragDelegate CanGrab;
+	public CanGrabDelegate CanGrab;
 	public CanDragDelegate CanDrag;
 	
 	public int helperId;

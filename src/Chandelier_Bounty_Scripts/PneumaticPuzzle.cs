@@ -83,7 +83,7 @@ public class PneumaticPuzzle : Puzzle {
 		endingAnimation.Update();
 		
 		if ( rotateGem ) {
-			gem.transform.Rotate( Vector3.up * minDropAngle * Time.deltaTime, Space.World ); 
+			gem.transform.Rotate( Vector3.up * 45f * Time.deltaTime, Space.World ); 
 		}
 		
 		if ( showGemAura ) {
@@ -153,7 +153,7 @@ public class PneumaticPuzzle : Puzzle {
 		// Open the petals
 		for ( int i = 0; i < numPetals; ++i ) {
 			Animate petalAnimation = new Animate( petals[i], 5f ); 
-			petalAnimation.Rotate( Vector3.right * maxDropAngle );
+			petalAnimation.Rotate( Vector3.right * 150f );
 			animation2.AddChild( petalAnimation );
 		}
 		
@@ -197,7 +197,7 @@ public class PneumaticPuzzle : Puzzle {
 		gem.transform.localPosition = Vector3.forward * 0.98f;
 		gem.transform.localScale *= 3f;
 		for ( int i = 0; i < numPetals; ++i ) {
-			petals[i].transform.Rotate( Vector3.right * maxDropAngle );
+			petals[i].transform.Rotate( Vector3.right * 150f );
 		}
 		gemPedestal.transform.Translate( Vector3.forward * 0.68f );
 	}

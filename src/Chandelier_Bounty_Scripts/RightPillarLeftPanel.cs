@@ -204,14 +204,12 @@ public class RightPillarLeftPanel : Puzzle {
 	
 	
 	private bool CanDragZ( Slider _sliderZ ) {
-		bool	canDrag = sliderY.fractionComplete < 0.01f;
-		return canDrag;
+		return sliderY.fractionComplete < 0.01f;
 	}
 	
 	
 	private bool CanDragY( Slider _sliderY ) {
-		bool	canDrag = sliderZ.fractionComplete < 0.01f;
-		return canDrag;
+		return sliderZ.fractionComplete < 0.01f;
 	}
 
 	private bool CanPickUpGem( InventoryItem inventoryItem ) {
@@ -277,7 +275,7 @@ public class RightPillarLeftPanel : Puzzle {
 		// gemHolder rotating
 		Animate animation0 = new Animate( gemHolder, 2f );
 		animation0.SetRotation( Vector3.zero );
-		animation0.PlayFractionatedSfxAtStart( @"Mechanical Hum2", noMovementBeforePausePeriod );
+		animation0.PlayFractionatedSfxAtStart( @"Mechanical Hum2", 0.2f );
 		solvedAnimation.AddChild( animation0 );
 
 		// Doors spreading
@@ -291,7 +289,7 @@ public class RightPillarLeftPanel : Puzzle {
 		
 		// gemHolder descending
 		Animate animation3 = new Animate( gemHolder, 3f );
-		animation3.SetPositionOffset( Vector3.back * noMovementBeforePausePeriod );
+		animation3.SetPositionOffset( Vector3.back * 0.2f );
 		animation2.AddChild( animation3 );
 		
 		// Doors squeezing back together
@@ -306,13 +304,13 @@ public class RightPillarLeftPanel : Puzzle {
 		// Release Slider
 		Animate animation6 = new Animate( slider, 3f, 1.5f );
 		animation6.SetPositionOffset( sliderYDelta * Vector3.down );
-		animation6.PlayFractionatedSfxAtStart( "Scraping_04_No_Hit", noMovementBeforePausePeriod  );
+		animation6.PlayFractionatedSfxAtStart( "Scraping_04_No_Hit", 0.2f  );
 		animation2.AddChild( animation6 );
 
 		Animate animation7 = new Animate( slider, 1f );
 		animation7.AnimationDone = GemInsertionAnimationDone;
 		animation7.SetPositionOffset( sliderZDelta * Vector3.forward );
-		animation7.PlayFractionatedSfxAtStart( "Scraping_04_No_Hit", noMovementBeforePausePeriod );
+		animation7.PlayFractionatedSfxAtStart( "Scraping_04_No_Hit", 0.2f );
 		animation6.AddChild( animation7 );
 		
 		// Open the petals

@@ -93,15 +93,15 @@ public class TopSlatsPuzzle : Puzzle
         int i;
 		for (i = 0; i < numSlatsPerSide; ++i)
 		{
-			int leftScrambledTilePosition = scrambledLocations[i] / 6;
-			int leftScrambledX = scrambledLocations[i] % 6;
-			int rightScrambledTilePosition = scrambledLocations[i + 6] / 6;
-			int rightScrambledX = scrambledLocations[i + 6] % 6;
+			int leftScrambledBoardX = scrambledLocations[i] / numSlatsPerSide;
+			int leftScrambledBoardY = scrambledLocations[i] % numSlatsPerSide;
+			int rightScrambledBoardX = scrambledLocations[i + numSlatsPerSide] / numSlatsPerSide;
+			int rightScrambledBoardY = scrambledLocations[i + numSlatsPerSide] % numSlatsPerSide;
 			
-			Slat leftSlat = new Slat(this, Utilities.LoadGameObject("Slats_L_00" + i), i, 0, i, leftScrambledTilePosition, leftScrambledX);
-			Slat rightSlat = new Slat(this, Utilities.LoadGameObject("Slats_R_00" + i), i + 6, 1, i, rightScrambledTilePosition, rightScrambledX);
+			Slat leftSlat = new Slat(this, Utilities.LoadGameObject("Slats_L_00" + i), i, 0, i, leftScrambledBoardX, leftScrambledBoardY);
+			Slat rightSlat = new Slat(this, Utilities.LoadGameObject("Slats_R_00" + i), i + numSlatsPerSide, 1, i, rightScrambledBoardX, rightScrambledBoardY);
 			slats[i] = leftSlat;
-			slats[i + 6] = rightSlat;
+			slats[i + numSlatsPerSide] = rightSlat;
 			board[i, 0] = leftSlat;
 			board[i, 1] = rightSlat;
 		}
@@ -439,7 +439,7 @@ public class TopSlatsPuzzle : Puzzle
 	void CreateSolvedAnimation()
 		
 	{
-		solvedAnimation = new Animate((GameObject) null, 0.0f, 1.5f);
+		solvedAnimation = new Animate(null, 0.0f, 1.5f);
 		float time = 0.0f;
 		int boardY;
 		for (boardY = 1; boardY < 5; ++boardY)

@@ -66,7 +66,7 @@ public class ObeliskRoverKeyPuzzle : Puzzle {
 
         // Get the door key drop puzzle location
         doorKeyPuzzleLocation = Utilities.LoadGameObject("Panel6Key_Hidden");
-        doorKeyOriginalParent = ((Component)doorKey.transform.parent).gameObject;
+        doorKeyOriginalParent = doorKey.transform.parent.gameObject;
 
         doorKeyInventoryItem = new InventoryItem(InventoryItemId.ObeliskPanel6DoorKey, doorKey,
             (Texture2D)Resources.Load("InventoryIcons/RoverKeyPuzzleDoorKey"), farStagingDistance, 

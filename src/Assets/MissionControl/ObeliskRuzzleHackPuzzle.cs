@@ -10,7 +10,6 @@ public class ObeliskRuzzleHackPuzzle : Puzzle {
                                          3, 13,  2, 10,
                                          6,  5,  9,  8,
                                          0,  4,  1,  7 };
-    private bool currentlyGood;
     private List<int> userPattern = new List<int>();
 
     private ObeliskManager obeliskManager;
@@ -61,7 +60,7 @@ public class ObeliskRuzzleHackPuzzle : Puzzle {
         key = Utilities.LoadGameObject("RuzzlePuzzle2Key");
         Utilities.AddBoxCollider(key);
         keyPuzzleLocation = Utilities.LoadGameObject("Ruzzle-Hack Puzzle Key Location");
-        keyOriginalParent = ((Component)key.transform.parent).gameObject;
+        keyOriginalParent = key.transform.parent.gameObject;
 
         keyInventoryItem = new InventoryItem(InventoryItemId.RuzzleHackKey, key,
             (Texture2D)Resources.Load("InventoryIcons/Ruzzle2Key"), farStagingDistance, 
@@ -71,7 +70,7 @@ public class ObeliskRuzzleHackPuzzle : Puzzle {
         keyInventoryItem.AddDropCameraView(keyCameraView);
         InventoryManager.instance.Register(keyInventoryItem);
 
-        keyHolder = ((Component)key.transform.parent).gameObject;
+        keyHolder = key.transform.parent.gameObject;
         Utilities.AddBoxCollider(keyHolder);
 
         keyRotator = new Rotate(this, keyHolder, Vector3.forward);
@@ -299,9 +298,7 @@ public class ObeliskRuzzleHackPuzzle : Puzzle {
             x = Mathf.Clamp(x, 0, 3);
             y = Mathf.Clamp(y, 0, 3);
 
-            int button = y * 4 + x;
-
-            return button;
+            return y * 4 + x;
         } else {
             return -1;
         }

@@ -174,7 +174,7 @@ public class GravObject
         mass = _mass;
         if (mass != 0)
         {
-            go.transform.localScale = Vector3.one * Mathf.Pow(0.75f * mass / 3.1415927f, 1f / 3f);
+            go.transform.localScale = Vector3.one * Mathf.Pow(0.75f * mass / Mathf.PI, 1f / 3f);
         }
     }
 }

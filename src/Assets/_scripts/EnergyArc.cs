@@ -106,7 +106,7 @@ public class EnergyArc
 		float angle = Vector3.Angle(subVector, endPoint - arcApex);
 		
 		// Determine arc
-		float arcRadiansApprox = 0.0174532924F * arcLength*angle;
+		float arcRadiansApprox = Mathf.Deg2Rad * arcLength*angle;
 		float arcSegments = arcRadiansApprox / nodeVisualModelSphereDiameter;
 		int arcSegmentsInt = (int)(arcSegments + 0.5f);
 		float angleBetweenSteps = angle / arcSegmentsInt;

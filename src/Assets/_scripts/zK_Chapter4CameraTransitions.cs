@@ -113,8 +113,7 @@ public class zK_Chapter4CameraTransitions : zB_ChapterCameraTransitions
 		for (int i = 0; i < segments; i++)
 		{
 			float t = (float)i / (float)(segments-1);
-			Vector3 init = cpAscendStairs[0].transform.position * (1-t)  + cpAscendStairs[1].transform.position * (t);
-			spiralPoints.Add(init);
+			spiralPoints.Add(cpAscendStairs[0].transform.position * (1-t)  + cpAscendStairs[1].transform.position * (t));
 		}
 			
 		// Add spiral until round top of stairs

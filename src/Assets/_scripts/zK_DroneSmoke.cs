@@ -25,7 +25,7 @@ public class zK_DroneSmoke : MonoBehaviour
 	public GameObject sparks;
 	public GameObject smokeScreen;
 	public Material sparkMaterial;
-	protected ParticleEmitter sparksEmmitter;
+	protected ParticleEmitter sparksEmitter;
 	protected Material smokeScreenMaterial;
 	public AnimationCurve 	curveAlpha;
 	protected float 		startTime;
@@ -40,10 +40,10 @@ public class zK_DroneSmoke : MonoBehaviour
 		droneState = DroneState.WaitingToStart;
 		sparkState = SparkState.WaitingToSpark;
 		sparks.SetActive(false);
-		sparksEmmitter = sparks.GetComponent<ParticleEmitter>();
-		sparksEmmitter.emit = false;
-		sparksEmmitter.enabled = false;
-		sparksEmmitter.maxEnergy = 0.01f;
+		sparksEmitter = sparks.GetComponent<ParticleEmitter>();
+		sparksEmitter.emit = false;
+		sparksEmitter.enabled = false;
+		sparksEmitter.maxEnergy = 0.01f;
 		sparkMaterial.SetColor("_TintColor", new Color32(0, 0, 0, 1));
 		smokeScreenMaterial = smokeScreen.GetComponent<Renderer>().material;
 		smokeScreenMaterial.SetColor("_Color", new Color(0,0,0,0));
@@ -67,7 +67,7 @@ public class zK_DroneSmoke : MonoBehaviour
 	{
 		if (sparkState == SparkState.Sparking)
         {
-			sparksEmmitter.emit = false;
+			sparksEmitter.emit = false;
 			sparkState = SparkState.Done;
 		}
 					
@@ -100,9 +100,9 @@ public class zK_DroneSmoke : MonoBehaviour
 				startTime = TimeHelper.time;
 				// Set spark shower settings, ignition
 				sparks.SetActive(true);
-				sparksEmmitter.enabled = true;
-				sparksEmmitter.emit = true;
-				sparksEmmitter.maxEnergy = 2.0f;
+				sparksEmitter.enabled = true;
+				sparksEmitter.emit = true;
+				sparksEmitter.maxEnergy = 2.0f;
 				sparkMaterial.SetColor("_TintColor", new Color32(255, 114, 48, 230));
 				sparkState = SparkState.Sparking;
 			}

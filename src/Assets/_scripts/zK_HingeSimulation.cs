@@ -105,8 +105,7 @@ public class zK_HingeSimulation : MonoBehaviour
 				{
 					target.z = zOffsets[i];
 					float dist = (wires[i].rbPlug.position - target).magnitude;
-					Vector3 pos = target;
-					wires[i].rbPlug.MovePosition(Vector3.Slerp(wires[i].rbPlug.position, pos, Time.deltaTime * 10.0f));
+					wires[i].rbPlug.MovePosition(Vector3.Slerp(wires[i].rbPlug.position, target, Time.deltaTime * 10.0f));
 					if (dist > 0.0001f)
 					{
 						movingToInitialTarget = true;
@@ -154,14 +153,14 @@ public class zK_HingeSimulation : MonoBehaviour
 			// Move the wire as you drag the mouse
 			Vector3 mPos = Input.mousePosition;
 			mPos.z = Mathf.Abs(transform.position.z) + zOffsets[idxSelected];
-			Vector3 target2 = GetComponent<Camera>().ScreenToWorldPoint(mPos);
+			Vector3 dragTarget = GetComponent<Camera>().ScreenToWorldPoint(mPos);
 			
 			// Keep wires in bounds
-			if (target2.x < 3.0f) {target2.x = 3.0f;}
-			if (target2.x > 5.0f) {target2.x = 5.0f;}
-			if (target2.y > 3.0f) {target2.y = 3.0f;}
-			if (target2.y < -3.0f) {target2.y = -3.0f;}
-			wires[idxSelected].rbPlug.MovePosition(target2);
+			if (dragTarget.x < 3.0f) {dragTarget.x = 3.0f;}
+			if (dragTarget.x > 5.0f) {dragTarget.x = 5.0f;}
+			if (dragTarget.y > 3.0f) {dragTarget.y = 3.0f;}
+			if (dragTarget.y < -3.0f) {dragTarget.y = -3.0f;}
+			wires[idxSelected].rbPlug.MovePosition(dragTarget);
 			
 			if (Input.GetMouseButtonUp(0))
 			{
@@ -176,10 +175,10 @@ public class zK_HingeSimulation : MonoBehaviour
 		if (wireState == WireState.Snapping)
 		{
 			// Snap plug to target
-			Vector3 target3 = targets[idxTarget];
-			target3.z = zOffsets[idxSelected];
-			float dist = (wires[idxSelected].rbPlug.position - target3).magnitude;
-			wires[idxSelected].rbPlug.MovePosition(Vector3.Slerp(wires[idxSelected].rbPlug.position, target3, Time.deltaTime * 30.0f));
+			Vector3 snapTarget = targets[idxTarget];
+			snapTarget.z = zOffsets[idxSelected];
+			float dist = (wires[idxSelected].rbPlug.position - snapTarget).magnitude;
+			wires[idxSelected].rbPlug.MovePosition(Vector3.Slerp(wires[idxSelected].rbPlug.position, snapTarget, Time.deltaTime * 30.0f));
 			
 			if (dist < 0.0001f)
 			{

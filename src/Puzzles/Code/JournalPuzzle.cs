@@ -13,11 +13,11 @@ public class JournalPuzzle : Puzzle {
     private Animate raiseJournalAnimation;
 
     // These objects slide up and out of the way on solve
-    private Animate[] separateHalvesAnimation = new Animate[4];
-    private Animate[] joinHalvesAnimation = new Animate[4];
+    private Animate[] separateHalvesAnimation = new Animate[numLayers];
+    private Animate[] joinHalvesAnimation = new Animate[numLayers];
 
     // Remember half starting positions
-    private Vector3[] startingHalvePositions = new Vector3[4];
+    private Vector3[] startingHalvePositions = new Vector3[numLayers];
 
     private InventoryItem journalInventoryItem;
 
@@ -108,7 +108,7 @@ public class JournalPuzzle : Puzzle {
         { false, false, false, false },
         { true,  false, false, false },
     };
-    private bool[][,] layers = new bool[4][,];
+    private bool[][,] layers = new bool[numLayers][,];
 
     private const float slotRadius = 0.02f;  // Rest position of the sliders
 
@@ -315,7 +315,7 @@ public class JournalPuzzle : Puzzle {
                 bool allSame = true;
 
                 // Check against each layer
-                for (int k = 0; k < 4; k++) {
+                for (int k = 0; k < numLayers; k++) {
                     int moveX = 0;
                     int moveY = 0;
 

@@ -204,11 +204,11 @@ public class RockingChairPuzzle : Puzzle {
 
 	public override void DoActiveOnGUI() {
 		if (!swipeCallout.showedOnce && droneState != DroneState.LANDED
-			&& inputTimestamp == 0 && TimeHelper.time > firstActiveTimestamp + 10.0f) {
+			&& inputTimestamp == 0 && TimeHelper.time > firstActiveTimestamp + swipeModalTriggerTime) {
 			swipeCallout.Show();
 		}
 		if (!doubletapCallout.showedOnce && droneState == DroneState.LANDED
-			&& TimeHelper.time > landedTimestamp + 10.0f) {
+			&& TimeHelper.time > landedTimestamp + doubleTapModalTriggerTime) {
 			doubletapCallout.Show();
 		}
 		swipeCallout.OnGUI();
@@ -278,9 +278,9 @@ public class RockingChairPuzzle : Puzzle {
 		Quaternion end = Quaternion.LookRotation(drone.transform.position - Camera.main.transform.position);
 		end.x = 0;
 		end.z = 0;
-		float period = Functions.EaseInOut(Mathf.Clamp01(GetTrackingTime()));
-		rockingChair.transform.localRotation = Quaternion.Slerp(startTrackingChairRotation, Quaternion.identity, period);
-		Camera.main.transform.rotation = Quaternion.Slerp(startTrackingRotation, end, period);
+		float fraction = Functions.EaseInOut(Mathf.Clamp01(GetTrackingTime()));
+		rockingChair.transform.localRotation = Quaternion.Slerp(startTrackingChairRotation, Quaternion.identity, fraction);
+		Camera.main.transform.rotation = Quaternion.Slerp(startTrackingRotation, end, fraction);
 	}
 	
 	private void StopTrackingDrone() {
@@ -320,9 +320,9 @@ public class RockingChairPuzzle : Puzzle {
 			drone.transform.Rotate(Vector3.forward, rollAmount * Time.deltaTime);
 			
 			if (drone.transform.position.z < positions[0].z) {
-				Vector3 post = drone.transform.position;
-				post.z = positions[0].z;
-				drone.transform.position = post;
+				Vector3 dronePosition = drone.transform.position;
+				dronePosition.z = positions[0].z;
+				drone.transform.position = dronePosition;
 				replaying = true;
 				SwitchToReplayingFlight();
 			}
@@ -442,9 +442,9 @@ public class RockingChairPuzzle : Puzzle {
 		binocularsFullRect = new Rect(Screen.width / 2.0f - binocularOverlay.width * scale / 2.0f,
 										Screen.height / 2.0f - binocularOverlay.height * scale / 2.0f,
 										binocularOverlay.width * scale, binocularOverlay.height * scale);
-		float scale2 = binocularOverlay.width / binocularCameraRectDim;
-		binocularCameraRect.position *= scale * scale2;
-		binocularCameraRect.size *= scale * scale2;
+		float cameraRectScale = binocularOverlay.width / binocularCameraRectDim;
+		binocularCameraRect.position *= scale * cameraRectScale;
+		binocularCameraRect.size *= scale * cameraRectScale;
 		
 		binocularCamera = binoculars.AddComponent<Camera>();
 		binocularCamera.fieldOfView = 2.0f;
@@ -487,24 +487,24 @@ public class RockingChairPuzzle : Puzzle {
 			}
 		}
 		if (binocularState == BinocularState.Opening || binocularState == BinocularState.Closing) {
-			float period = Mathf.Clamp01((TimeHelper.time - binocularsStartTime) / binocularsLiftPeriod);
+			float fraction = Mathf.Clamp01((TimeHelper.time - binocularsStartTime) / binocularsLiftPeriod);
 			if (binocularState == BinocularState.Closing) {
-				period = 1.0f - period;
-				binocularsCurrentRect.position = Vector2.Lerp(Constants.screenSize * 0.99f, binocularsFullRect.position, period);
+				fraction = 1.0f - fraction;
+				binocularsCurrentRect.position = Vector2.Lerp(Constants.screenSize * 0.99f, binocularsFullRect.position, fraction);
 			}
 			else {
-				binocularsCurrentRect.position = Vector2.Lerp(binocularStartingGuiPosition, binocularsFullRect.position, period);
+				binocularsCurrentRect.position = Vector2.Lerp(binocularStartingGuiPosition, binocularsFullRect.position, fraction);
 			}
-			binocularsCurrentRect.size = Vector2.Lerp(Vector2.zero, binocularsFullRect.size, period);
-			Rect cameraRect = new Rect(binocularsCurrentRect.position.x + binocularCameraRect.position.x * period,
-				Screen.height - (binocularsCurrentRect.position.y + (binocularCameraRect.position.y + binocularCameraRect.size.y) * period),
-				binocularCameraRect.size.x * period, binocularCameraRect.size.y * period);
+			binocularsCurrentRect.size = Vector2.Lerp(Vector2.zero, binocularsFullRect.size, fraction);
+			Rect cameraRect = new Rect(binocularsCurrentRect.position.x + binocularCameraRect.position.x * fraction,
+				Screen.height - (binocularsCurrentRect.position.y + (binocularCameraRect.position.y + binocularCameraRect.size.y) * fraction),
+				binocularCameraRect.size.x * fraction, binocularCameraRect.size.y * fraction);
 			binocularCamera.enabled = cameraRect.size.x > 5 && cameraRect.size.y > 5;
 			binocularCamera.pixelRect = cameraRect;
-			if (period >= 1.0f && binocularState == BinocularState.Opening) {
+			if (fraction >= 1.0f && binocularState == BinocularState.Opening) {
 				binocularState = BinocularState.Open;
 			}
-			else if (period <= 0.0f && binocularState == BinocularState.Closing) {
+			else if (fraction <= 0.0f && binocularState == BinocularState.Closing) {
 				binocularState = BinocularState.Closed;
 				binocularCamera.enabled = false;
 				Utilities.CopyPositionRotation(binocularOriginalTransform, binoculars);

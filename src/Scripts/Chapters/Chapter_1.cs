@@ -26,7 +26,7 @@ public class Chapter_1 : Chapter
 	public override void Start () 
 	{
 		// Scale up the background panorama of Chapter 1
-		GameObject backgroundPanorama = GameObject.Find ("Longs Peak Panorama") as GameObject;
+		GameObject backgroundPanorama = GameObject.Find ("Longs Peak Panorama");
 		backgroundPanorama.transform.localScale = 1050*Vector3.one;
 		
 	    base.Start();

@@ -108,7 +108,7 @@ public class BackPanelPuzzle : Puzzle {
         }
     }
 
-    void ButtonStateChanged(ButtonHelper tmp, ButtonHelper.State newState) {
+    void ButtonStateChanged(ButtonHelper handler, ButtonHelper.State newState) {
         if (newState == ButtonHelper.State.Pressing) {
             solved = true;
             wingsAnimation.Start();

@@ -90,14 +90,14 @@ public class ButtonPyramidPuzzle : Puzzle {
     }
 
     public override void SavePuzzle() {
-        for (int i = 0; i < 6; ++i) {
+        for (int i = 0; i < numButtons; ++i) {
             buttonHandlers[i].Save();
         }
         resetButtonHandler.Save();
     }
 
     public override void ResetPuzzle() {
-        for (int i = 0; i < 6; ++i) {
+        for (int i = 0; i < numButtons; ++i) {
             buttonHandlers[i].Reset();
         }
         resetButtonHandler.Reset();

@@ -410,23 +410,23 @@ public class LeftPillarLeftPanel : Puzzle
 		sliderLeft.SetPosition(-sliderDelta, Vector3.right);
 		crankUnmove.AddChild(sliderLeft);
 
-		Animate leftDoorOpen = new Animate(leftDoor, 2);
-		leftDoorOpen.Rotate(-doorOpenRotation);
-		leftDoorOpen.PlayFractionatedSfxAtStart("Mechanical Hum3", 0.5f);
-		crankUnmove.AddChild(leftDoorOpen);
+		Animate leftDoorClose = new Animate(leftDoor, 2);
+		leftDoorClose.Rotate(-doorOpenRotation);
+		leftDoorClose.PlayFractionatedSfxAtStart("Mechanical Hum3", 0.5f);
+		crankUnmove.AddChild(leftDoorClose);
 
 		Animate sliderRight = new Animate(slider, 0.5f, 2);
 		sliderRight.SetPosition(sliderDelta, Vector3.right);
 		crankUnmove.AddChild(sliderRight);
 
-		Animate rightDoorOpen = new Animate(rightDoor, 2, 1);
-		rightDoorOpen.Rotate(-doorOpenRotation);
-		rightDoorOpen.PlayFractionatedSfxAtStart("Mechanical Hum3", 0.5f);
-		crankUnmove.AddChild(rightDoorOpen);
+		Animate rightDoorClose = new Animate(rightDoor, 2, 1);
+		rightDoorClose.Rotate(-doorOpenRotation);
+		rightDoorClose.PlayFractionatedSfxAtStart("Mechanical Hum3", 0.5f);
+		crankUnmove.AddChild(rightDoorClose);
 
 		Animate sliderBack = new Animate(slider, 0.5f);
 		sliderBack.SetPosition(0, Vector3.right);
-		rightDoorOpen.AddChild(sliderBack);
+		rightDoorClose.AddChild(sliderBack);
 	}
 
 	public void CloseUpPuzzle()

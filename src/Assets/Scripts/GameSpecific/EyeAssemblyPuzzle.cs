@@ -153,8 +153,7 @@ public class EyeAssemblyPuzzle : Puzzle {
     }
 
     private bool CanDrop(GameObject piece, int pieceIndex, DropTarget dropTarget) {
-        bool canDrop = (pieceIndex == 0) || (dragAndDrop.GetPieceSolved(pieceIndex - 1) && seated[pieceIndex - 1]);
-        return canDrop;
+        return (pieceIndex == 0) || (dragAndDrop.GetPieceSolved(pieceIndex - 1) && seated[pieceIndex - 1]);
     }
 
     private void DroppedObjectAnimationDone(GameObject piece, int pieceIndex) {

@@ -253,8 +253,7 @@ public class EyePlacementPuzzle : Puzzle {
 	
 	private bool CorrectRotation(int i) {
 		float rotationDifference = Mathf.DeltaAngle(gears[i].transform.localEulerAngles.z, 0f);
-		bool correct = Mathf.Abs(rotationDifference) < seatingRotationThreshold;
-		return correct;
+		return Mathf.Abs(rotationDifference) < seatingRotationThreshold;
     }
 	
 	private void CheckRotations() {

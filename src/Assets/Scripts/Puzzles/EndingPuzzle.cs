@@ -141,22 +141,22 @@ public class EndingPuzzle : Puzzle
 			return;
 		}
 	
-		aldaNor_LightingInterface.SetEngineGlow(Mathf.Clamp01((float)animation.time / 2));
+		aldaNor_LightingInterface.SetEngineGlow(Mathf.Clamp01(animation.time / 2));
 		
 		// custom bounce
 		Vector3 pos = animation.gameObject.transform.localPosition;
 		pos.y = animation.StartPosition.y;
 		float elevationScale = 1;
-		float heightDivider = 1;
-		float frequencyScalar = 8;
+		float heightOffset = 1;
+		float heightDivider = 8;
 		// give the animation more impact in the center
 		if ( animation.scale > 0.25F &&
 			 animation.scale < 0.75F )
 		{
-			heightDivider = 5;
-			frequencyScalar = 24;
+			heightOffset = 5;
+			heightDivider = 24;
 		}
-		pos.y += ((-Mathf.Cos(Mathf.PI * 2.0F * Mathf.Min(0.75F, animation.scale) * 2.0F) + heightDivider) / frequencyScalar) * elevationScale;
+		pos.y += ((-Mathf.Cos(Mathf.PI * 2.0F * Mathf.Min(0.75F, animation.scale) * 2.0F) + heightOffset) / heightDivider) * elevationScale;
 		
 		animation.gameObject.transform.localPosition = pos;
 		

@@ -127,9 +127,7 @@ public class ObeliskCombinationPuzzle : Puzzle {
 	int GetSymbol () {
 		const float anglePerSymbol = 360f / numSymbols;
 		const float halfAnglePerSymbol = anglePerSymbol / 2f;
-		var symbol = (int) ((dial.transform.localEulerAngles.y + halfAnglePerSymbol) % 360f / anglePerSymbol);
-
-		return symbol;
+		return (int) ((dial.transform.localEulerAngles.y + halfAnglePerSymbol) % 360f / anglePerSymbol);
 	}
 
 	Direction GetDirection () {
@@ -143,7 +141,7 @@ public class ObeliskCombinationPuzzle : Puzzle {
 
 	float previousSfxDegree = 0; 
 	void DialRotated (Rotate rotator, float degrees) {
-		if (Mathf.Abs(dial.transform.localEulerAngles.y - previousSfxDegree) > (360f / (float)numSymbols / 2f)) 
+		if (Mathf.Abs(dial.transform.localEulerAngles.y - previousSfxDegree) > (360f / numSymbols / 2f)) 
 		{
 			previousSfxDegree = dial.transform.localEulerAngles.y;
 			AudioManager.instance.PlaySequence( dial );

@@ -284,8 +284,7 @@ public class ObeliskEightButtonPuzzle : Puzzle {
 	}
 
 	bool CanPickUpKey (InventoryItem inventoryItem) {
-		var puzzleComplete = ((Chapter_2)chapter).obeliskRuzzleHackPuzzle.GetKeyDrawerOpen();
-		return puzzleComplete;
+		return ((Chapter_2)chapter).obeliskRuzzleHackPuzzle.GetKeyDrawerOpen();
 	}
 
 	public override void DebugSetSolved (bool _solved) {

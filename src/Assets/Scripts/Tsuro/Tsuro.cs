@@ -93,9 +93,8 @@ public class Tsuro : MonoBehaviour
     GameObject PlaceTile(int type, float x, float z, bool good, int startingRotation)
     {
         GameObject template = GameObject.Find("Tile" + type);
-        GameObject tile = (GameObject)Instantiate(template, new Vector3(x, 0, z),
+        return (GameObject)Instantiate(template, new Vector3(x, 0, z),
             Quaternion.AngleAxis(startingRotation, Vector3.up));
-        return tile;
     }
 
     public static List<int> rowLog = new List<int>();
@@ -253,9 +252,9 @@ public class Tsuro : MonoBehaviour
         return (direction + 3) % 6;
     }
 
-    IEnumerator Permute(int row, int col, string breadrumb)
+    IEnumerator Permute(int row, int col, string breadcrumb)
     {
-        string newBreadcrumb = breadrumb + row + "/" + col + " ";
+        string newBreadcrumb = breadcrumb + row + "/" + col + " ";
 
         // Iterate over all possible angle combos and recursively calling for all neighbors that it has not yet visited
         int currentRotation = correctRotations[row][col] / 60;

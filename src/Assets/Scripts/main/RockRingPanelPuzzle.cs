@@ -372,16 +372,12 @@ public class RockRingPanelPuzzle : Puzzle
     private bool CanGrabSlider(Slider slider)
     {
         float rotationDelta = Mathf.Abs(Mathf.DeltaAngle(ring.transform.localEulerAngles.z, 0));
-        bool canTranslate = rotationDelta < allowableTranslateDelta;
-
-        return canTranslate; 
+        return rotationDelta < allowableTranslateDelta;
     }
     private bool CanGrabRotator(Rotate rotator, GameObject handle)
     {
         float pieceValue = movablePiece.transform.localPosition.y;
-        bool canRotate = pieceValue > maxPieceSlideBeforeRotateDisabled;
-
-        return canRotate;
+        return pieceValue > maxPieceSlideBeforeRotateDisabled;
     }
     private void CreateEndingAnimation()
     {

@@ -35,7 +35,7 @@ public class EnergyArcBundle
         for (int i = 0; i < arcs.Length; i++)
         {
             if (!syncedArcTimes)
-                arcs[i].startTime = _arcTimeDuration / (float)arcs.Length * i;
+                arcs[i].startTime = _arcTimeDuration / arcs.Length * i;
             arcs[i].Render(position_Start, position_End, bendFactor, yScale, _arcTimeDuration);
         }
 

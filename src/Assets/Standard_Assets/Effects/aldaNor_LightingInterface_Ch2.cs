@@ -81,7 +81,7 @@ public class aldaNor_LightingInterface_Ch2 : MonoBehaviour
 
         position_LeftPillarArcTarget = Vector3.zero;
         position_RightPillarArcTarget = Vector3.zero;
-        position_GetKeyArcTarget = Vector3.zero;
+        position_GateKeyArcTarget = Vector3.zero;
         position_GateArcTarget = Vector3.zero;
         
         arcBundle0 = new EnergyArcBundle(_material_Arcs, CreateQuadMesh());
@@ -222,7 +222,7 @@ public class aldaNor_LightingInterface_Ch2 : MonoBehaviour
     
     static Vector3 position_LeftPillarArcTarget;
     static Vector3 position_RightPillarArcTarget;
-    static Vector3 position_GetKeyArcTarget;
+    static Vector3 position_GateKeyArcTarget;
     static Vector3 position_GateArcTarget;
     
     public enum EnergyArcLocation { LeftPillar_RightPillar, LeftPillar_GateKeyGem, RightPillar_GateKeyGem, LeftPillar_GateLock, RightPillar_GateLock };
@@ -310,7 +310,7 @@ public class aldaNor_LightingInterface_Ch2 : MonoBehaviour
         
         material_GateKeyAura.color = new Color(1f, 1f, 1f, value);
         
-        position_GetKeyArcTarget = gateKeyPosition;
+        position_GateKeyArcTarget = gateKeyPosition;
     }
 
     private static void _ShowRightPillarGemAura (Vector3 gemPosition, float value)
@@ -385,11 +385,11 @@ public class aldaNor_LightingInterface_Ch2 : MonoBehaviour
         
         if (energyArcLocation == EnergyArcLocation.LeftPillar_GateKeyGem)
             // From BFG Left Pillar to Simple Interactive Object Key.
-            arcBundle1.Render(position_LeftPillarArcTarget, position_GetKeyArcTarget, 5f, 0.5f, _arcTimeDuration, color_Arc_LeftPillar_GateKeyGem, 1f);
+            arcBundle1.Render(position_LeftPillarArcTarget, position_GateKeyArcTarget, 5f, 0.5f, _arcTimeDuration, color_Arc_LeftPillar_GateKeyGem, 1f);
         
         if (energyArcLocation == EnergyArcLocation.RightPillar_GateKeyGem)
             // From BFG Right Pillar to Simple Interactive Object Key.
-            arcBundle2.Render(position_RightPillarArcTarget, position_GetKeyArcTarget, 5f, 0.5f, _arcTimeDuration, color_Arc_RightPillar_GateKeyGem, 1f);
+            arcBundle2.Render(position_RightPillarArcTarget, position_GateKeyArcTarget, 5f, 0.5f, _arcTimeDuration, color_Arc_RightPillar_GateKeyGem, 1f);
         
         if (energyArcLocation == EnergyArcLocation.LeftPillar_GateLock)
             // From BFG Left Pillar to Gate Target Position (Very Hierarchically deep gameobject).
@@ -406,12 +406,11 @@ public class aldaNor_LightingInterface_Ch2 : MonoBehaviour
     }
     static Mesh CreateQuadMesh(float scale)
     {
-        float _scale = scale;
         Vector3[] vertices = new Vector3[] {
-            new Vector3(-1f, 0f, -1f) * _scale,
-            new Vector3(1f, 0f, -1f) * _scale,
-            new Vector3(-1f, 0f, 1f) * _scale,
-            new Vector3(1f, 0f, 1f) * _scale
+            new Vector3(-1f, 0f, -1f) * scale,
+            new Vector3(1f, 0f, -1f) * scale,
+            new Vector3(-1f, 0f, 1f) * scale,
+            new Vector3(1f, 0f, 1f) * scale
         };
 
         Vector3[] normals = new Vector3[] {

@@ -105,15 +105,15 @@ public class FanAssemblyPuzzle : Puzzle
             aldaNor_LightingInterface.ShowItemShadow(shadowMapping[(FanPieces)i], !pieceSolved);
         }
 
-        if (dragAndDrop.GetPieceSolved(2) && dragAndDrop.GetPieceSolved((int)FanPieces.BottomCap))
+        if (dragAndDrop.GetPieceSolved((int)FanPieces.TopFan) && dragAndDrop.GetPieceSolved((int)FanPieces.BottomCap))
         {
-            dragAndDrop.SetPieceSolved((int)FanPieces.BottomCap, dragAndDrop.GetPieceSolved(3));
-            dragAndDrop.SetPieceSolved(3, true);
+            dragAndDrop.SetPieceSolved((int)FanPieces.BottomCap, dragAndDrop.GetPieceSolved((int)FanPieces.TopCap));
+            dragAndDrop.SetPieceSolved((int)FanPieces.TopCap, true);
 
         }
-        else if (dragAndDrop.GetPieceSolved((int)FanPieces.BottomFan) && dragAndDrop.GetPieceSolved(3))
+        else if (dragAndDrop.GetPieceSolved((int)FanPieces.BottomFan) && dragAndDrop.GetPieceSolved((int)FanPieces.TopCap))
         {
-            dragAndDrop.SetPieceSolved(3, dragAndDrop.GetPieceSolved((int)FanPieces.BottomCap));
+            dragAndDrop.SetPieceSolved((int)FanPieces.TopCap, dragAndDrop.GetPieceSolved((int)FanPieces.BottomCap));
             dragAndDrop.SetPieceSolved((int)FanPieces.BottomCap, true);
         }
 

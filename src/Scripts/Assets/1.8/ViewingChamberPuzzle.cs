@@ -82,8 +82,8 @@ public class ViewingChamberPuzzle : Puzzle {
     void Rise()
     {
         float relativeRisingTime = ((Time.time - startRisingTime) / risingPeriod);
-        Quaternion finalRotaion = Quaternion.LookRotation(pirateShip.transform.position - sub.transform.position);
-        sub.transform.rotation = Quaternion.Lerp(subStartRotation, finalRotaion,  turnFunction(relativeRisingTime));
+        Quaternion finalRotation = Quaternion.LookRotation(pirateShip.transform.position - sub.transform.position);
+        sub.transform.rotation = Quaternion.Lerp(subStartRotation, finalRotation,  turnFunction(relativeRisingTime));
         Vector3 newPosition = sub.transform.position;
         newPosition.y = subStartHeight + (pirateShipStartLocation.transform.position.y - subStartHeight) * Functions.Sine01(relativeRisingTime);
         sub.transform.position = newPosition;

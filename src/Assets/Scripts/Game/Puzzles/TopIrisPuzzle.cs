@@ -82,12 +82,12 @@ public class TopIrisPuzzle: Puzzle {
 
 		// Key
 
-		key = rings[1];
+		key = rings[keyIndex];
 		keyPuzzleLocation = Utilities.LoadGameObject("RingPuzzle_001_Hidden");
 		BoxCollider keyCollider = Utilities.AddBoxCollider(key);
 		keyCollider.enabled = false;
 		keyInventoryItem = new InventoryItem(
-			InventoryItemId.TopIrisKey, key, (Texture2D) Resources.Load<Texture2D>("InventoryIcons/IrisRing"),
+			InventoryItemId.TopIrisKey, key, Resources.Load<Texture2D>("InventoryIcons/IrisRing"),
 			farStagingDistance,
 			((Chapter_2)chapter).topSlatsPuzzle.defaultCameraView,
 			defaultCameraView,

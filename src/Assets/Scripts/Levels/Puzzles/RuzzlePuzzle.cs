@@ -138,7 +138,7 @@ public class RuzzlePuzzle : Puzzle
 		}
 	}
 
-	void ButtonStateChanged(ButtonHelper tmp, ButtonHelper.State newState)
+	void ButtonStateChanged(ButtonHelper handler, ButtonHelper.State newState)
 	{
 		if (newState == ButtonHelper.State.Pressing)
 		{
@@ -258,8 +258,8 @@ public class RuzzlePuzzle : Puzzle
 	void PrintUserPattern()
 	{
 		string debug = string.Empty;
-		for (int foo = 0; foo < userPattern.Count; foo++)
-			debug += userPattern[foo] + ", ";
+		for (int i = 0; i < userPattern.Count; i++)
+			debug += userPattern[i] + ", ";
 		Debug.Log(debug);
 	}
 
@@ -269,11 +269,11 @@ public class RuzzlePuzzle : Puzzle
 		if (pathCurrentlyGood)
 		{
 			int index = userPattern.Count - 1;
-			bool step = userPattern.Count <= solvedPattern.Length;
-			if (step)
-				step = userPattern[index] == solvedPattern[index];
+			bool good = userPattern.Count <= solvedPattern.Length;
+			if (good)
+				good = userPattern[index] == solvedPattern[index];
 			
-			if (step)
+			if (good)
 			{
 				TurnButtonGreen(button);
 				if (userPattern.Count == solvedPattern.Length)
@@ -310,8 +310,8 @@ public class RuzzlePuzzle : Puzzle
 
 	void TurnOffAllButtons()
 	{
-		for (int foo = 0; foo < numButtons; foo++)
-			panel.renderer.materials[puzzleToModelMapping[foo]].color = startingColor;
+		for (int i = 0; i < numButtons; i++)
+			panel.renderer.materials[puzzleToModelMapping[i]].color = startingColor;
 	}
 
 	void TurnButtonGreen(int buttonIndex)
@@ -326,8 +326,8 @@ public class RuzzlePuzzle : Puzzle
 
 	void PathWentBad()
 	{
-		for (int foo = 0; foo < userPattern.Count; foo++)
-			TurnButtonRed(userPattern[foo]);
+		for (int i = 0; i < userPattern.Count; i++)
+			TurnButtonRed(userPattern[i]);
 	}
 
 	void UpdatePanelVersion()

@@ -319,7 +319,7 @@ public class GateEntryPuzzle : Puzzle {
 		openStarDoorsAnimation = new Animate();
 		Animate lock0Animate = new Animate(lock0, 2f);
 		lock0Animate.Translate(lock0Translation);
-		lock0Animate.PlayFractionatedSfxAtStart("Metal Screech", gemAuraMin);
+		lock0Animate.PlayFractionatedSfxAtStart("Metal Screech", .2f);
 		openStarDoorsAnimation.AddChild(lock0Animate);
 		Animate topAnimate = new Animate(topStarDoor, 2f, 1f);
 		topAnimate.Rotate(starDoorRotation);
@@ -359,7 +359,7 @@ public class GateEntryPuzzle : Puzzle {
 		openGatesAnimation = new Animate();
 		Animate lock1Animate = new Animate(lock1, 2f);
 		lock1Animate.Translate(lock1Translation);
-		lock1Animate.PlayFractionatedSfxAtStart("Metal Screech", gemAuraMin);
+		lock1Animate.PlayFractionatedSfxAtStart("Metal Screech", .2f);
 		openGatesAnimation.AddChild(lock1Animate);
 		Animate leftAnimate = new Animate(leftGate, 12f);
 		leftAnimate.Rotate(-gateOpenRotation);

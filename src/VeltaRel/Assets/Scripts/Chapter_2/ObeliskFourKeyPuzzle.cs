@@ -77,7 +77,7 @@ public class ObeliskFourKeyPuzzle : Puzzle
             keyRotators[door].helperId = door;
             keyRotators[door].SetLimits(0, 90);
 
-            CreateKeyPlacementAnimation(door);
+            CreateDoorOpeningAnimation(door);
         }
     }
 
@@ -177,7 +177,7 @@ public class ObeliskFourKeyPuzzle : Puzzle
         return previousDoorOpened && currentCubbyIsKey;
     }
 
-    void CreateKeyPlacementAnimation(int keyIndex)
+    void CreateDoorOpeningAnimation(int keyIndex)
     {
         doorOpeningAnimations[keyIndex] = new Animate(doors[keyIndex], 2);
         doorOpeningAnimations[keyIndex].Rotate(doorRotations[keyIndex]);

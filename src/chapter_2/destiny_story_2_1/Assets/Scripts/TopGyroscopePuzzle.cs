@@ -432,19 +432,19 @@ public class TopGyroscopePuzzle : Puzzle {
         alignGyroscopeAnimation = new Animate();
         alignGyroscopeAnimation.AnimationChildrenDone = AlignGyroscopeDone;
 
-        for (int temp = 0; temp < 4; temp++) {
-            Animate tempAnimation = new Animate(rings[temp], 1f);
-            tempAnimation.SetPosition(initialRingPositions[temp]);
-            alignGyroscopeAnimation.AddChild(tempAnimation);
+        for (int i = 0; i < numRings; i++) {
+            Animate ringAnimation = new Animate(rings[i], 1f);
+            ringAnimation.SetPosition(initialRingPositions[i]);
+            alignGyroscopeAnimation.AddChild(ringAnimation);
         }
 
-        Animate door0Animation = new Animate(topDoor, 1f);
-        door0Animation.SetPosition(topDoorStartingPosition + Vector3.up * mainDoorTranslation);
-        alignGyroscopeAnimation.AddChild(door0Animation); 
+        Animate topDoorAnimation = new Animate(topDoor, 1f);
+        topDoorAnimation.SetPosition(topDoorStartingPosition + Vector3.up * mainDoorTranslation);
+        alignGyroscopeAnimation.AddChild(topDoorAnimation); 
         
-        Animate door1Animation = new Animate(bottomDoor, 1f);
-        door1Animation.SetPosition(bottomDoorStartingPosition + Vector3.down * mainDoorTranslation);
-        alignGyroscopeAnimation.AddChild(door1Animation); 
+        Animate bottomDoorAnimation = new Animate(bottomDoor, 1f);
+        bottomDoorAnimation.SetPosition(bottomDoorStartingPosition + Vector3.down * mainDoorTranslation);
+        alignGyroscopeAnimation.AddChild(bottomDoorAnimation); 
         
     }
     void AlignGyroscopeDone(Animate animation) {
@@ -557,16 +557,16 @@ public class TopGyroscopePuzzle : Puzzle {
 
     void CheckSolution() {
 
-        bool solved = true;
-        for (int temp = 0; temp < (innerRingSolved ? numMarbles : numInnerMarbles); temp++) {
-            if (marbles[temp].marbleLocation.id != (innerRingSolved ? solvedMarbleLocationsAll : solvedMarbleLocationsInner)[temp]) {
-                Debug.Log(colorNames[temp] + " marble should be at " + (innerRingSolved ? solvedMarbleLocationsAll : solvedMarbleLocationsInner)[temp]);
-                solved = false;
+        bool allInPlace = true;
+        for (int i = 0; i < (innerRingSolved ? numMarbles : numInnerMarbles); i++) {
+            if (marbles[i].marbleLocation.id != (innerRingSolved ? solvedMarbleLocationsAll : solvedMarbleLocationsInner)[i]) {
+                Debug.Log(colorNames[i] + " marble should be at " + (innerRingSolved ? solvedMarbleLocationsAll : solvedMarbleLocationsInner)[i]);
+                allInPlace = false;
                 break;
             }
         }
 
-        if (solved) {
+        if (allInPlace) {
             if (!innerRingSolved) {
                 innerRingSolved = true;
                 flipAnimation.Start();
@@ -604,11 +604,11 @@ public class TopGyroscopePuzzle : Puzzle {
         flipAnimation.AddChild(postFlip);
 
         for (int i = 0; i < numRings; i++) {
-            Animate tempAnimation = new Animate(rings[i], 5f);
-            tempAnimation.Rotate(flipRotations[i]);
-            postFlip.AddChild(tempAnimation);
+            Animate ringFlipAnimation = new Animate(rings[i], 5f);
+            ringFlipAnimation.Rotate(flipRotations[i]);
+            postFlip.AddChild(ringFlipAnimation);
             if (i == 0) {
-                tempAnimation.PlaySfxAtStart("Mechanical Hum2", 0.5f, mainDoorTranslation, 0f, mainDoorTranslation);
+                ringFlipAnimation.PlaySfxAtStart("Mechanical Hum2", 0.5f, mainDoorTranslation, 0f, mainDoorTranslation);
             }
         }
     }
@@ -639,31 +639,31 @@ public class TopGyroscopePuzzle : Puzzle {
 
         for (int i = 0; i < numMarbles; i++) {
 
-            GameObject tempGameObject = marbles[endingMarbleIds[i]].gameObject;
-            Animate tempAnimation = new Animate(tempGameObject, 2f);
-            tempAnimation.AnimationStart = SetEndingMarbleTransform;
-            tempAnimation.helperId = i;
-            openDoorsAnimation.AddChild(tempAnimation);
+            GameObject marbleGameObject = marbles[endingMarbleIds[i]].gameObject;
+            Animate marbleAnimation = new Animate(marbleGameObject, 2f);
+            marbleAnimation.AnimationStart = SetEndingMarbleTransform;
+            marbleAnimation.helperId = i;
+            openDoorsAnimation.AddChild(marbleAnimation);
         }
 
         for (int i = 0; i < numDoors; i++) {
-            Animate tempAnimation = new Animate(doors[i], 1f, 2f);
-            tempAnimation.Rotate(endingDoorRotation);
-            openDoorsAnimation.AddChild(tempAnimation);
+            Animate doorAnimation = new Animate(doors[i], 1f, 2f);
+            doorAnimation.Rotate(endingDoorRotation);
+            openDoorsAnimation.AddChild(doorAnimation);
             if (i == 0) {
-                tempAnimation.PlayFractionatedSfxAtStart("Mechanical Hum3", 0.5f);
+                doorAnimation.PlayFractionatedSfxAtStart("Mechanical Hum3", 0.5f);
             }
         }
     }
 
     void SetEndingMarbleTransform(Animate animation) {
         
-        GameObject tempGameObject = marbles[endingMarbleIds[animation.helperId]].gameObject;
+        GameObject marbleGameObject = marbles[endingMarbleIds[animation.helperId]].gameObject;
         
         Vector3 translateDirection = marbleHolder.transform.TransformDirection(endingMarbleTranslations[animation.helperId]);
         Vector3 rotateDirection = marbleHolder.transform.TransformDirection(endingMarbleRotations[animation.helperId]);
 
-        rotateDirection = tempGameObject.transform.InverseTransformDirection(rotateDirection);
+        rotateDirection = marbleGameObject.transform.InverseTransformDirection(rotateDirection);
 
         animation.Translate(translateDirection * endingMarbleTranslationDistance[animation.helperId], Space.World);
         animation.Rotate(rotateDirection * endingMarbleRotationDegrees[animation.helperId]);
@@ -672,15 +672,15 @@ public class TopGyroscopePuzzle : Puzzle {
     void SetInnerDoorsOpen() {
         for (int i = 0; i < numMarbles; i++) {
 
-            GameObject tempGameObject = marbles[endingMarbleIds[i]].gameObject;
+            GameObject marbleGameObject = marbles[endingMarbleIds[i]].gameObject;
 
             Vector3 translateDirection = marbleHolder.transform.TransformDirection(endingMarbleTranslations[i]);
             Vector3 rotateDirection = marbleHolder.transform.TransformDirection(endingMarbleRotations[i]);
 
-            rotateDirection = tempGameObject.transform.InverseTransformDirection(rotateDirection);
+            rotateDirection = marbleGameObject.transform.InverseTransformDirection(rotateDirection);
 
-            tempGameObject.transform.Translate(translateDirection * endingMarbleTranslationDistance[i], Space.World);
-            tempGameObject.transform.Rotate(rotateDirection * endingMarbleRotationDegrees[i]);
+            marbleGameObject.transform.Translate(translateDirection * endingMarbleTranslationDistance[i], Space.World);
+            marbleGameObject.transform.Rotate(rotateDirection * endingMarbleRotationDegrees[i]);
         }
         for (int i = 0; i < numDoors; i++) {
             doors[i].transform.Rotate(endingDoorRotation);

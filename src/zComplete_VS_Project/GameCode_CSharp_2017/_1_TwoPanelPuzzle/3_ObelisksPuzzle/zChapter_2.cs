@@ -224,9 +224,9 @@ public class Chapter_2 : Chapter
             terrain.treeDistance = (float) distance;
             i++;
 
-            int distance2 = (int) GUI.HorizontalSlider(new Rect(Screen.width - width, Utilities.AdjustForScreenRes(i * deltaY), width, height), terrain.treeBillboardDistance, 5f, 41);
-            GUI.Label(new Rect(Screen.width - width * 2, Utilities.AdjustForScreenRes(i * deltaY), width, height), "Tree billboard dist: " + distance2);
-            terrain.treeBillboardDistance = (float) distance2;
+            int billboardDistance = (int) GUI.HorizontalSlider(new Rect(Screen.width - width, Utilities.AdjustForScreenRes(i * deltaY), width, height), terrain.treeBillboardDistance, 5f, 41);
+            GUI.Label(new Rect(Screen.width - width * 2, Utilities.AdjustForScreenRes(i * deltaY), width, height), "Tree billboard dist: " + billboardDistance);
+            terrain.treeBillboardDistance = (float) billboardDistance;
             i++;
         }
     }

@@ -10,7 +10,7 @@ public class ObeliskPersonKeyPuzzle : Puzzle {
     private const float bottomLeftSliderRange = 0.22f;
     private const float upperLeftSliderRange = 0.095f;
     private const float miniFrameEjectRange = 0.01f;
-    private const float mainFramEjectDistance = 0.03f;
+    private const float mainFrameEjectDistance = 0.03f;
 
     private ObeliskManager obeliskManager;
 
@@ -199,7 +199,7 @@ public class ObeliskPersonKeyPuzzle : Puzzle {
     }
 
     void EjectMainFrame() {
-        mainFrame.transform.Translate(Vector3.forward * mainFramEjectDistance);
+        mainFrame.transform.Translate(Vector3.forward * mainFrameEjectDistance);
         SetLightGreen();
     }
 

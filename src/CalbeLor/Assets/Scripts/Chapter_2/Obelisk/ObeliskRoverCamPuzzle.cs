@@ -237,8 +237,7 @@ public class ObeliskRoverCamPuzzle : Puzzle {
     }
 
     bool CanPressButton(ButtonHelper buttonHandler) {
-        bool result = buttonStates[buttonHandler.helperId] == ButtonState.PlacedCorrectly;
-        return result;
+        return buttonStates[buttonHandler.helperId] == ButtonState.PlacedCorrectly;
     }
 
     void InventoryItemStateChange(InventoryItem inventoryItem) {
