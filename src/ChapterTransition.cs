@@ -36,11 +36,11 @@ public class ChapterTransition : MonoBehaviour
 		fadeTexture.OnGUI();
 		for (int i = 0; i < dotCycler.counter%4; i++)
 		{
-			Rect _loadingDotRect = loadingDotRect;
-			Vector2 pos = _loadingDotRect.position;
+			Rect dotRect = loadingDotRect;
+			Vector2 pos = dotRect.position;
 			pos.x += i*loadingDotSeparationDistance;
-			_loadingDotRect.position = pos;
-			GUI.DrawTexture(_loadingDotRect, loadingDotTexture);
+			dotRect.position = pos;
+			GUI.DrawTexture(dotRect, loadingDotTexture);
 		}
 	}
 
@@ -49,15 +49,14 @@ public class ChapterTransition : MonoBehaviour
 		dotCycler.Update();
 	}
 	
-	IEnumerator AsyncLoadLeve()
+	IEnumerator AsyncLoadLevel()
 	{
-		AsyncOperation async = Application.LoadLevelAsync(sceneToLoad);
-		yield return async;
+		yield return Application.LoadLevelAsync(sceneToLoad);
 	}
 	
 	private void FadeInDone(FadeTexture fadeTexture)
 	{
 		dotCycler.Start();
-		StartCoroutine("AsyncLoadLeve");
+		StartCoroutine("AsyncLoadLevel");
 	}
 }

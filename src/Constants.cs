@@ -74,9 +74,9 @@ public class ChapterGuiScreens
 		chapter = _chapter;
 		
 		// Chapter fade out/in
-		fadeChapterOut = new Fade(Color.black, 0.5f, 0.0f, FadeType.FadeOut);
+		fadeChapterOut = new Fade(Color.black, Constants.FadeDuration, 0.0f, FadeType.FadeOut);
 		fadeChapterOut.FadeDone = FadeChapterOutDone;
-		fadeChapterIn = new Fade(Color.black, 0.5f, 0.0f, FadeType.FadeIn);
+		fadeChapterIn = new Fade(Color.black, Constants.FadeDuration, 0.0f, FadeType.FadeIn);
 		fadeChapterIn.FadeDone = FadeChapterInDone;	
 		
 		// Pause icon
@@ -344,7 +344,7 @@ public class ChapterGuiScreens
 	{
 		for (int i = 0; i < textureNames[(int) currentScreen].Length ; i++)
 		{
-			currentTextures.Add((Texture2D) Resources.Load (textureNames[(int) currentScreen][i]) as Texture2D);
+			currentTextures.Add((Texture2D) Resources.Load (textureNames[(int) currentScreen][i]));
 		}
 	}
 	

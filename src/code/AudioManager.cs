@@ -46,7 +46,7 @@ public class AudioManager : MonoBehaviour {
     if (soundtrackClips != null && soundtrackClips.Length > 0) {
       soundtracks = new AudioSource[soundtrackClips.Length];
       for (int i = 0; i < soundtracks.Length; i++) {
-        soundtracks[i] = this.gameObject.AddComponent<AudioSource>() as AudioSource;
+        soundtracks[i] = this.gameObject.AddComponent<AudioSource>();
         soundtracks[i].priority = 0;
 
         soundtracks[i].clip = soundtrackClips[i];
@@ -60,7 +60,7 @@ public class AudioManager : MonoBehaviour {
     if (sfxClips != null && sfxClips.Length > 0) {
       sfxs = new AudioSource[sfxClips.Length];
       for (int i = 0; i < sfxs.Length; i++) {
-        sfxs[i] = gameObject.AddComponent<AudioSource>() as AudioSource;
+        sfxs[i] = gameObject.AddComponent<AudioSource>();
         sfxs[i].clip = sfxClips[i];
         sfxs[i].playOnAwake = false;
       }
@@ -72,9 +72,9 @@ public class AudioManager : MonoBehaviour {
   public void DoOnGUI() {
     float offsetY = 10;
     GUI.Label(new Rect(10, offsetY, 100, 20), "Music Volume");
-    float tmp1 = soundtrackVolume;
+    float oldVolume = soundtrackVolume;
     soundtrackVolume = GUI.HorizontalSlider(new Rect(100, offsetY + 7, 100, 15), soundtrackVolume, 0, 1);
-    if (tmp1 != soundtrackVolume) {
+    if (oldVolume != soundtrackVolume) {
       SavedGame.Set("Soundtrack Volume", soundtrackVolume);
       if (soundtracks != null) {
         for (int i = 0; i < soundtracks.Length; i++) {
@@ -94,9 +94,9 @@ public class AudioManager : MonoBehaviour {
     offsetY += 20;
 
     GUI.Label(new Rect(10, offsetY, 100, 20), "Sound Effects Volume");
-    tmp1 = soundEffectsVolume;
+    oldVolume = soundEffectsVolume;
     soundEffectsVolume = GUI.HorizontalSlider(new Rect(100, offsetY + 7, 100, 15), soundEffectsVolume, 0, 1);
-    if (soundEffectsVolume != tmp1) {
+    if (soundEffectsVolume != oldVolume) {
       SavedGame.Set("Sound Effects Volume", soundEffectsVolume);
     }
     offsetY += 20;

@@ -21,11 +21,11 @@ public class Callout {
 
     textureName = _textureName;
     texture = Resources.Load<Texture2D>("From Evralia/Callouts/" + textureName);
-    calloutRect = new Rect((float)-1, (float)-1, (float)texture.width, (float)texture.height);
+    calloutRect = new Rect(-1, -1, texture.width, texture.height);
     calloutRect.size = Utilities.AdjustForScreenRes(calloutRect.size) * calloutSizeMultiplier;
     calloutRect.position = new Vector2(Screen.width / 2 - calloutRect.size.x / 2f, Screen.height / 2 - calloutRect.size.y / 2f);
 
-    Rect closeIconRect = new Rect((float)-1, (float)-1, (float)closeIconSize, (float)closeIconSize);
+    Rect closeIconRect = new Rect(-1, -1, closeIconSize, closeIconSize);
     closeIconRect.size = Utilities.AdjustForScreenRes(closeIconRect.size);
     closeIconRect.position = new Vector2(Screen.width / 2 + calloutRect.size.x / 2f - closeIconRect.size.x / 2f, Screen.height / 2 - calloutRect.size.y / 2f - closeIconRect.size.y / 2f);
     closeIcon = new Icon(Resources.Load<Texture2D>("From Evralia/Icons/X/x, red"), closeIconRect);

@@ -186,8 +186,7 @@ public class InventoryItem {
 			
 		bool isAllowablePickUpCameraView = IsAllowablePickUpCameraView();
 				
-		bool canPickUp = (state == State.Outside && IM.ClickedObject == colliderGameObject && isAllowablePickUpCameraView && CanPickUpCustomCall());
-		return canPickUp;
+		return (state == State.Outside && IM.ClickedObject == colliderGameObject && isAllowablePickUpCameraView && CanPickUpCustomCall());
 	}
 
 	// is our current camera view one in which we're allowed to pick up the item?

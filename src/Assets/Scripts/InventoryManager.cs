@@ -14,7 +14,7 @@ public class InventoryManager {
 	public Rect journalSlot = new Rect(38, 490, 92, 92);
 	Vector2 leftTop = Vector2.zero;
 	List<InventoryItem> registeredInventoryItems = new List<InventoryItem>();
-	InventoryItem[] inventory = new InventoryItem[5];
+	InventoryItem[] inventory = new InventoryItem[Constants.MaxNumberInventoryItems];
 	Dictionary<InventoryItemId, InventoryItem> inventoryItemsById = new Dictionary<InventoryItemId, InventoryItem>();
 	bool dragging = false;
 	Vector2 draggingOffset = Vector2.zero;
@@ -102,7 +102,7 @@ public class InventoryManager {
 			journalInventoryItem.OnGUI();
 		}
 
-		for(int i = 0; i < 5; ++i) {
+		for(int i = 0; i < Constants.MaxNumberInventoryItems; ++i) {
 			if(inventory[i] != null)
 				inventory[i].OnGUI();
 		}
@@ -137,7 +137,7 @@ public class InventoryManager {
 			chapter.SaveGameState();
 		}
 		else {		
-			for(int i = 0; i < 5; ++i) {
+			for(int i = 0; i < Constants.MaxNumberInventoryItems; ++i) {
 				if(inventory[i] == null) {
 					inventoryItem.SetGuiRect(InventoryItemRect(i));
 					inventory[i] = inventoryItem;
@@ -158,7 +158,7 @@ public class InventoryManager {
 	public void Save() {
 		SavedGame.Set("ControllerInInventory", controllerInInventory);
 		SavedGame.Set("JournalInInventory", journalInInventory);
-		for(int i = 0; i < 5; ++i) {
+		for(int i = 0; i < Constants.MaxNumberInventoryItems; ++i) {
 			if(inventory[i] == null)
 				SavedGame.Set("InventoryGameObject" + i, string.Empty);
 			else {
@@ -189,7 +189,7 @@ public class InventoryManager {
 			journalInventoryItem.LoadIntoInventory();
 		}
 		
-		for(int i = 0; i < 5; ++i) {
+		for(int i = 0; i < Constants.MaxNumberInventoryItems; ++i) {
 			string gameObjectName = SavedGame.Get("InventoryGameObject" + i, string.Empty);
 			inventory[i] = GetRegisteredInventoryItem(gameObjectName);
 			if(inventory[i] != null) {
@@ -202,7 +202,7 @@ public class InventoryManager {
 	public void Reset() {
 		controllerInInventory = false;
 		journalInInventory = false;
-		for(int i = 0; i < 5; ++i) {
+		for(int i = 0; i < Constants.MaxNumberInventoryItems; ++i) {
 			inventory[i] = null;
 		}
 		Save(); 
@@ -253,7 +253,7 @@ public class InventoryManager {
 				Journal.ShowJournal();
 			}
 			else {
-				for(int i = 0; i < 5; ++i) {
+				for(int i = 0; i < Constants.MaxNumberInventoryItems; ++i) {
 					if(inventory[i] == null)
 						continue;
 					
@@ -293,20 +293,19 @@ public class InventoryManager {
 	}
 
 	Rect InventoryItemRect(int itemIndex) {
-		Rect slotRect = new Rect(topSlotPosition.x, topSlotPosition.y + slotStep * itemIndex, slotSize.x, slotSize.y);
-		return slotRect;
+		return new Rect(topSlotPosition.x, topSlotPosition.y + slotStep * itemIndex, slotSize.x, slotSize.y);
 	}
 	
 	// make a camera that renders only the inventory layer on top of the main camera
 	void CreateCamera() {		
-		Camera.main.cullingMask &= ~(1 << 28);
+		Camera.main.cullingMask &= ~(1 << Constants.DraggedObjectLayer);
 		
 		inventoryCameraObject = new GameObject();
 		inventoryCameraObject.name = "Inventory Camera";
 		inventoryCamera = inventoryCameraObject.AddComponent<Camera>();
 		inventoryCamera.depth = 0;
 		inventoryCamera.clearFlags = CameraClearFlags.Depth;
-		inventoryCamera.cullingMask = (1 << 28);
+		inventoryCamera.cullingMask = (1 << Constants.DraggedObjectLayer);
 	}
 
 	void UpdateInventoryCameraTransform() {

@@ -42,7 +42,7 @@ public class DragAndDrop
     public float minDropDistanceThreshold = 0;
     public float maxDropDistanceThreshold = float.MaxValue;
     public float dropAngleThreshold = 85f;
-    private bool explicitDropDistaceThresholdSet;
+    private bool explicitDropDistanceThresholdSet;
     private bool pieceTargetsSet = false;
     private Puzzle parent;
     private GameObject dragAndDropCamera;
@@ -82,7 +82,7 @@ public class DragAndDrop
     {
         set 
         { 
-            explicitDropDistaceThresholdSet = (value != 0); 
+            explicitDropDistanceThresholdSet = (value != 0); 
             for (int i = 0; i < numPieces; i++)
             {
                 float actualDropDistanceThreshold = value;
@@ -121,7 +121,7 @@ public class DragAndDrop
             startingLocations[i].Set(ref firstDropTarget.target);
             firstDropTarget.localStagingOffset = localStagingOffset;
 
-            if (!explicitDropDistaceThresholdSet)
+            if (!explicitDropDistanceThresholdSet)
             {
                 firstDropTarget.dropDistanceThreshold = Mathf.Clamp(pieces[i].renderer.bounds.size.magnitude / 2.0f, minDropDistanceThreshold, maxDropDistanceThreshold);
             }
@@ -244,15 +244,15 @@ public class DragAndDrop
             Vector3 target = nearestDropTarget.target.transform.position;
             Vector3 cameraPosition = Camera.main.transform.position;
 
-            Vector3 v1 = origin - cameraPosition;
-            Vector3 v2 = currentPosition - cameraPosition;
-            Vector3 v3 = target - cameraPosition;
+            Vector3 toOrigin = origin - cameraPosition;
+            Vector3 toCurrentPosition = currentPosition - cameraPosition;
+            Vector3 toTarget = target - cameraPosition;
 
             
             
-            float angleToTarget = Vector3.Angle(v1, v3);
+            float angleToTarget = Vector3.Angle(toOrigin, toTarget);
             
-            float angleToCurrentPosition = Vector3.Angle(v3, v2);
+            float angleToCurrentPosition = Vector3.Angle(toTarget, toCurrentPosition);
 
             // dragFractionComplete is between 0 and 1 and indicates how far complete the drag is,
             // where a value of 1 means we have gotten to the target or we have passed it
@@ -266,8 +266,7 @@ public class DragAndDrop
             // offset from the mouse pointer so that you can "grab" the object at any point when dragging
             draggedPiece.transform.position = newPosition;
 
-            Quaternion newRotation = Quaternion.Lerp(rotationAtDragStart, nearestDropTarget.customRotation * nearestDropTarget.target.transform.rotation, dragFractionComplete);
-            draggedPiece.transform.rotation = newRotation;
+            draggedPiece.transform.rotation = Quaternion.Lerp(rotationAtDragStart, nearestDropTarget.customRotation * nearestDropTarget.target.transform.rotation, dragFractionComplete);
         }
         else if (!IM.InputConsumed && IM.upThisFrame && draggingPiece)
         {
@@ -507,7 +506,7 @@ public class DragAndDrop
     private void SetDragLayer(DroppedObject droppedObject)
     {
         droppedObject.originalLayer = droppedObject.item.layer;
-        SetDragLayerRecursively(droppedObject.item, 28);
+        SetDragLayerRecursively(droppedObject.item, Constants.DraggedObjectLayer);
     }
 
     public void UnsetDragLayer(DroppedObject droppedObject)
@@ -526,13 +525,13 @@ public class DragAndDrop
 
     private void CreateCamera()
     {
-        Camera.main.cullingMask &= ~(1 << 28); // Make the main camera render everything except the drag layer, so dragged pieces have their own camera
+        Camera.main.cullingMask &= ~(1 << Constants.DraggedObjectLayer); // Make the main camera render everything except the drag layer, so dragged pieces have their own camera
         dragAndDropCamera = new GameObject();
         dragAndDropCamera.SetActive(false);
         dragAndDropCamera.name = "DragAndDrop Camera";
         Camera camera = dragAndDropCamera.AddComponent<Camera>();
         camera.depth = 0;
         camera.clearFlags = CameraClearFlags.Depth;
-        camera.cullingMask = (1 << 28);
+        camera.cullingMask = (1 << Constants.DraggedObjectLayer);
     }
 }

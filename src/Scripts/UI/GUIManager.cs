@@ -25,10 +25,10 @@ public class GUIManager : MonoBehaviour
         {
             debugButtons = new DebugButtons();
         }
-        fadeOut = new Fade(Color.black, 0.5f, 0.5f, FadeType.FadeOut);
+        fadeOut = new Fade(Color.black, Constants.FadeDuration, Constants.FadeWait, FadeType.FadeOut);
         fadeOut.FadeDone = new Fade.FadeDoneDelegate(FadeOutDone);
 
-        fadeIn = new Fade(Color.black, 0.5f, 0.5f, FadeType.FadeIn);
+        fadeIn = new Fade(Color.black, Constants.FadeDuration, Constants.FadeWait, FadeType.FadeIn);
         fadeIn.Start();
         AudioManager.instance.PlaySoundtrack(true, 0.5f, 0);
     }

@@ -104,7 +104,7 @@ public class DebugButtons
     {
         float x, y;
 
-        for(int i = 0; i < 2; i++)
+        for(int i = 0; i < Constants.NumChapters; i++)
         {
             Vector2 extent = debugButtonStyle.CalcSize(new GUIContent("Start " + Constants.SceneNames[i]));
             chapterButtonsWidth = Mathf.Max(chapterButtonsWidth, extent.x * 1.5f);
@@ -113,27 +113,27 @@ public class DebugButtons
         chapterButtonsWidth = Mathf.Min(chapterButtonsWidth, chapterWidthAllocation);
 
         Color oldColor = GUI.color;
-        for(int temp = 0; temp < 2; temp++)
+        for(int chapterIndex = 0; chapterIndex < Constants.NumChapters; chapterIndex++)
         {
-            x = buttonXGap + (chapterWidthAllocation * temp) + (chapterWidthAllocation / 2f) - (chapterButtonsWidth / 2f);
+            x = buttonXGap + (chapterWidthAllocation * chapterIndex) + (chapterWidthAllocation / 2f) - (chapterButtonsWidth / 2f);
             y = buttonYGap + buttonHeight + buttonYGap;
 
-            if(Application.loadedLevelName == Constants.SceneNames[temp])
+            if(Application.loadedLevelName == Constants.SceneNames[chapterIndex])
             {
                 GUI.color = Color.red;
             }
 
-            if(GUI.Button(new Rect(x, y, chapterButtonsWidth, buttonHeight), "Start " + Constants.SceneNames[temp], debugButtonStyle))
+            if(GUI.Button(new Rect(x, y, chapterButtonsWidth, buttonHeight), "Start " + Constants.SceneNames[chapterIndex], debugButtonStyle))
             {
-                ButtonPressed(Constants.SceneNames[temp]);
+                ButtonPressed(Constants.SceneNames[chapterIndex]);
             }
             GUI.color = oldColor;
 
             bool buttonClicked = false;
-            drawChapterSpecificButtons[temp](x, y, ref buttonClicked);
+            drawChapterSpecificButtons[chapterIndex](x, y, ref buttonClicked);
             if(buttonClicked)
             {
-                ButtonPressed(Constants.SceneNames[temp]);
+                ButtonPressed(Constants.SceneNames[chapterIndex]);
             }
         }
     }
@@ -226,7 +226,7 @@ public class DebugButtons
 	private void DrawChapter2Buttons(float x, float y, ref bool buttonClicked)
 	{
 		float startY = y;
-		for(int temp = 0; temp < chapter2Puzzles.GetLength(0); temp++)
+		for(int i = 0; i < chapter2Puzzles.GetLength(0); i++)
 		{
             y += buttonYGap + buttonHeight;
             if (y + buttonHeight > Screen.height)
@@ -234,9 +234,9 @@ public class DebugButtons
                 y = startY + buttonYGap + buttonHeight;
                 x += buttonXGap + chapterWidthAllocation;
             }
-			if(GUI.Button(new Rect(x, y, chapterButtonsWidth, buttonHeight), chapter2Puzzles[temp, 0], debugButtonStyle))
+			if(GUI.Button(new Rect(x, y, chapterButtonsWidth, buttonHeight), chapter2Puzzles[i, 0], debugButtonStyle))
 			{
-				SavedGame.Set("DebugPuzzle", chapter2Puzzles[temp, 1]);
+				SavedGame.Set("DebugPuzzle", chapter2Puzzles[i, 1]);
 				buttonClicked = true;
             }
 		}

@@ -117,8 +117,8 @@ public class Rotate
                     activeCamera = Controller.GetPrimaryCamera();
 
                     Vector3 point;
-                    bool ret = Utilities.InputPlaneIntersectionPoint(IM.position, rotationalPlane, activeCamera, out point);
-                    if(ret)
+                    bool hitPlane = Utilities.InputPlaneIntersectionPoint(IM.position, rotationalPlane, activeCamera, out point);
+                    if(hitPlane)
                     {
                         IM.InputConsumed = true;
                         this.dragging = true;
@@ -144,9 +144,9 @@ public class Rotate
                 // The difference is radians is divided by Time.deltaTime to give rotational velocity.
 
                 Vector3 point;
-                bool ret = Utilities.InputPlaneIntersectionPoint(IM.position, rotationalPlane, activeCamera, out point);
+                bool hitPlane = Utilities.InputPlaneIntersectionPoint(IM.position, rotationalPlane, activeCamera, out point);
 
-                if(ret)
+                if(hitPlane)
                 {
                     IM.InputConsumed = true;
                     float newOffset = Utilities.AngleSigned(point - this.gameObject.transform.position, - this.gameObject.transform.position, worldAxisOfRotation);

@@ -4,7 +4,7 @@ using UnityEngine;
 */
 public class Functions
 {
-    public static float e = 2.718281728f;
+    public static float e = Constants.e;
 
     // Linear
     public static float Linear(float x)
@@ -97,9 +97,9 @@ public class Functions
 
     public static float HeartbeatSineThirds(float x)
     {
-        if (x < 0.33333334f)
+        if (x < 1f / 3f)
             return Mathf.Sin(3 * x * Mathf.PI - Mathf.PI / 2) / 2 + 0.5f;
-        else if (x < 0.6666667f)
+        else if (x < 2f / 3f)
             return -Mathf.Sin(3 * x * Mathf.PI + Mathf.PI / 2);
         else
             return Mathf.Sin(3 * x * Mathf.PI - Mathf.PI / 2) / 2 - 0.5f;

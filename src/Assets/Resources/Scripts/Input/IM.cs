@@ -74,20 +74,20 @@ public class IM
 
 			foreach (Touch currentTouch in Input.touches) {
 				//current input that we're setting
-				int currentFound = currentTouch.fingerId;
+				int fingerId = currentTouch.fingerId;
 				InputData currentInputData = null;
 
-				if (inputs.ContainsKey (currentFound)) {
+				if (inputs.ContainsKey (fingerId)) {
 					//set it
-					currentInputData = inputs [currentFound];
+					currentInputData = inputs [fingerId];
 					currentInputData.Set (currentTouch);
 				} else {
 					//add it
 					currentInputData = new InputData (currentTouch);
-					inputs [currentFound] = currentInputData;
+					inputs [fingerId] = currentInputData;
 				}
 
-				if (input.upThisFrame && (currentInputData.downThisFrame && Vector2.Distance (input.guiPosition, currentInputData.guiPosition) < Utilities.AdjustForScreenRes (65, new Vector2(2560, 1600)))) {
+				if (input.upThisFrame && (currentInputData.downThisFrame && Vector2.Distance (input.guiPosition, currentInputData.guiPosition) < Utilities.AdjustForScreenRes (65, new Vector2(Constants.AndroidBaselineWidth, Constants.AndroidBaselineHeight)))) {
 					//set the up to the down as to not lose the press, because the input system chooses the last touch (and so it looks like there was no
 					//click).  this assumes the user has their finger relatively still at the end of the click, to catch close clicks.
 					input.Set (currentTouch);
@@ -95,9 +95,9 @@ public class IM
 				
 				if (!foundPreviousInput) {
 
-					input = inputs [currentFound];
+					input = inputs [fingerId];
 
-					if (currentFound == previousFingerId) {
+					if (fingerId == previousFingerId) {
 						foundPreviousInput = true;
 					} 
 				}

@@ -86,8 +86,8 @@ public abstract class Chapter : MonoBehaviour {
 		}
 		SavedGame.Set("LastLoadedLevel", sceneIndex);
 		
-		fadeIn  = new Fade(Color.black, 0.5f, 0.5f, FadeType.FadeIn);
-		fadeOut = new Fade(Color.black, 0.5f, 0.5f, FadeType.FadeOut);
+		fadeIn  = new Fade(Color.black, Constants.FadeDuration, Constants.FadeWait, FadeType.FadeIn);
+		fadeOut = new Fade(Color.black, Constants.FadeDuration, Constants.FadeWait, FadeType.FadeOut);
 		
 		// transition
 		if(!SavedGame.Get("DisableFade", false))
@@ -241,16 +241,16 @@ public abstract class Chapter : MonoBehaviour {
 		}
 		
 		// check whether all puzzles are done
-		bool lastPuzzleSolved = puzzles.Count > 0;
+		bool allPuzzlesDone = puzzles.Count > 0;
 		for(int i = 0; i < puzzles.Count; i++)
 		{
 			if(!puzzles[i].Done())
 			{
-				lastPuzzleSolved = false;
+				allPuzzlesDone = false;
 				break;
 			}
 		}
-		if(lastPuzzleSolved)
+		if(allPuzzlesDone)
 		{
 			GoToNextChapter();
 		}
@@ -324,8 +324,7 @@ public abstract class Chapter : MonoBehaviour {
 	private FieldInfo[] objectInfo;
 	protected void LoadObjectInfo()
 	{
-		System.Type type = GetType();
-		objectInfo = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+		objectInfo = GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 	}
 	
 	protected string GetSaveAndLoadPrefix(int objectIndex)
