@@ -97,7 +97,7 @@ namespace UnityEngine
 
 		public byte[] EncodeToPNG()
 		{
-			return Png.Encode(width, height, (x, y) => pixels == null ? new Color(0, 0, 0, 1) : pixels[y * width + x]);
+			return Png.Encode(width, height, (x, y) => pixels == null ? Color.black : pixels[y * width + x]);
 		}
 	}
 

@@ -85,8 +85,7 @@ namespace UnityEngine
 			if (orthographic)
 				return transform.position + transform.rotation * new Vector3((position.x - 0.5f) * 2 * orthographicSize * aspect, (position.y - 0.5f) * 2 * orthographicSize, position.z);
 			Ray ray = ViewportPointToRay(position);
-			Vector3 forward = transform.forward;
-			float along = Vector3.Dot(ray.direction, forward);
+			float along = Vector3.Dot(ray.direction, transform.forward);
 			// z is the distance from the camera's plane
 			return transform.position + ray.direction * (position.z / along);
 		}

@@ -64,8 +64,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Bounds local = LocalBounds;
-				return Physics.ToWorld(transform, local);
+				return Physics.ToWorld(transform, LocalBounds);
 			}
 		}
 

@@ -72,7 +72,7 @@ public class SceneScriptsTests
 		using (Play play = new Play("RingCircleClick"))
 		{
 			play.Do("wait 1", "tap RingCircleClick", "tap RingCircleClick");
-			Assert.Equal(new Color(1, 0, 1), GameObject.Find("RingCircleClick").renderer.material.color);
+			Assert.Equal(Color.magenta, GameObject.Find("RingCircleClick").renderer.material.color);
 		}
 	}
 }
